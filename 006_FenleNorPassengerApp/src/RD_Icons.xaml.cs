@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FenleNor.PassengerApp
+{
+    [XamlFilePath("RD_Icons.xaml")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class RD_Icons : ResourceDictionary
+    {
+        /// <summary>
+        /// Loads the icon resources from RD_Icons.xaml before the dictionary is used.
+        /// </summary>
+        public RD_Icons()
+        {
+            // Without this call the dictionary stays empty.
+            InitializeComponent();
+        }
+    }
+}

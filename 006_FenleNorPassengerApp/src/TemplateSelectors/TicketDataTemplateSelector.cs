@@ -1,0 +1,44 @@
+using Dralenix.App.Services.Models.Api.Response;
+using Dralenix.App.ViewModels.Tickets;
+using Xamarin.Forms;
+
+namespace FenleNor.PassengerApp.TemplateSelectors
+{
+    class TicketDataTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate PendingTemplate { get; set; }
+        public DataTemplate ActiveTemplate { get; set; }
+        public DataTemplate InactiveTemplate { get; set; }
+        public DataTemplate ExpiredTemplate { get; set; }
+        public DataTemplate UnknownTemplate { get; set; }
+
+        /// <summary>
+        /// Each status maps to one template, and Validated is shown with ExpiredTemplate. The cast
+        /// throws for items that are not TicketPurchasedViewModel.
+        /// </summary>
+        protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+        {
+
+            if (((TicketPurchasedViewModel)item).Status == TicketStatus.Active)
+            {
+                return ActiveTemplate;
+            }
+            else if (((TicketPurchasedViewModel)item).Status == TicketStatus.Inactive)
+            {
+                return InactiveTemplate;
+            }
+            else if (((TicketPurchasedViewModel)item).Status == TicketStatus.Validated)
+            {
+                return ExpiredTemplate;
+            }
+            else if(((TicketPurchasedViewModel)item).Status == TicketStatus.Pending)
+            {
+                return PendingTemplate;
+            }
+
+            // Any status not matched above, including values added later, falls back to
+            // UnknownTemplate.
+            return UnknownTemplate;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using FenleNor.PassengerApp;
+
+namespace FenleNor.PassengerApp.ViewModels
+{
+    /// <summary>
+    /// This type has no members of its own and relies on BaseRegionViewModel.
+    /// </summary>
+    public class YourRegionViewModel : BaseRegionViewModel
+    {
+        #region Data Context
+
+        #endregion Data Context
+    }
+}

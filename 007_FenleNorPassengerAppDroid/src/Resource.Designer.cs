@@ -1,0 +1,14 @@
+namespace FenleNor.PassengerApp.Droid {
+    
+    
+    /// <summary>
+    ///  Auto-generated code
+    /// </summary>
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
+    public partial class Resource {
+        
+        static Resource() {
+            global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+        }
+    }
+}
