@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp
 {
-    [XamlFilePath("RD_Icons.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RD_Icons : ResourceDictionary
     {

@@ -13,7 +13,6 @@ using FenleNor.PassengerApp.Views.Account;
 using FenleNor.PassengerApp.Views.Bookings;
 using FenleNor.PassengerApp.Views.Company;
 using FenleNor.PassengerApp.Views.Payments;
-using FenleNor.PassengerApp.Views.Profile;
 using FenleNor.PassengerApp.Views.Tickets;
 using FenleNor.PassengerApp.Views.Travel;
 using Xamarin.Forms;
@@ -135,6 +134,14 @@ namespace FenleNor.PassengerApp.Helpers
         internal static async Task JourneyPlannerResultsDetailPage(Route route)
         {
             await App.Current.MainPage.Navigation.PushAsync(new JourneyPlannerResultsDetail(route));
+        }
+
+        /// <summary>
+        /// There is no separate fare calculator: the region's tickets page lists the fares.
+        /// </summary>
+        internal static async Task FareCalculatorPage(BusServiceItemViewModel service)
+        {
+            await App.Current.MainPage.Navigation.PushAsync(new TicketsPage());
         }
 
         internal async Task PaymentPage()
@@ -500,11 +507,11 @@ namespace FenleNor.PassengerApp.Helpers
                     await App.Current.HandleWebException(ex, ErrorResources.LoginGeneralMessage, ErrorResources.LoginErrorTitle);
                 }
             }
-            else if (type == LoginType.Phone || type == LoginType.PhoneOrEmail)
+            else if (type == LoginType.Phone || type == LoginType.PhoneOrEmail || type == LoginType.PhoneUserPassword)
             {
                 await App.Current.MainPage.Navigation.PushAsync(new LoginPagePhone());
             }
-            else if (type == LoginType.Email || type == LoginType.EmailOrPhone)
+            else if (type == LoginType.Email || type == LoginType.EmailOrPhone || type == LoginType.UserPassword)
             {
                 await App.Current.MainPage.Navigation.PushAsync(new LoginPageUserPass());
             }

@@ -245,9 +245,8 @@ namespace FenleNor.PassengerApp.Services
         internal async Task<Dralenix.App.Services.Models.ApiV2.Response.DocumentsResponseModel> GetDocumentsAsync()
         {
             var result = App.Current.SettingsService.SavedDocuments;
-            // Compares against one hour in the future, so cached documents are reused only when
-            // their saved date is later than that.
-            if (result != null && App.Current.SettingsService.SavedDocumentsDate > DateTime.Now.AddMinutes(60))
+            // Cached documents are reused for an hour after they were saved.
+            if (result != null && App.Current.SettingsService.SavedDocumentsDate > DateTime.Now.AddMinutes(-60))
             {
                 return result;
             }
@@ -409,7 +408,7 @@ namespace FenleNor.PassengerApp.Services
             }
         }
 
-        public static void SaveActiveTicket(Dralenix.App.Services.Models.ApiV2.Response.TicketItem result, int? tripId)
+        public static void SaveActiveTicket(Dralenix.App.Services.Models.ApiV2.Response.TicketItem result, int? tripId = null)
         {
             // The cached ticket expires at the earlier of its refresh and expiry dates, capped at
             // 02:00 tomorrow. Example: at 15:00 on day 1, an expiry on day 3 becomes 02:00 on day

@@ -61,6 +61,10 @@ namespace FenleNor.PassengerApp.Services
                 {
                     Details.Flight = data as Flight;
                 }
+                if (data is Terms)
+                {
+                    Details.Terms = data as Terms;
+                }
                 App.Current.SettingsService.ExtraDetails = Details;
             });
         }

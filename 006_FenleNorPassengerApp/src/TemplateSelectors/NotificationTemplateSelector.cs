@@ -20,6 +20,9 @@ namespace FenleNor.PassengerApp.TemplateSelectors
         public DataTemplate UnknownTemplate { get; set; }
         public DataTemplate GeneralTemplate { get; set; }
 
+        public DataTemplate GenericContactTemplate { get; set; }
+        public DataTemplate BookACoachContactTemplate { get; set; }
+
         /// <summary>
         /// The cast throws if the list binds anything other than NotificationItemViewModelV2. Type
         /// is checked first and Event second, and a missing detail object falls back to
@@ -69,7 +72,7 @@ namespace FenleNor.PassengerApp.TemplateSelectors
                         return TicketTemplate;
                 }
             }
-            else if (item.Type == NotificationType.ServiceUpdate)
+            else if (item.Type == NotificationType.ServiceUpdate || item.Type == NotificationType.ServiceUpdates)
             {
                 if(item.Details.ServiceUpdate == null) return GeneralTemplate;
                 switch (item.Event)
@@ -86,8 +89,14 @@ namespace FenleNor.PassengerApp.TemplateSelectors
             }
             else
             {
-                switch (item.Event)
+                // Contact and coach-hire requests have no type of their own in every API version,
+                // so they are matched by the type's name.
+                switch (item.Type.ToString())
                 {
+                    case "Contact":
+                        return GenericContactTemplate;
+                    case "BookACoach":
+                        return BookACoachContactTemplate;
                     default:
                         return UnknownTemplate;
                 }

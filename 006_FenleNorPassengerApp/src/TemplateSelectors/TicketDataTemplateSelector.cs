@@ -7,19 +7,22 @@ namespace FenleNor.PassengerApp.TemplateSelectors
     class TicketDataTemplateSelector : DataTemplateSelector
     {
         public DataTemplate PendingTemplate { get; set; }
+        public DataTemplate PausedTemplate { get; set; }
         public DataTemplate ActiveTemplate { get; set; }
         public DataTemplate InactiveTemplate { get; set; }
         public DataTemplate ExpiredTemplate { get; set; }
         public DataTemplate UnknownTemplate { get; set; }
 
         /// <summary>
-        /// Each status maps to one template, and Validated is shown with ExpiredTemplate. The cast
+        /// Each status maps to one template: Activated shows as active, Processing as pending, OnHold
+        /// as paused, and Validated with ExpiredTemplate. The cast
         /// throws for items that are not TicketPurchasedViewModel.
         /// </summary>
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
 
-            if (((TicketPurchasedViewModel)item).Status == TicketStatus.Active)
+            if (((TicketPurchasedViewModel)item).Status == TicketStatus.Active
+                || ((TicketPurchasedViewModel)item).Status == TicketStatus.Activated)
             {
                 return ActiveTemplate;
             }
@@ -31,9 +34,14 @@ namespace FenleNor.PassengerApp.TemplateSelectors
             {
                 return ExpiredTemplate;
             }
-            else if(((TicketPurchasedViewModel)item).Status == TicketStatus.Pending)
+            else if(((TicketPurchasedViewModel)item).Status == TicketStatus.Pending
+                || ((TicketPurchasedViewModel)item).Status == TicketStatus.Processing)
             {
                 return PendingTemplate;
+            }
+            else if (((TicketPurchasedViewModel)item).Status == TicketStatus.OnHold)
+            {
+                return PausedTemplate;
             }
 
             // Any status not matched above, including values added later, falls back to

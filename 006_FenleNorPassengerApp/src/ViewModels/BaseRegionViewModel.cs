@@ -155,7 +155,7 @@ namespace FenleNor.PassengerApp.ViewModels
 
         /// <summary>
         /// The results are produced lazily. Each enumeration creates new item instances, so
-        /// materialise them once before binding. RunBy is put on BindingContext, not ServicesRunBy.
+        /// materialise them once before binding. RunBy goes to ServicesRunBy.
         /// </summary>
         internal static IEnumerable<RegionItemViewModel> List(IEnumerable<Dralenix.App.Services.Models.Api.Response.TelraVo.RegionModel> items)
         {
@@ -176,7 +176,7 @@ namespace FenleNor.PassengerApp.ViewModels
                     CanBookService = item.HasBookableService == true,
                     TwitterHandle = item.TwitterHandle,
                     Type = item.Type,
-                    BindingContext = item.RunBy?.ToObservableCollection(),
+                    ServicesRunBy = item.RunBy?.ToObservableCollection(),
                 };
             }
         }

@@ -3,23 +3,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using Dralenix.App.Pages;
 using Dralenix.App.Resources;
-using FenleNor.PassengerApp.Views.Settings;
 using FenleNor.PassengerApp.Views;
 using Dralenix.App;
 using Dralenix.App.ViewModels;
 using Dralenix.App.ViewModels.Notifications;
 using Xamarin.Forms;
 using Dralenix.App.Extensions;
-using Dralenix.App.Enum;
 using Dralenix.App.Services.Models.Api.Response.TelraVo;
-using Dralenix.App.Services.Models.Api.Request.TelraVo;
 
-using Dralenix.App.ViewModels.BaseItems;
 using Dralenix.App.Services.Models.ApiV2.Response;
 
-using Dralenix.App.ViewModels.BaseItems;
 
 
 using Dralenix.App.Services.Models.ApiV2.Request;

@@ -88,7 +88,7 @@ namespace FenleNor.PassengerApp.ViewModels
 				RealTimeMinutes = x.RealTimeMinutes,
 				BookingOptions = x.BookingOptions,
 
-				Stops = journeyPattern.JourneyPatterns.GetRange(startIndex, endIndex - (startIndex + 1)),
+				Stops = journeyPattern.JourneyPatterns.GetRange(startIndex + 1, endIndex - startIndex - 1),
 
 				Origin = pickup,
 				Destination = dropoff

@@ -379,11 +379,10 @@ namespace FenleNor.PassengerApp.ViewModels
 				
 				try
 				{
-					// On the return screen this reads RtnStart and RtnEnd, but only the Start and
-					// End setters are called in the shown constructors.
+					// Both constructors keep the stops of the leg being booked in Start and End.
 					DateTime? dateToUse = OutboundBooking == null ? Date : ReturnDate;
-					BusStopViewModel pickup = OutboundBooking == null ? Start : RtnStart;
-					BusStopViewModel dropoff = OutboundBooking == null ? End : RtnEnd;
+					BusStopViewModel pickup = Start;
+					BusStopViewModel dropoff = End;
 
 					if (dateToUse == null)
 					{

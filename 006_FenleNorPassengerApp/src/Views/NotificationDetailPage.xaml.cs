@@ -1,4 +1,4 @@
-using Dralenix.App.ViewModels.Notifications;
+using FenleNor.PassengerApp.ViewModels.Notifications;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -12,6 +12,13 @@ namespace FenleNor.PassengerApp.Views
         /// or this throws InvalidCastException.
         /// </summary>
         NotificationDetailViewModel ViewModel => (NotificationDetailViewModel)BindingContext;
+
+        public NotificationDetailPage(NotificationDetailViewModel vm)
+        {
+            BindingContext = vm;
+            InitializeComponent();
+            UpdateContent.Source = HtmlContent.Source(vm.Content?.Message);
+        }
 
         /// <summary>
         /// Chains to this(vm) first, which must set BindingContext before ActionPage is assigned.

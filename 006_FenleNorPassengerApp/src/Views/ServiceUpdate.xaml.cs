@@ -1,6 +1,5 @@
 using System;
-using Dralenix.App.Localization;
-using Dralenix.App.Helpers;
+using Dralenix.App.Services.Models.ApiV2.Response;
 using Dralenix.App.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -12,6 +11,20 @@ namespace FenleNor.PassengerApp.Views
 	public partial class ServiceUpdatePage : ContentPage
 	{
 		ServiceUpdateViewModel ViewModel => (ServiceUpdateViewModel)BindingContext;
+
+		public ServiceUpdatePage (ServiceUpdateViewModel viewModel)
+		{
+			BindingContext = viewModel;
+			InitializeComponent ();
+			UpdateContent.Source = HtmlContent.Source (CleanString (viewModel.Description ?? ""));
+		}
+
+		/// <summary>
+		/// An update opened from a notification.
+		/// </summary>
+		public ServiceUpdatePage (ServiceUpdateItemModel serviceUpdate) : this (new ServiceUpdateViewModel (serviceUpdate))
+		{
+		}
 
 		string CleanString (string v)
 		{

@@ -18,6 +18,7 @@ namespace FenleNor.PassengerApp.Views
 
         public TelraVoModal(string stopName)
         {
+            BindingContext = new TelraVoModalViewModel { Name = stopName };
             InitializeComponent();
         }
 

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 using Dralenix.App.Resources;
 using Dralenix.App.ViewModels.Account;
 using Xamarin.Forms.Xaml;
-using FenleNor.PassengerApp.Services.AuthenticationManager;
+using static FenleNor.PassengerApp.Services.AuthenticationManager;
 using Dralenix.App.Services.Helpers;
 
 namespace FenleNor.PassengerApp.Views.Account

@@ -147,7 +147,7 @@ namespace FenleNor.PassengerApp.Views.Account
                         {
                             // Only continue with the profile refresh when authentication succeeds;
                             // otherwise the cached user and image stay as they were.
-                            var userLoggedIn = await App.Current.AuthenticationManager.EnsureAuthenticated(human: true);
+                            var userLoggedIn = await App.Current.AuthenticationManager.EnsureAuthenticated(required: true);
 
                             if (userLoggedIn)
                             {

@@ -1,17 +1,6 @@
 using Dralenix.App.Resources;
-using FenleNor.PassengerApp.Controls;
-using FenleNor.PassengerApp.Helper;
 using FenleNor.PassengerApp.Views.Components;
 using FenleNor.PassengerApp.Views.Templates;
-using GalroZo;
-using GalroZo.Connectivity;
-using GalroZo.Exceptions;
-using GalroZo.Extensions;
-using GalroZo.Native;
-using GalroZo.Native.Abstractions;
-using GalroZo.Native.Dependency;
-using GalroZo.Providers;
-using GalroZo.Services;
 using System.Collections.Generic;
 using FenleNor.PassengerApp.ViewModels;
 using Xamarin.Essentials;

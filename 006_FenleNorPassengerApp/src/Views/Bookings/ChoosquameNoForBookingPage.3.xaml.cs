@@ -1,21 +1,13 @@
 using System.Collections.Generic;
 using Dralenix.App.Resources;
 using FenleNor.PassengerApp.ViewModels;
-using GalroZo.Extensions;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Bookings
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChoosquameNoForBookingPage : ContentPage
     {
-        public ChoosquameNoForBookingPage()
-        {
-            InitializeComponent();
-        }
-
-        private DataTemplate CreateNoTicketsTemplate()
+        private DataTemplate CreateNoMyTicketsTemplate()
         {
             // The factory runs once for each label the template creates, so each one gets its own
             // trigger.

@@ -2,24 +2,12 @@ using System;
 using System.Collections.Generic;
 using Dralenix.App.Resources;
 using Dralenix.Companies.Models;
-using Dralenix.TelraVo.App.ViewModels.Bookings;
-using FenleNor.PassengerApp.Models.QrCode;
-using FenleNor.PassengerApp.ViewModels.Bookings;
-using FenleNor.PassengerApp.Views.Navigation;
-using GalroZo.Helpers;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Bookings
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChoosquameNoForBookingPage : ContentPage
     {
-        public ChoosquameNoForBookingPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Page-level resources win over application resources; a key found in neither makes the
         /// indexer throw.
@@ -42,7 +30,7 @@ namespace FenleNor.PassengerApp.Views.Bookings
         {
             var nameLabel = new Label
             {
-                StyleClass = new List<string> { "ListTilte", "Bold" }
+                StyleClass = new List<string> { "ListTitle", "Bold" }
             };
             var nameSpan = new Span();
             nameSpan.SetBinding(Span.TextProperty, "Details.Name");

@@ -2,21 +2,12 @@ using System.Collections.Generic;
 using Humanizer;
 using Dralenix.App;
 using Dralenix.App.Resources;
-using FenleNor.PassengerApp.Controls;
-using FenleNor.PassengerApp.ViewModels.Bookings;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Bookings
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChoosquameNoForBookingPage : ContentPage
     {
-        public ChoosquameNoForBookingPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the template for the no-tickets state: a single label with 10 units of padding on
         /// every side, styled through the "NoItems" style class.

@@ -2,20 +2,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Dralenix.App.Resources;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Bookings
 {
     [DesignTimeVisible(false)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChoosquameNoForBookingPage : ContentPage
     {
-        public ChoosquameNoForBookingPage()
-        {
-            Title = "";
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one ticket group's view in code: a padded block with the image and texts, the
         /// fare list and the terms button, then a one-unit separator line. Returns object to fit
@@ -36,7 +28,7 @@ namespace FenleNor.PassengerApp.Views.Bookings
 
             var texts = new StackLayout { Spacing = 0 };
 
-            var nameLabel = new Label { StyleClass = new List<string> { "ListTilte", "Bold" } };
+            var nameLabel = new Label { StyleClass = new List<string> { "ListTitle", "Bold" } };
             nameLabel.SetBinding(Label.TextProperty, "Name");
             texts.Children.Add(nameLabel);
 
@@ -82,17 +74,6 @@ namespace FenleNor.PassengerApp.Views.Bookings
             root.Children.Add(separator);
 
             return root;
-        }
-
-        /// <summary>
-        /// Page resources take precedence over application resources. A key missing from both makes
-        /// the application dictionary indexer throw.
-        /// </summary>
-        private object GetResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
         }
     }
 }

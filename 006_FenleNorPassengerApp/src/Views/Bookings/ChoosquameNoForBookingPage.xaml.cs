@@ -14,6 +14,7 @@ namespace FenleNor.PassengerApp.Views.Bookings
         public ChoosquameNoForBookingPage(System.Collections.Generic.List<BookingSummaryModel> bookingsSummary, bool isReturn = false)
         {
             InitializeComponent();
+            SetListTemplates();
             // The view model must be set before the ViewModel property is read, since that
             // property casts BindingContext.
             BindingContext = new ChoosquameNoForBookingViewModel

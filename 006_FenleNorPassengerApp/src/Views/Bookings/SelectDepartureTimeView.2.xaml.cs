@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Bookings
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelectDepartureTimeView : ContentPage
     {
         /// <summary>

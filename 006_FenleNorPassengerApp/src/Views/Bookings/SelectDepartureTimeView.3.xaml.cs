@@ -1,21 +1,22 @@
 using System.Collections.Generic;
 using Dralenix.App.Resources;
-using FenleNor.PassengerApp.TemplateSelectors;
 using Xamarin.Forms;
 using Xamarin.Forms.Markup;
-using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Bookings
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelectDepartureTimeView : ContentPage
     {
-        public SelectDepartureTimeView()
+        /// <summary>
+        /// Builds the card of a departure with no seats left (the FullyBookedTemplate). The card
+        /// is built in code so it can use the page's resources.
+        /// </summary>
+        sealed class FullyBookedTemplateLoader
         {
-            InitializeComponent();
-            // Each card is built in code so the template can use the page's resources, which must
-            // already be loaded by InitializeComponent above.
-            var template = new DataTemplate(() =>
+            internal object[] parentValues;
+            internal SelectDepartureTimeView root;
+
+            internal object LoadDataTemplate()
             {
                 // The outer frame, padded by 1 and filled with the separator colour, draws a
                 // one-pixel border around the inner frame. Its corner radius of 8 is one more than
@@ -25,7 +26,7 @@ namespace FenleNor.PassengerApp.Views.Bookings
                     View = new Frame
                     {
                         Margin = new Thickness(15, 0, 15, 15),
-                        BackgroundColor = (Color) Resources["ColorSeperator"],
+                        BackgroundColor = (Color) root.FindStaticResource("ColorSeperator"),
                         BorderColor = Color.Transparent,
                         HasShadow = false,
                         CornerRadius = 8,
@@ -98,7 +99,7 @@ namespace FenleNor.PassengerApp.Views.Bookings
                                     }.Row(0),
                                     //seperator
                                     new BoxView{ 
-                                        BackgroundColor = (Color) Resources["ColorSeperator"]
+                                        BackgroundColor = (Color) root.FindStaticResource("ColorSeperator")
                                     }.Row(1),
                                     new Templates.BookingSummary
                                     {
@@ -115,13 +116,7 @@ namespace FenleNor.PassengerApp.Views.Bookings
                         }
                     },
                 };
-            });
-            // The selector receives the single template built here; how it picks among departures
-            // is up to the selector.
-            DepartureList.ItemTemplate = new DepartureTemplateSelector
-            {
-                Template = template
-            };
+            }
         }
     }
 }

@@ -55,7 +55,7 @@ namespace FenleNor.PassengerApp.Views.Bookings {
 			// Both dates are cut to the start of the day; a missing return date stays null.
 			BindingContext = new SelectDepartureTimeViewModel(
 					config,
-					bookingDate: bookingDate.ToStartOfDay(),
+					outboundDate: bookingDate.ToStartOfDay(),
 					returnDate: returnDate?.ToStartOfDay(),
 					service,
 					passengers,
@@ -122,13 +122,13 @@ namespace FenleNor.PassengerApp.Views.Bookings {
 			// Subscribed on every appearance and removed in OnDisappearing with the same
 			// subscriber key and message, so only one handler is live and a single success modal
 			// shows per request.
-			MessagingCenter.Subscribe<string>(nameof(SelectDepartureTimeViewModel), nameof(SelectDepartureTimeViewModel.ExtraCapacityRequestSuccess), async (sender) => {
+			MessagingCenter.Subscribe<string>(nameof(SelectDepartureTimeViewModel), "ExtraCapacityRequestSuccess", async (sender) => {
 				await Modal.SuccessWithClose(AppResources.ThankYouTitle, AppResources.RegisterExtraCapacitySuccess, "OK");
 			});
 		}
 
 		protected override void OnDisappearing() {
-			MessagingCenter.Unsubscribe<string>(nameof(SelectDepartureTimeViewModel), nameof(SelectDepartureTimeViewModel.ExtraCapacityRequestSuccess));
+			MessagingCenter.Unsubscribe<string>(nameof(SelectDepartureTimeViewModel), "ExtraCapacityRequestSuccess");
 			
 			base.OnDisappearing();
 		}

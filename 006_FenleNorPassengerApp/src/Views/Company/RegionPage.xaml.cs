@@ -41,18 +41,19 @@ namespace FenleNor.PassengerApp.Views.Company
         {
             // The list passed in is still replaced by a fresh fetch when the page appears.
             loadRegionsOnAppearing = true;
+            region = App.Current.SettingsService.Region;
 
             var items = BaseRegionViewModel.List(itemsList).ToList();
+            BindingContext = new RegionsViewModel
+            {
+                Items = items.ToObservableCollection()
+            };
             foreach (var item in items)
             {
                 item.ItemSelected = region?.Id.ToString() == item.Id;
                 if (item.ItemSelected)
                     ((RegionsViewModel)BindingContext).Selected = item;
             }
-            BindingContext = new RegionsViewModel
-            {
-                Items = items.ToObservableCollection()
-            };
             InitializeComponent();
             ToggleSearchBar();
         }

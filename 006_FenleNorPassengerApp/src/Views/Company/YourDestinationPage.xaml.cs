@@ -9,9 +9,9 @@ namespace FenleNor.PassengerApp.Views.Company {
   public partial class YourDestinationPage : ContentPage {
     Dralenix.App.Services.Models.Api.Response.TelraVo.DestinationModel region;
 
-    YourRegionViewModel ViewModel {
+    YourDestinationViewModel ViewModel {
       get {
-        return (YourRegionViewModel)BindingContext;
+        return (YourDestinationViewModel)BindingContext;
       }
     }
 

@@ -43,7 +43,13 @@ namespace FenleNor.PassengerApp.Views.Company
         public YourRegionPage(IEnumerable<RegionModel> itemsList)
         {
             loadRegionsOnAppearing = true;
+            region = App.Current.SettingsService.Region;
             var items = BaseRegionViewModel.List(itemsList).ToList();
+            BindingContext = new YourRegionViewModel()
+            {
+                Items = items.ToObservableCollection()
+            };
+
             foreach (var item in items)
             {
                 item.ItemSelected = (region?.Id.ToString() == item.Id);
@@ -52,11 +58,6 @@ namespace FenleNor.PassengerApp.Views.Company
                     ((YourRegionViewModel)BindingContext).Selected = item;
                 }
             }
-
-            BindingContext = new YourRegionViewModel()
-            {
-                Items = items.ToObservableCollection()
-            };
 
             InitializeComponent();
         }

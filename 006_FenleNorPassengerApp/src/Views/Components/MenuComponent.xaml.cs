@@ -1,4 +1,5 @@
 using Dralenix.App;
+using Dralenix.App.Controls;
 using Dralenix.App.Events;
 using Dralenix.App.Services;
 using Dralenix.App.Services.Models.Api.Response.TelraVo;
@@ -118,6 +119,26 @@ namespace FenleNor.PassengerApp.Views.Components
         }
 
         #endregion
+        /// <summary>
+        /// Shows a message over the tab bar for a few seconds; a tap closes it sooner. Errors are
+        /// shown in the danger colour.
+        /// </summary>
+        public async Task FloatingAlert(string message, FloatingAlertStyle style)
+        {
+            FloatingAlertLabel.Text = message;
+            FloatingAlertFrame.BackgroundColor = (Color)Application.Current.Resources[style == FloatingAlertStyle.Error ? "ColorDanger" : "ColorPrimary"];
+            FloatingAlertFrame.IsVisible = true;
+
+            await Task.Delay(4000);
+            if (FloatingAlertLabel.Text == message)
+                FloatingAlertFrame.IsVisible = false;
+        }
+
+        void FloatingAlert_Tapped(object sender, EventArgs e)
+        {
+            FloatingAlertFrame.IsVisible = false;
+        }
+
         /// <summary>
         /// Moves the highlight without navigating.
         /// </summary>

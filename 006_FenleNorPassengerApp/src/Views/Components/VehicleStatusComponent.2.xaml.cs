@@ -2,27 +2,14 @@ using System.Collections.Generic;
 
 using Dralenix.App.Resources;
 
-using Dralenix.TelraVo.Models;
-
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Components
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VehicleStatusComponent : Grid
     {
-        public VehicleStatusComponent()
-        {
-            InitializeComponent();
-        }
-
-        /// <summary>
-        /// Assumes BindingContext is a Vehicle. Any other context makes this cast throw when the
-        /// card is tapped.
-        /// </summary>
-        private void RefreshTap(object sender, System.EventArgs e) => ((Vehicle)BindingContext).RefreshVehicleCommand.Invoke(null);
+        VehicleStatusComponent CurrentPage;
 
         /// <summary>
         /// The Resources dictionary is assigned before any FindResource call, so the three control
@@ -39,9 +26,9 @@ namespace FenleNor.PassengerApp.Views.Components
 
             Resources = new ResourceDictionary
             {
-                { "TimingStatus", new ControlTemplate(CreateTimingStatusTemplate) },
-                { "Busyness", new ControlTemplate(CreateBusynessTemplate) },
-                { "LastCleaned", new ControlTemplate(CreateLastCleanedTemplate) }
+                { "TimingStatus", new ControlTemplate(CreateTimingStatusView) },
+                { "Busyness", new ControlTemplate(() => new pd { parentValues = new object[] { this } }.LoadDataTemplate()) },
+                { "LastCleaned", new ControlTemplate(LoadLastCleanedTemplate) }
             };
 
             var nullToBool = (IValueConverter)FindResource("NullToBoolConverter");

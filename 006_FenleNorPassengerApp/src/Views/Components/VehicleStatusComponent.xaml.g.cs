@@ -9,6 +9,8 @@ namespace FenleNor.PassengerApp.Views.Components
     {
         private sealed partial class pd
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var container = new StackLayout

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Dralenix.TelraVo;
-using Dralenix.App.Services.Services;
 using FenleNor.PassengerApp.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using FenleNor.PassengerApp.Services;
 using FenleNor.PassengerApp.ViewModels.Notifications;
-using GalroZo.DependencyManagement;
-using GalroZo.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Notifications
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NotificationsPage : ContentPage
     {
         private DataTemplate CreateNotificationTemplate()

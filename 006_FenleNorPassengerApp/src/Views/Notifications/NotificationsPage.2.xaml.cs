@@ -1,35 +1,22 @@
 using Dralenix.App.ViewModels;
-using FFImageLoading.Forms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FenleNor.PassengerApp.Models.Classes;
 using FenleNor.PassengerApp.Views.Tickets;
 using FenleNor.PassengerApp.Views.Components;
 using FenleNor.PassengerApp.Views.Templates;
 using Dralenix.App.Resources;
-using Dralenix.App.TemplateSelectors;
+using FenleNor.PassengerApp.TemplateSelectors;
 
 namespace FenleNor.PassengerApp.Views.Notifications
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class NotificationsPage : ContentPage
 	{
-		NotificationData notifications = new NotificationData();
-
 		NotificationsPage CurrentPage;
 		ModalComponent Modal;
 		MenuComponent Menu;
-
-		public NotificationsPage ()
-		{
-			ControlTemplate cellTemplate = (ControlTemplate)Resources["MenuDrawerTemplate"];
-			Modal.Init(CurrentPage, 0, cellTemplate);
-
-			InitializeComponent ();
-		}
 
 		/// <summary>
 		/// Builds the page in code and replaces Resources wholesale. Root children stack in add
@@ -160,10 +147,6 @@ namespace FenleNor.PassengerApp.Views.Notifications
 			root.Children.Add(Menu);
 
 			Content = root;
-		}
-
-		void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
-		{
 		}
 
 	}

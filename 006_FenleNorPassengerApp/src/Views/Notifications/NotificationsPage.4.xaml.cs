@@ -5,27 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Notifications
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NotificationsPage : ContentPage
     {
-        public NotificationsPage()
-        {
-            InitializeComponent();
-            BindingContext = new NotificationsViewModel();
-        }
-
-        /// <summary>
-        /// Page resources win over application ones. If neither has the key, the application
-        /// indexer throws KeyNotFoundException, and a value that is not an IValueConverter fails
-        /// the cast.
-        /// </summary>
-        private IValueConverter FindHumanizeConverter()
-        {
-            if (Resources != null && Resources.TryGetValue("HumanizeConverter", out var value))
-                return (IValueConverter)value;
-            return (IValueConverter)Application.Current.Resources["HumanizeConverter"];
-        }
-
         private DataTemplate CreateDropOffNotificationTemplate()
         {
             return new DataTemplate(() =>

@@ -5,16 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Notifications
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NotificationsPage : ContentPage
     {
-        public NotificationsPage()
-        {
-            InitializeComponent();
-
-            BindingContext = new NotificationsPageVM();
-        }
-
         private DataTemplate CreateContactRequestTemplate()
         {
             // The factory runs once per cell, so each cell gets its own labels; only the date is
@@ -25,19 +17,6 @@ namespace FenleNor.PassengerApp.Views.Notifications
         private DataTemplate CreateCoachBookingTemplate()
         {
             return new DataTemplate(() => CreateNotificationCell("ic_book_coach_48_colour", "You requested to book a coach"));
-        }
-
-        /// <summary>
-        /// Page resources win over application resources. If neither holds "HumanizeConverter", the
-        /// application indexer throws KeyNotFoundException, and a value that is not a converter
-        /// fails the cast.
-        /// </summary>
-        private IValueConverter FindHumanizeConverter()
-        {
-            if (Resources != null && Resources.TryGetValue("HumanizeConverter", out var converter))
-                return (IValueConverter)converter;
-
-            return (IValueConverter)Application.Current.Resources["HumanizeConverter"];
         }
 
         private ViewCell CreateNotificationCell(string icon, string title)

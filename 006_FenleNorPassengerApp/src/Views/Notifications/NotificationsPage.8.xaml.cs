@@ -3,26 +3,13 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;
 using Dralenix.App.Controls;
-using Dralenix.App.Views;
 using Dralenix.App.ViewModels.Notifications;
 using FenleNor.PassengerApp.Views.Templates;
 
 namespace FenleNor.PassengerApp.Views.Notifications
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NotificationsPage : ContentPage
     {
-
-        /// <summary>
-        /// async void: the caller cannot await this. BindingContext is assigned before the await,
-        /// so the page is already bound while LoadData runs.
-        /// </summary>
-        async void InitializeComponents()
-        {
-            var ViewModel = new NotificationsViewModel();
-            BindingContext = ViewModel;
-            await ViewModel.LoadData();
-        }
 
         DataTemplate CreateServiceUpdateTemplate()
         {
@@ -69,8 +56,8 @@ namespace FenleNor.PassengerApp.Views.Notifications
                     VerticalOptions = LayoutOptions.Center,
                     Spacing = 2
                 };
-                // Title and Description resolve against Details.ServiceUpdate. Date and
-                // AffectedServices still resolve against the list item itself.
+                // Title and Description resolve against Details.ServiceUpdate. Date still resolves
+                // against the list item itself.
                 textLayout.SetBinding(BindableObject.BindingContextProperty, new Binding("Details.ServiceUpdate"));
                 textLayout.Children.Add(titleLabel);
                 textLayout.Children.Add(descriptionLabel);
@@ -96,7 +83,7 @@ namespace FenleNor.PassengerApp.Views.Notifications
                 {
                     ListOrientation = StackOrientation.Horizontal
                 };
-                affectedServices.SetBinding(HVScrollGridView.ItemsSourceProperty, new Binding("AffectedServices"));
+                affectedServices.SetBinding(HVScrollGridView.ItemsSourceProperty, new Binding("Details.ServiceUpdate.AffectedServices"));
                 // A missing key leaves ItemTemplate null. A resource of another type throws
                 // InvalidCastException.
                 affectedServices.ItemTemplate = (DataTemplate)FindStaticResource("AffectedServicesTemplate");

@@ -7,6 +7,8 @@ namespace FenleNor.PassengerApp.Views.Notifications
 	{
 		private sealed partial class NotificationItemTemplate
 		{
+			internal object[] parentValues;
+
 			internal object LoadDataTemplate()
 			{
 				ViewCell cell = new ViewCell();

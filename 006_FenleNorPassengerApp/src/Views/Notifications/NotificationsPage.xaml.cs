@@ -1,9 +1,8 @@
 using System.Globalization;
 
 using FenleNor.PassengerApp.ViewModels;
-using FenleNor.PassengerApp.Views.Dralenix;
+using FenleNor.PassengerApp.ViewModels.Notifications;
 using FenleNor.PassengerApp.Views.Components;
-using FenleNor.PassengerApp.Views.Safety;
 using FenleNor.PassengerApp.Views.Tickets;
 
 using Dralenix.App;
@@ -84,7 +83,7 @@ namespace FenleNor.PassengerApp.Views.Notifications
                     await Navigation.PushAsync(new MyBookingsPage());
                 }
 
-                if (item.Type == NotificationType.ServiceUpdates)
+                if (item.Type == NotificationType.ServiceUpdates || item.Type == NotificationType.ServiceUpdate)
                 {
                     // Cancelled or updated notifications without a ServiceUpdate open nothing.
                     // Other events open the generic detail page.

@@ -23,7 +23,6 @@ namespace FenleNor.PassengerApp.Views.Payments
         /// cart instead of fetching it again, and clears the flag so later appearances reload.
         /// </summary>
         private bool hasCartModelAndFirstLoad;
-        private Dralenix.App.Services.Models.Api.Response.PaymentUserDetails paymentUserDetails;
         private UserModel user;
 
         public CartPage()

@@ -67,27 +67,10 @@ namespace FenleNor.PassengerApp.Views.Payments
             {
                 Items = new ObservableCollection<CartItemViewModel>(items),
                 Total = reponse.OrderTotal.Total,
+                HasMultipleProductInOrder = HasMultipleProductInOrder(items),
                 HasItems = hasitems,
                 BasketEmpty = !hasitems,
                 WarningMessage = reponse.WarningMessage
-            };
-        }
-
-        /// <summary>
-        /// Unlike the CartModel overload, this one computes the multiple-product flag and sets no
-        /// WarningMessage.
-        /// </summary>
-        private void ConvertCartToBinding(CartResponseModel result)
-        {
-            var items = result.Details.Select(x => CartItemViewModel.Convert(x));
-            var hasitems = items != null && items.Any();
-            BindingContext = new CartViewModel
-            {
-                Items = new ObservableCollection<CartItemViewModel>(items),
-                Total = result.OrderTotal,
-HasMultipleProductInOrder = HasMultipleProductInOrder(items),
-                HasItems = hasitems,
-                BasketEmpty = !hasitems
             };
         }
 

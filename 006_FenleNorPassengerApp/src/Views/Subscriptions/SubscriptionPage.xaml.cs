@@ -103,7 +103,7 @@ namespace FenleNor.PassengerApp.Views.Subscriptions
                 // Once set, later appearances skip loading, so a failed page does not refetch and
                 // show the error again.
                 failed = true;
-                await App.Current.HandleWebException(Dralenix.App.Resources.ErrorResources.CannotGetSubscriiptions, Dralenix.App.Resources.AppResources.Subscriptions);
+                await App.Current.HandleWebException(e, Dralenix.App.Resources.ErrorResources.CannotGetSubscriiptions, Dralenix.App.Resources.AppResources.Subscriptions);
             }
         }
 

@@ -49,9 +49,10 @@ namespace FenleNor.PassengerApp.Views.Subscriptions
                 }
 
             }
-            catch
+            catch (System.Exception e)
             {
                 await App.Current.HandleWebException(
+                    e,
                     Dralenix.App.Resources.ErrorResources.CannotGetSubscriiptions,
                     Dralenix.App.Resources.AppResources.Subscriptions);
             }

@@ -2,34 +2,17 @@ using System;
 using System.Collections.Generic;
 
 using Dralenix.App.Behaviors;
-using Dralenix.App.Logic.Services.HttpClients;
-using Dralenix.App.Logic.Services.NotificationManager;
-using Dralenix.App.Logic.Services.TokenProvider;
-using Dralenix.App.Logic.ViewModel.MyTickets;
 using Dralenix.App.Resources;
-using Dralenix.TelraVo.Client.TBGOv2.Api;
-using FenleNor.PassengerApp.LogicV2.Services.Providers.StateProvider;
-using FenleNor.PassengerApp.LogicV2.ViewModels.Tickets;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Tickets
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GroupTicketsPage : ContentPage
     {
         #region Fields
         #endregion
 
         #region Properties
-        #endregion
-
-        #region Constructor
-
-        public GroupTicketsPage()
-        {
-            InitializeComponent();
-        }
         #endregion
 
         #region Methods

@@ -1,3 +1,4 @@
+using Dralenix.Companies;
 using FenleNor.PassengerApp.ViewModels;
 using System.Linq;
 using System.Threading.Tasks;
@@ -21,6 +22,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
             // from the start, with the loading state already on at first render.
             BindingContext = new GroupTicketsViewModel { IsLoading = true };
             InitializeComponent();
+            GroupList.ItemTemplate = new DataTemplate(CreateGroupCell);
         }
 
         protected override async void OnAppearing()
@@ -35,7 +37,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
 
         private async Task LoadFirstGroups()
         {
-            await ViewModel.GetGroups(invalidateCache: false);
+            await ViewModel.GetGroups(false);
 
             // Loading is cleared only after GetGroups completes, using cached groups when
             // available.

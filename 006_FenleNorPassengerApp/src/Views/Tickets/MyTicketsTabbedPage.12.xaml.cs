@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Dralenix.App.Controls;
 using Dralenix.App.Converters;
 using Dralenix.App.Resources;
-using Dralenix.App.TemplateSelectors;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -43,9 +43,9 @@ namespace FenleNor.PassengerApp.Views.Tickets {
             label.Triggers.Add(new MultiTrigger(typeof(Label)) {
                 Conditions = {
                     new BindingCondition {
-                        // The free-only flag is read from the IsVisible of the resource object
-                        // named HasOnlyFrequameNo, not from this cell's data.
-                        Binding = new Binding("IsVisible", source: FindResource("HasOnlyFrequameNo")),
+                        // The free-only flag is the resource HasOnlyFrequameNo itself, not this
+                        // cell's data.
+                        Binding = new Binding(".", source: FindResource("HasOnlyFrequameNo")),
                         Value = "True"
                     },
                     new BindingCondition {

@@ -2,85 +2,51 @@ using System;
 using System.Collections.Generic;
 using Dralenix.App.Controls;
 using Dralenix.App.Resources;
-using Dralenix.App.Services.People;
-using Dralenix.App.Services.Tickets;
-using Dralenix.App.TemplateSelectors;
-using Dralenix.People.Contracts.Responses;
-using Dralenix.Services;
-using FenleNor.PassengerApp.Bootstrapping;
-using FenleNor.PassengerApp.ViewModel;
+using FenleNor.PassengerApp.TemplateSelectors;
 using FenleNor.PassengerApp.Views.Components;
 using FenleNor.PassengerApp.Views.Templates;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Tickets
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MyTicketsTabbedPage : CustomTabbedPage
     {
-        private FormViewModel _viewModel;
-        private PeopleService _peopleService;
-        private TicketService _ticketService;
-
         private MenuComponent Menu;
         private ModalComponent Modal;
         private MenuComponent Menu2;
         private ModalComponent Modal2;
 
-
-        public MyTicketsTabbedPage()
-        {
-            InitializeComponent();
-
-            _viewModel = FormViewModel.Instance;
-            _ticketService = new TicketService();
-            _peopleService = new PeopleService();
-        }
-
         /// <summary>
-        /// Order matters here: the templates and the selector must be in the page resources before
-        /// CreatquameNoContent runs, because it looks up "ticketDataTemplateSelector" and
-        /// "ListHeaderTemplate" through FindStaticResource.
+        /// Builds both tabs after InitializeComponent. Order matters here: the templates and the
+        /// selector must be in the page resources before CreatquameNoContent runs, because it looks
+        /// up "ticketDataTemplateSelector" and "ListHeaderTemplate" through FindStaticResource.
+        /// The paused card is the XAML's TicketDataTemplate.
         /// </summary>
-        private void InitializeComponent()
+        private void BuildTabs()
         {
-            var resources = new ResourceDictionary();
-            Resources = resources;
+            var resources = Resources;
 
-            var activeLoader = new TicketTemplateActiveLoader { root = this };
+            var activeLoader = new hx { root = this };
             var ticketTemplateActive = new DataTemplate(activeLoader.LoadDataTemplate);
             activeLoader.parentValues = new object[] { ticketTemplateActive, resources, this };
             resources.Add("TicketTemplateActive", ticketTemplateActive);
 
-            var purchasedLoader = new TicketTemplatePurchasedLoader { root = this };
-            var ticketTemplatePurchased = new DataTemplate(purchasedLoader.LoadDataTemplate);
-            purchasedLoader.parentValues = new object[] { ticketTemplatePurchased, resources, this };
+            var ticketTemplatePurchased = new DataTemplate(CreateTicketCell);
             resources.Add("TicketTemplatePurchased", ticketTemplatePurchased);
 
-            var pendingLoader = new TicketTemplatePendingLoader { root = this };
-            var ticketTemplatePending = new DataTemplate(pendingLoader.LoadDataTemplate);
-            pendingLoader.parentValues = new object[] { ticketTemplatePending, resources, this };
+            var ticketTemplatePending = new DataTemplate(LoadTicketDataTemplate);
             resources.Add("TicketTemplatePending", ticketTemplatePending);
 
-            var pausedLoader = new TicketTemplatePausedLoader { root = this };
-            var ticketTemplatePaused = new DataTemplate(pausedLoader.LoadDataTemplate);
-            pausedLoader.parentValues = new object[] { ticketTemplatePaused, resources, this };
+            var ticketTemplatePaused = (DataTemplate)resources["TicketDataTemplate"];
             resources.Add("TicketTemplatePaused", ticketTemplatePaused);
 
-            var expiredLoader = new TicketTemplateExpiredLoader { root = this };
-            var ticketTemplateExpired = new DataTemplate(expiredLoader.LoadDataTemplate);
-            expiredLoader.parentValues = new object[] { ticketTemplateExpired, resources, this };
+            var ticketTemplateExpired = new DataTemplate(CreateExpiredTicketCell);
             resources.Add("TicketTemplateExpired", ticketTemplateExpired);
 
-            var unknownLoader = new TicketTemplateUnknownLoader { root = this };
-            var ticketTemplateUnknown = new DataTemplate(unknownLoader.LoadDataTemplate);
-            unknownLoader.parentValues = new object[] { ticketTemplateUnknown, resources, this };
+            var ticketTemplateUnknown = new DataTemplate(CreateUnknownTicketTypeCell);
             resources.Add("TicketTemplateUnknown", ticketTemplateUnknown);
 
-            var listHeaderLoader = new ListHeaderTemplateLoader { root = this };
-            var listHeaderTemplate = new DataTemplate(listHeaderLoader.LoadDataTemplate);
-            listHeaderLoader.parentValues = new object[] { listHeaderTemplate, resources, this };
+            var listHeaderTemplate = new DataTemplate(CreateTicketHeaderCell);
             resources.Add("ListHeaderTemplate", listHeaderTemplate);
 
             resources.Add("ticketDataTemplateSelector", new TicketDataTemplateSelector
@@ -240,60 +206,6 @@ namespace FenleNor.PassengerApp.Views.Tickets
             return new Binding(".",
                 converter: (IValueConverter)FindStaticResource("stringToUpperCaseStringConverter"),
                 source: text);
-        }
-
-        /// <summary>
-        /// Page resources are checked first, then application resources. A key missing from both
-        /// makes the application dictionary indexer throw KeyNotFoundException.
-        /// </summary>
-        private object FindStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-
-            return Application.Current.Resources[key];
-        }
-
-        async void Buy_clicked(object sender, EventArgs e)
-        {
-            var navPage = (CurrentPage as NavigationPage)?.RootPage;
-
-            // The root page of the current tab is disposed when it implements IDisposable.
-            if (navPage is IDisposable de) de.Dispose();
-
-            string customer = PassengerIdentity.CurrentPassenger.PassengerId;
-            string customerEmail = PassengerIdentity.CurrentPassenger.Email;
-            // This needs at least one document entry, since only index 0 is read for the number
-            // and type.
-            string documentNumber = PassengerIdentity.CurrentPassenger.SocialSecurityNumbers[0].Code;
-            string IDT = PassengerIdentity.CurrentPassenger.SocialSecurityNumbers[0].DocumentType.Id;
-            PersonType customerType = PersonType.Passenger;
-
-            // The passenger id is passed as both of the first two arguments.
-            var personResponse = await _peopleService.GetPerson(customer, customer, customerType);
-
-            // The name is built as surname, second surname, name, second name. Missing parts leave
-            // extra spaces.
-            var newTicket = await _ticketService.AddTicket(
-                 new Models.WalletTicket.AddTicketModel.Request(
-                    customerId: customer,
-                    customerName: $"{personResponse.surname} {personResponse.secondSurname} {personResponse.name} {personResponse.secondName}",
-                    customerPhone: personResponse.phoneNumber,
-                    customerEmail: customerEmail,
-                    customerDocumentType: IDT,
-                    customerDocumentNumber: documentNumber));
-
-            // A null order stops the flow before any navigation.
-            if (newTicket == null)
-            {
-                throw new ArgumentNullException();
-            }
-
-            // The payment step is pushed onto the shared page container. The current tab's stack
-            // is then reset to its root.
-            DraleNixPageContainerService.PageContainer.PushAsync(new NavigationPage(new PurchaseTicketPaymentFrecuencyPage(newTicket)));
-
-            (this.CurrentPage as NavigationPage)?.PopToRootAsync();
         }
     }
 }

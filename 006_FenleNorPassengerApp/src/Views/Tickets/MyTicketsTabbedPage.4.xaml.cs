@@ -10,6 +10,9 @@ namespace FenleNor.PassengerApp.Views.Tickets
     {
         private sealed partial class hx
         {
+            internal object[] parentValues;
+            internal MyTicketsTabbedPage root;
+
             /// <summary>
             /// Builds one ticket card. Every static resource is resolved here when the template is
             /// loaded, so a missing key throws while the cell is created instead of when it is

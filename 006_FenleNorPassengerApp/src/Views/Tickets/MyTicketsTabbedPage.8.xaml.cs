@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FenleNor.PassengerApp.Views.Tickets
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MyTicketsTabbedPage : CustomTabbedPage
     {
         /// <summary>

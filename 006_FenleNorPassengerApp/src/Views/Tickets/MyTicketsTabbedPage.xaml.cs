@@ -45,6 +45,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
             // and ViewModel have a non-null context before any tickets are loaded.
             BindingContext = new TicketsPurchasedViewModel(hasGifting) { IsLoading = false };
 			InitializeComponent();
+            BuildTabs();
 
             // The information button is added only when the company does not default to free
             // tickets only.
@@ -225,7 +226,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
                         }
                         else if (ticket.Status == TicketStatus.Activated)
                         {
-                            await OpenTicket(ticket.TicketCode);
+                            await App.Current.NavigationService.OpenTicket(ticket.TicketCode, null);
                         }
                         else if (ticket.DateCanActivateState == DateCanActivateState.ActivateNow)
                         {
@@ -314,9 +315,8 @@ namespace FenleNor.PassengerApp.Views.Tickets
 
         private async Task OpenTicket(string ticketCode, int? tripId = null)
         {
-            // Shares the page's IsBusy guard with ticket taps; when called from
-            // TicketTapped_CommandAsync, IsBusy is already true, so it returns without opening the
-            // ticket.
+            // Shares the page's IsBusy guard with ticket taps, so a second tap while a ticket opens
+            // is ignored.
             if (!IsBusy)
             {
                 IsBusy = true;

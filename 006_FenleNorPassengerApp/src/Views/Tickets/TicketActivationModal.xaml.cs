@@ -74,7 +74,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
                     var location = lastLoc != null ? lastLoc.ToLatLng() : null;
                     TicketItem ticket = await ticketingService.ActivateTicket(code, auth, location);
                     // The ticket is stored locally before its page opens.
-                    DataManagementService.SaveActiveTicket(ticket);
+                    DataManagementService.SaveActiveTicket(ticket, null);
                     MyTicketViewModel viewModel = new MyTicketViewModel { Ticket = ticket };
                     TicketPage ticketPage = new TicketPage { BindingContext = viewModel };
                     // Listeners learn of completion only when the ticket page closes, not when

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Dralenix.App.Resources;
-using FenleNor.PassengerApp.Controls;
 using FenleNor.PassengerApp.Utils;
 
 using Xamarin.Forms;

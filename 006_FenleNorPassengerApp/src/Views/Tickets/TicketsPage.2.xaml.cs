@@ -9,6 +9,11 @@ namespace FenleNor.PassengerApp.Views.Tickets
 {
     public partial class TicketsPage : ContentPage
     {
+        TicketsPage CurrentPage;
+        SearchBar Searchbar;
+        Components.EnsureProfileComponent EnsureProfileComponent;
+        StackLayout Modal;
+
         /// <summary>
         /// Builds the page in code; the order of children added to root sets stacking, so the terms
         /// modal, added last, draws over the loading overlay, profile check and bus-pass flyout.
@@ -46,10 +51,9 @@ namespace FenleNor.PassengerApp.Views.Tickets
            Title = AppResources.BuyTickets;
             Resources = new ResourceDictionary ();
 
-            var dataTemplate = new DataTemplate (() =>  {
-
-                return new Templates.TicketTemplate();
-            });
+            var ticketTemplateLoader = new jv();
+            var dataTemplate = new DataTemplate (ticketTemplateLoader.LoadDataTemplate);
+            ticketTemplateLoader.parentValues = new object[] { dataTemplate, Resources, this };
 
             Resources.Add ("TicketTemplate", dataTemplate);
 

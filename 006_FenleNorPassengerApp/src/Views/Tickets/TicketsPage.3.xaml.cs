@@ -10,6 +10,8 @@ namespace FenleNor.PassengerApp.Views.Tickets
     {
         private sealed partial class jv
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 // Every resource and reference is resolved once per template load. The direct
@@ -426,14 +428,11 @@ namespace FenleNor.PassengerApp.Views.Tickets
             private object FindResource(string key)
             {
                 // Walks parentValues in the order given and returns the first dictionary that
-                // holds the key, so a nearer provider's entry shadows any later one. Providers
-                // whose resources were never created are skipped, which also avoids touching
-                // Resources on them.
+                // holds the key, so a nearer element's entry shadows any later one.
                 foreach (object parent in parentValues)
                 {
-                    if (parent is IResourcesProvider provider
-                        && provider.IsResourcesCreated
-                        && provider.Resources.TryGetValue(key, out object value))
+                    if (parent is VisualElement element
+                        && element.Resources.TryGetValue(key, out object value))
                     {
                         return value;
                     }

@@ -6,7 +6,6 @@ using Dralenix.App.Services.Models.ApiV2;
 using Dralenix.App.ViewModels.Tickets;
 using Dralenix.Companies;
 using Dralenix.TelraVo.CompanyConfigurations;
-using FenleNor.PassengerApp.Navigation;
 using FenleNor.PassengerApp.ViewModels;
 using System;
 using System.Linq;
@@ -74,7 +73,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
             user = App.Current.SettingsService.User;
             ViewModel.Region = App.Current.SettingsService.Region?.Name;
             ViewModel.Tag = App.Current.SettingsService.TicketTag;
-            await ViewModel.GetTickets_CommandAsync(isLoading: false);
+            await ViewModel.GetTickets_CommandAsync(forceRefresh: false);
         }
 
         private async void ToCart_Clicked(object sender, EventArgs e)
@@ -270,7 +269,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
             // The tag is cleared in settings too, or the next appearance would restore it from
             // settings.
             App.Current.SettingsService.TicketTag = null;
-            await ViewModel.GetTickets_CommandAsync(isLoading: false);
+            await ViewModel.GetTickets_CommandAsync(forceRefresh: false);
         }
 
         private void ShowHideSearchClicked(object sender, EventArgs e)

@@ -1,7 +1,6 @@
 using Dralenix.App.ViewModels.Service;
 using Dralenix.App.ViewModels.Travel;
 using Dralenix.Companies.Enum;
-using FenleNor.PassengerApp.Views.Service;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Xaml;

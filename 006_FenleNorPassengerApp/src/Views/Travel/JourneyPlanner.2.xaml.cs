@@ -8,7 +8,7 @@ namespace FenleNor.PassengerApp.Views.Travel
         /// <summary>
         /// One static template is shared by every planner page and each result row.
         /// </summary>
-        private static readonly DataTemplate FilteredResultTemplate = new DataTemplate(() =>
+        public static readonly DataTemplate FilteredResultTemplate = new DataTemplate(() =>
         {
             var label = new Label();
             // The binding path must match the result item's property name exactly, including its

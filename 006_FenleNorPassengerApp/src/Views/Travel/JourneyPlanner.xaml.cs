@@ -5,24 +5,11 @@ using Dralenix.App.Extensions;
 using GMap = Xamarin.Forms.Maps.Map;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Dralenix.App.Services.Entities;
-using Dralenix.App.Services.Route;
-using Dralenix.App.Services.LastMile.Events;
-using Dralenix.App.Services.JourneyPlanner;
-using Dralenix.App.Services.LastMile;
 using System.Linq;
 using System.Threading.Tasks;
-using Dralenix.App.Services.Stop;
 using GalroZo.GoogleServices.Entities;
 using Dralenix.App.ViewModels;
-using GalroZo.Native;
-using Plugin.Connectivity;
-using Dralenix.App.Services.TelraVo;
 using Humanizer;
-using Dralenix.TelraVo.Components;
-using GalroZo.GoogleServices;
-using Dralenix.TelraVo.Services;
-using Plugin.Geolocator;
 
 namespace FenleNor.PassengerApp.Views.Travel
 {

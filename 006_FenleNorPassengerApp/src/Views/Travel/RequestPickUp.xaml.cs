@@ -1,6 +1,7 @@
 using Dralenix.App;
 using Dralenix.App.Extensions;
 using Dralenix.App.ViewModels.Travel;
+using GalroZo.GoogleServices.Entities;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -83,8 +84,6 @@ namespace FenleNor.PassengerApp.Views.Travel
             finally
             {
                 ViewModel.IsLoading = false;
-
-                Modal.SuccessWithClose("Success!", "Sucessfully submitted your pick up request! temp response", "OK");
             }
         }
 

@@ -11,7 +11,6 @@ using Dralenix.App.Views.Track.Lines;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Log = GalroZo.Log.Log;
 
 namespace FenleNor.PassengerApp.Views.Travel
 {

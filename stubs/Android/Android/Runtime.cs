@@ -1,0 +1,24 @@
+// Stands in for Mono.Android's Android.Runtime: the resource id updater and the linker's Preserve attribute.
+using System;
+
+namespace Android.Runtime
+{
+    /// <summary>
+    /// Updates library resource ids at start; the stand-in has no compiled resources, so nothing to update.
+    /// </summary>
+    public static class ResourceIdManager
+    {
+        public static void UpdateIdValues()
+        {
+        }
+    }
+
+    /// <summary>
+    /// Tells the Android linker to keep members; no linker runs here.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class PreserveAttribute : Attribute
+    {
+        public bool AllMembers;
+    }
+}

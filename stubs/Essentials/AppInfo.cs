@@ -1,0 +1,58 @@
+// Stands in for Xamarin.Essentials.AppInfo: what the device knows of the installed app.
+using System;
+using System.Reflection;
+
+namespace Xamarin.Essentials
+{
+    /// <summary>
+    /// The values are settable so the device can install the app under its package name; until then
+    /// they are read from the assembly of the running Xamarin.Forms application.
+    /// </summary>
+    public static class AppInfo
+    {
+        static string packageName, name, versionString, buildString;
+
+        public static string PackageName
+        {
+            get => packageName ?? AppAssembly.GetName().Name.ToLowerInvariant();
+            set => packageName = value;
+        }
+
+        /// <summary>
+        /// The app's label: the assembly title, or the assembly name when it has none.
+        /// </summary>
+        public static string Name
+        {
+            get => name ?? AppAssembly.GetCustomAttribute<AssemblyTitleAttribute>()?.Title ?? AppAssembly.GetName().Name;
+            set => name = value;
+        }
+
+        /// <summary>
+        /// Major.minor.build of the app's assembly version.
+        /// </summary>
+        public static string VersionString
+        {
+            get => versionString ?? AppAssembly.GetName().Version.ToString(3);
+            set => versionString = value;
+        }
+
+        /// <summary>
+        /// The revision part of the app's assembly version.
+        /// </summary>
+        public static string BuildString
+        {
+            get => buildString ?? AppAssembly.GetName().Version.Revision.ToString();
+            set => buildString = value;
+        }
+
+        /// <summary>
+        /// The stand-in phone has no settings screen: the request is written to the console.
+        /// </summary>
+        public static void ShowSettingsUI()
+        {
+            Console.WriteLine("Settings: " + PackageName);
+        }
+
+        static Assembly AppAssembly => Xamarin.Forms.Application.Current?.GetType().Assembly ?? Assembly.GetEntryAssembly() ?? typeof(AppInfo).Assembly;
+    }
+}
