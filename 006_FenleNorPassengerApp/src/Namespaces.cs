@@ -16,3 +16,11 @@ namespace FenleNor.PassengerApp.ViewModels.Notification
     {
     }
 }
+
+namespace FenleNor.PassengerApp.ViewModels.Travel
+{
+    // Marks the namespace; imported by the booking view model only.
+    internal static class TravelViewModelsNamespaceMarker
+    {
+    }
+}

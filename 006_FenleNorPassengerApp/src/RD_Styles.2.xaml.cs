@@ -1,4 +1,3 @@
-using FenleNor.PassengerApp.Controls;
 using FenleNor.PassengerApp.Services;
 using FenleNor.PassengerApp.Views.Templates;
 using Xamarin.Forms;

@@ -44,6 +44,7 @@ namespace Xamarin.Essentials
     public enum GeolocationAccuracy
     {
         Default = 0,
+        Medium = 3,
         Best = 5,
     }
 

@@ -29,6 +29,8 @@ namespace Xamarin.Forms.Maps
             set => SetValue(LabelProperty, value);
         }
 
+        public string Address { get; set; }
+
         public event EventHandler<PinClickedEventArgs> MarkerClicked;
 
         /// <summary>

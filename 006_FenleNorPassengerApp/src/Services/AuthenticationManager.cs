@@ -2,7 +2,6 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Dralenix.App.Events;
-using Dralenix.App.Events.Chat;
 using Dralenix.App.Services;
 using Dralenix.App.Services.Extensions;
 using Dralenix.App.Services.Models.ApiV2;

@@ -1,5 +1,6 @@
 using FenleNor.PassengerApp.Views.Registration;
 using Dralenix.Companies;
+using Dralenix.Companies.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

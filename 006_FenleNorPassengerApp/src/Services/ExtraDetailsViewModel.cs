@@ -1,6 +1,5 @@
 using Dralenix.App.ViewModels;
 using Dralenix.App.Resources;
-using Dralenix.App.Helpers.Dialog;
 using Dralenix.App.Services.Models.Api.Response;
 using FenleNor.PassengerApp.Views.Registration;
 using System;

@@ -1,11 +1,8 @@
 using Dralenix.App.Services;
-using Dralenix.App.Services.Api.ApiV2;
 using Dralenix.App.Services.Models;
 using Dralenix.App.Services.Models.Api;
-using Dralenix.App.Services.Models.Api.Request.TelraVoModel;
 using Dralenix.App.Services.Models.Api.Response;
 using Dralenix.App.Services.Models.Api.Response.Account;
-using Dralenix.App.Services.Models.Api.Response.MessageModel;
 using Dralenix.App.Services.Models.Api.Response.TelraVo;
 using Dralenix.App.Services.Models.ApiV2;
 using Dralenix.App.Services.Models.ApiV2.Response;

@@ -1,7 +1,6 @@
 namespace FenleNor.PassengerApp.ViewModels
 {
     using Dralenix.App;
-    using Dralenix.App.Helpers;
     using Dralenix.App.Resources;
     using Dralenix.App.Services.Models.ApiV2.Request;
     using Dralenix.App.Views.Payment;

@@ -48,7 +48,7 @@ namespace FenleNor.PassengerApp.ViewModels
             foreach (var item in items)
                 yield return new DestinationItemViewModel()
                 {
-                    Id = item.Id,
+                    Id = (int)item.Id,
                     Name = item.Name,
                     Address = item.Address,
                     PhoneNumber = item.PhoneNumber,

@@ -5,7 +5,6 @@ using Dralenix.App.ViewModels.Orders;
 using Xamarin.Forms;
 using FenleNor.PassengerApp.Views;
 using Dralenix.App.ViewModels.Tickets;
-using Dralenix.App.Services.Models.Api.ResponseWrapper;
 using Dralenix.App.Services.TelraVoApi;
 using Dralenix.App.Services.Models.ApiV2.Response;
 using Dralenix.App;

@@ -32,7 +32,7 @@ namespace FenleNor.PassengerApp.ViewModels
         {
             yield return new DestinationItemViewModel()
             {
-                Id = item.Id,
+                Id = (int)item.Id,
                 Name = item.Name,
                 Address = item.Address,
                 Town = item.Town,

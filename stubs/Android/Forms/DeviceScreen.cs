@@ -419,7 +419,8 @@ namespace Xamarin.Forms.Platform.Android
                 catch (Exception ex)
                 {
                     screen.RowParts = null;
-                    screen.Emit($"!! screen: {ex.GetType().Name}: {ex.Message}");
+                    screen.Emit($"!! screen: {ex.GetBaseException().GetType().Name}: {ex.GetBaseException().Message}");
+                    Console.Error.WriteLine(ex);
                 }
             }
             if (dialogs.Count > 0)

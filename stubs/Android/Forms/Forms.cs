@@ -141,7 +141,7 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Task.FromResult<Stream>(new MemoryStream());
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on the stand-in device.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
 
         /// <summary>
         /// Opens the phone's browser: shown on the device's screen.
@@ -224,6 +224,32 @@ namespace Xamarin.Forms.Platform.Android
             Add(Device.Styles.ListItemTextStyleKey, 16);
             Add(Device.Styles.ListItemDetailTextStyleKey, 14);
             return resources;
+        }
+    }
+
+    /// <summary>
+    /// The app's private files (image cache) in a folder of the device.
+    /// </summary>
+    internal sealed class AppStorage : IIsolatedStorageFile
+    {
+        static string Root => Path.Combine(Environment.GetEnvironmentVariable("DEVICE_DATA_DIR") ?? Path.GetTempPath(), "files");
+
+        static string Full(string path) => Path.Combine(Root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult<DateTimeOffset>(File.GetLastWriteTimeUtc(Full(path)));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Full(path)));
+            return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
     }
 }

@@ -37,7 +37,7 @@ namespace FenleNor.PassengerApp.Views.Account
 
         void textBlock_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == Layout.HeightProperty.PropertyName)
+            if (e.PropertyName == Xamarin.Forms.Layout.HeightProperty.PropertyName)
             {
                 // Only sizes an animation with no height yet. Page 800, text 250 gives 300.
                 if (animation.Height <= 0)

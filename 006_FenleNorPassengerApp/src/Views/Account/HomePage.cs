@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Dralenix.App;
 using Dralenix.App.Extensions;
-using Dralenix.App.Helpers;
 using Dralenix.App.Models;
 using Dralenix.App.Resources;
 using Dralenix.App.Services.Models.Api.Response;

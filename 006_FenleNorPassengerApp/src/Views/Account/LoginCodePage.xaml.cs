@@ -1,5 +1,4 @@
 using Dralenix.App.Services.Models.ApiV2.Request;
-using Dralenix.App.Services.Requests;
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;

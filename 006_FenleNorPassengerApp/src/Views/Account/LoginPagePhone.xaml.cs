@@ -1,7 +1,6 @@
 using Dralenix.App;
 using Dralenix.App.Extensions;
 using Dralenix.App.ViewModels;
-using Dralenix.TelraVo.Resources;
 using FenleNor.PassengerApp.Services;
 using FenleNor.PassengerApp.ViewModels;
 using System;

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Dralenix.App.Services.Model;
 using Dralenix.App.Services.Models.ApiV2.Response;
 using Dralenix.App.Services.Models.Api.Response;
-using Dralenix.App.Services.Models.ApiV2.Models;
 using Dralenix.App.Resources;
 
 namespace FenleNor.PassengerApp.Views.Bookings {

@@ -15,6 +15,8 @@ using Dralenix.App.ViewModels;
 
 namespace FenleNor.PassengerApp.Views.Company
 {
+	using Notifications = Dralenix.App.Utils.Notifications;
+
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class NotificationModal : ContentPage
 	{

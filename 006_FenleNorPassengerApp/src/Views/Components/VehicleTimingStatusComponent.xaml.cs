@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Dralenix.App.Resources;
 using Dralenix.App.Services;
-using Dralenix.App.Services.Interfaces.ApiV2;
 using Dralenix.App.Services.Models.Api;
 using Dralenix.App.Services.Models.ApiV2.Response;
 using Humanizer;

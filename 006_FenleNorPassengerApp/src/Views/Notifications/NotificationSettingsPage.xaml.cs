@@ -5,7 +5,6 @@ using FenleNor.PassengerApp.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Dralenix.App.ViewModels;
-using Dralenix.App.Helpers;
 using FenleNor.PassengerApp.Views.Components;
 using FenleNor.PassengerApp.Views.Templates;
 using Dralenix.App.Controls;

@@ -1,4 +1,3 @@
-using Dralenix.App.Helpers;
 using Dralenix.App.Resources;
 using Dralenix.App.Services.Models.Api;
 using Dralenix.App.Services.Models.Api.Response;

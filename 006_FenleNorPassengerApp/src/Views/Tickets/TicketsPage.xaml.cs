@@ -5,7 +5,6 @@ using Dralenix.App.Services.Models.Api;
 using Dralenix.App.Services.Models.ApiV2;
 using Dralenix.App.ViewModels.Tickets;
 using Dralenix.Companies;
-using Dralenix.TelraVo.CompanyConfigurations;
 using FenleNor.PassengerApp.ViewModels;
 using System;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Dralenix.App.ViewModels.Service;
 using Dralenix.App.ViewModels.Travel;
-using Dralenix.Companies.Enum;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,4 @@
 using Dralenix.App.ViewModels.Rail;
-using Dralenix.Companies.Models.Rail;
 using Humanizer;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -101,10 +101,12 @@ namespace Dralenix.App.Services.Models.Api.Response
         public PaymentOptionModel PaymentOptions { get; set; }
     }
 
-    public class CartResponseModel
+    /// <summary>
+    /// A service's stops as a route plan.
+    /// </summary>
+    public class ServiceWidgetViewModel
     {
-        public List<CartDetail> Details { get; set; } = new List<CartDetail>();
-        public decimal OrderTotal { get; set; }
+        public List<TelraVo.JourneyPatternModel> RoutePlanModel { get; set; }
     }
 
     public class ServiceUpdatesResponseModel
