@@ -2,6 +2,9 @@
 // resource and asset managers.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.OS;
@@ -108,11 +111,14 @@ namespace Android.Content.PM
     public class PackageManager : Java.Lang.Object
     {
         /// <summary>
-        /// The stand-in phone has the app installed as version 1.0 (build 1).
+        /// The installed app's version: android:versionName and android:versionCode of the AndroidManifest.xml
+        /// installed with it (in &lt;AppContext.BaseDirectory&gt;).
         /// </summary>
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
-            return new PackageInfo { VersionName = "1.0", VersionCode = 1 };
+            XNamespace android = "http://schemas.android.com/apk/res/android";
+            var manifest = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")).Root;
+            return new PackageInfo { VersionName = (string)manifest.Attribute(android + "versionName"), VersionCode = (int)manifest.Attribute(android + "versionCode") };
         }
     }
 }
@@ -120,11 +126,31 @@ namespace Android.Content.PM
 namespace Android.Content.Res
 {
     /// <summary>
-    /// Resource lookup by name. No compiled resources are on the stand-in phone, so every name gives 0 (not found).
+    /// Resource lookup by name ("package:type/entry", or the entry with its default type): the ids aapt gave the
+    /// framework's resources (Android.Resource) and the app's (the application's resource designer class).
     /// </summary>
     public class Resources : Java.Lang.Object
     {
-        public int GetIdentifier(string name, string defType, string defPackage) => 0;
+        /// <summary>
+        /// The id, or 0 when there is no such resource.
+        /// </summary>
+        public int GetIdentifier(string name, string defType, string defPackage)
+        {
+            var colon = name.IndexOf(':');
+            var package = colon >= 0 ? name.Substring(0, colon) : defPackage;
+            var slash = name.IndexOf('/');
+            var type = slash >= 0 ? name.Substring(colon + 1, slash - colon - 1) : defType;
+            var entry = name.Substring(Math.Max(colon, slash) + 1);
+            var designer = package == "android" ? typeof(Android.Resource) : AppDesigner();
+            var typeClass = designer?.GetNestedType(type == "attr" ? "Attribute" : char.ToUpperInvariant(type[0]) + type.Substring(1));
+            return typeClass?.GetField(entry, BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as int? ?? 0;
+        }
+
+        static Type AppDesigner() => AppDomain.CurrentDomain.GetAssemblies()
+            .Select(a => (Assembly: a, Designer: a.GetCustomAttribute<Android.Runtime.ResourceDesignerAttribute>()))
+            .Where(x => x.Designer != null && x.Designer.IsApplication)
+            .Select(x => x.Assembly.GetType(x.Designer.FullName))
+            .FirstOrDefault();
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
-// Stands in for Mono.Android's Android.Runtime: the resource id updater and the linker's Preserve attribute.
+// Stands in for Mono.Android's Android.Runtime: the resource id updater, the attribute naming an assembly's resource
+// designer class and the linker's Preserve attribute.
 using System;
 
 namespace Android.Runtime
@@ -11,6 +12,22 @@ namespace Android.Runtime
         public static void UpdateIdValues()
         {
         }
+    }
+
+    /// <summary>
+    /// Names the class holding an assembly's resource ids (Resource, with Drawable, Mipmap... inside).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public sealed class ResourceDesignerAttribute : Attribute
+    {
+        public ResourceDesignerAttribute(string fullName)
+        {
+            FullName = fullName;
+        }
+
+        public string FullName { get; }
+
+        public bool IsApplication { get; set; }
     }
 
     /// <summary>

@@ -1,12 +1,14 @@
 // Stands in for Mono.Android's Android.Views: View, ViewGroup and the activity's Window.
 using System;
+using System.Collections.Generic;
 using Android.Content;
 using Android.Content.Res;
 
 namespace Android.Views
 {
     /// <summary>
-    /// A native view. The stand-in device draws nothing, so views keep only what the code sets.
+    /// A native view. The stand-in device draws nothing, so views keep only what the code sets (a null background
+    /// colour is the theme's).
     /// </summary>
     public class View : Java.Lang.Object
     {
@@ -21,7 +23,9 @@ namespace Android.Views
 
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
 
-        public int BackgroundColor { get; private set; }
+        public int Id { get; set; }
+
+        public int? BackgroundColor { get; private set; }
 
         public void SetBackgroundColor(Android.Graphics.Color color)
         {
@@ -29,17 +33,31 @@ namespace Android.Views
         }
 
         /// <summary>
-        /// No child views have ids here, so nothing is found.
+        /// This view or the first view inside it with the id; null when none has it.
         /// </summary>
-        public View FindViewById(int id) => null;
+        public View FindViewById(int id) => id == 0 ? null : FindViewTraversal(id);
 
-        public T FindViewById<T>(int id) where T : View => null;
+        public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
+
+        internal virtual View FindViewTraversal(int id) => Id == id ? this : null;
     }
 
     public class ViewGroup : View
     {
+        readonly List<View> children = new List<View>();
+
         public ViewGroup(Context context) : base(context)
         {
+        }
+
+        public void AddView(View child) => children.Add(child);
+
+        internal override View FindViewTraversal(int id)
+        {
+            var found = base.FindViewTraversal(id);
+            for (var i = 0; found == null && i < children.Count; i++)
+                found = children[i].FindViewTraversal(id);
+            return found;
         }
 
         public class LayoutParams : Java.Lang.Object

@@ -19,10 +19,20 @@ namespace Android.Widget
         }
     }
 
+    /// <summary>
+    /// A search field as Android lays it out: the magnifier icon, then the plate holding the text field and the
+    /// close (clear) button, each with its framework id.
+    /// </summary>
     public class SearchView : LinearLayout
     {
         public SearchView(Context context) : base(context)
         {
+            var resources = context.Resources;
+            AddView(new ImageView(context) { Id = resources.GetIdentifier("android:id/search_mag_icon", null, null), Drawable = new Drawable() });
+            var plate = new LinearLayout(context) { Id = resources.GetIdentifier("android:id/search_plate", null, null) };
+            plate.AddView(new EditText(context) { Id = resources.GetIdentifier("android:id/search_src_text", null, null) });
+            plate.AddView(new ImageView(context) { Id = resources.GetIdentifier("android:id/search_close_btn", null, null), Drawable = new Drawable() });
+            AddView(plate);
         }
     }
 
@@ -39,7 +49,7 @@ namespace Android.Widget
         {
         }
 
-        public Drawable Drawable { get; private set; }
+        public Drawable Drawable { get; internal set; }
 
         public void SetImageDrawable(Drawable drawable)
         {

@@ -32,7 +32,7 @@ namespace Xamarin.Forms.Platform.Android
         static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
         static readonly Dictionary<Type, FieldInfo[]> nameFields = new Dictionary<Type, FieldInfo[]>();
         static List<Page> shownPages = new List<Page>();
-        static string browser;
+        static string browser, activity;
         static int crashesSeen;
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace Xamarin.Forms.Platform.Android
             shownPages = new List<Page>();
             lock (notifications)
                 notifications.Clear();
-            browser = null;
+            browser = activity = null;
         }
 
         internal static void PostNotification(int id, string title, string text)
@@ -175,6 +175,12 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         internal static void OpenBrowser(Uri uri) => browser = uri.ToString();
+
+        /// <summary>
+        /// Another app's screen (e.g. a settings page) started by the app: its action and extras.
+        /// </summary>
+        internal static void OpenActivity(global::Android.Content.Intent intent) =>
+            activity = string.Join(" ", new[] { intent.Action ?? intent.Component?.Name }.Concat(intent.Extras?.KeySet().Select(intent.Extras.GetString) ?? new string[0]));
 
         static void AnswerDialog(string text)
         {
@@ -255,7 +261,7 @@ namespace Xamarin.Forms.Platform.Android
                 CollectCrashes();
                 crashesSeen = crashes.Count;
             }
-            browser = null;
+            browser = activity = null;
             MainLooper.Instance.Invoke(() => act(Draw()));
             return Settle();
         }
@@ -388,6 +394,8 @@ namespace Xamarin.Forms.Platform.Android
                     screen.Emit("notification: " + notification);
             if (browser != null)
                 screen.Emit("browser: " + browser);
+            if (activity != null)
+                screen.Emit("activity: " + activity);
             var pages = UpdateLifecycle();
             if (pages.Count == 0)
                 screen.Emit(Application.Current == null ? "(no app)" : "(no page)");
@@ -415,6 +423,7 @@ namespace Xamarin.Forms.Platform.Android
                     if (top is ContentPage)
                         foreach (var child in ((IElementController)top).LogicalChildren)
                             Visit(screen, child);
+                    Platform.Update(top);
                 }
                 catch (Exception ex)
                 {

@@ -87,9 +87,10 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>
-    /// Renders a Xamarin.Forms view with a native control.
+    /// Renders a Xamarin.Forms view with a native control (inside the renderer's view), and attaches the view's
+    /// effects to them.
     /// </summary>
-    public abstract class ViewRenderer<TView, TNativeView> : global::Android.Views.ViewGroup, IRegisterable
+    public abstract class ViewRenderer<TView, TNativeView> : global::Android.Views.ViewGroup, IVisualElementRenderer, IEffectControlProvider
         where TView : View where TNativeView : global::Android.Views.View
     {
         protected ViewRenderer(Context context) : base(context)
@@ -100,20 +101,30 @@ namespace Xamarin.Forms.Platform.Android
 
         public TNativeView Control { get; private set; }
 
+        VisualElement IVisualElementRenderer.Element => Element;
+
+        global::Android.Views.View IVisualElementRenderer.View => this;
+
         public void SetElement(VisualElement element)
         {
             var oldElement = Element;
             if (oldElement != null)
+            {
                 oldElement.PropertyChanged -= OnElementPropertyChanged;
+                ((IElementController)oldElement).EffectControlProvider = null;
+            }
             Element = (TView)element;
             if (Element != null)
                 Element.PropertyChanged += OnElementPropertyChanged;
             OnElementChanged(new ElementChangedEventArgs<TView>(oldElement, Element));
+            if (Element != null)
+                ((IElementController)Element).EffectControlProvider = this;
         }
 
         protected void SetNativeControl(TNativeView control)
         {
             Control = control;
+            AddView(control);
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e)
@@ -122,6 +133,30 @@ namespace Xamarin.Forms.Platform.Android
 
         protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+        }
+
+        void IEffectControlProvider.RegisterEffect(Effect effect)
+        {
+            if (effect is PlatformEffect platformEffect)
+            {
+                platformEffect.SetContainer(this);
+                platformEffect.SetControl(Control);
+            }
+        }
+
+        /// <summary>
+        /// Lets go of the element: its effects are detached.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Element != null)
+            {
+                Element.PropertyChanged -= OnElementPropertyChanged;
+                ((IElementController)Element).EffectControlProvider = null;
+                Platform.Forget(Element);
+                Element = null;
+            }
+            base.Dispose(disposing);
         }
     }
 }

@@ -3,3 +3,4 @@
 [assembly: Xamarin.Forms.Dependency(typeof(FenleNor.PassengerApp.Droid.Services.FirebaseMessagingBackgroundDependency_Android))]
 [assembly: Xamarin.Forms.Dependency(typeof(FenleNor.PassengerApp.Droid.Helpers.CrossPlatform.PlatformSpecific))]
 [assembly: Xamarin.Forms.Dependency(typeof(GalroZo.Connectivity.Droid.LocalNfcImplementation))]
+[assembly: Xamarin.Forms.Dependency(typeof(GalroZo.Connectivity.Droid.LocalBluetoothImplementation))]

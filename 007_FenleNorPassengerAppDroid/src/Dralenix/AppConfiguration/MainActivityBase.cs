@@ -20,6 +20,7 @@ namespace Dralenix.AppConfiguration.Droid
         {
             Xamarin.Essentials.Platform.CurrentActivity = this;
             DependencyService.Get<INfc>()?.Init(this);
+            DependencyService.Get<IBlueooth>()?.Init(this);
         }
 
         /// <summary>
