@@ -37,6 +37,14 @@ void Print(string screen)
     return space < 0 ? (text, "") : (text.Substring(0, space), text.Substring(space + 1).Trim());
 }
 
+// location LAT LNG: where the phone is (its GPS fix), then the screen again.
+string Locate(string lat, string lng)
+{
+    Xamarin.Essentials.Geolocation.DeviceLocation = new Xamarin.Essentials.Location(
+        double.Parse(lat, System.Globalization.CultureInfo.InvariantCulture), double.Parse(lng, System.Globalization.CultureInfo.InvariantCulture));
+    return DeviceScreen.Show();
+}
+
 Print(DeviceScreen.Launch<FenleNor.PassengerApp.Droid.MainActivity>());
 string input;
 while ((input = Console.ReadLine()) != null)
@@ -56,6 +64,7 @@ while ((input = Console.ReadLine()) != null)
             "toggle" => DeviceScreen.Toggle(rest),
             "answer" => DeviceScreen.Answer(rest),
             "back" => DeviceScreen.Back(),
+            "location" => Locate(field, value),
             _ => throw new InvalidOperationException($"Unknown command '{command}'."),
         });
     }

@@ -94,6 +94,7 @@ namespace Dralenix.App.Services.TelraVoApi
                 .SetQueryParam("lat", lat)
                 .SetQueryParam("lng", lng)
                 .SetQueryParam("limit", limit)
+                .SetQueryParam("departures", withDepartures)
                 .GetJsonAsync<BusStopsNearbyModel>());
         }
 

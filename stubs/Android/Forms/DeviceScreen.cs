@@ -407,9 +407,9 @@ namespace Xamarin.Forms.Platform.Android
                 }
                 var items = pages.SelectMany(p => p.ToolbarItems).ToList();
                 if (items.Count > 0)
-                    screen.Emit("toolbar: " + string.Join(" ", items.Select(i => $"[{i.Text}]")));
+                    screen.Emit("toolbar: " + string.Join(" ", items.Select(i => $"[{ItemText(i)}]")));
                 foreach (var item in items)
-                    screen.Add("tap", item, ((IMenuItemController)item).Activate, item.Text).Enabled = item.IsEnabled;
+                    screen.Add("tap", item, ((IMenuItemController)item).Activate, ItemText(item)).Enabled = item.IsEnabled;
                 try
                 {
                     if (top is ContentPage)
@@ -468,6 +468,12 @@ namespace Xamarin.Forms.Platform.Android
 
         static string ImageName(ImageSource source) =>
             source is FileImageSource file ? file.File : source is UriImageSource uri ? uri.Uri?.ToString() : source is FontImageSource font ? font.Glyph : null;
+
+        /// <summary>
+        /// A menu or toolbar item's text; an item with only an icon font glyph shows the icon's name (its "fa-" key).
+        /// </summary>
+        static string ItemText(MenuItem item) => !string.IsNullOrEmpty(item.Text) || !(item.IconImageSource is FontImageSource font) ? item.Text
+            : Application.Current.Resources.MergedDictionaries.SelectMany(d => d).FirstOrDefault(kv => kv.Key.StartsWith("fa-") && Equals(kv.Value, font.Glyph)).Key?.Substring(3);
 
         static string LabelText(Label label) => label.FormattedText != null ? label.FormattedText.ToString() : label.Text;
 
@@ -681,6 +687,12 @@ namespace Xamarin.Forms.Platform.Android
                 if (!list.IsGroupingEnabled)
                 {
                     DrawRow(screen, list, CellContent(cell), () => list.NotifyRowTapped(index, cell));
+                    // A row's long-press menu: tap "TEXT N" (N the row's number).
+                    foreach (var action in cell.ContextActions)
+                    {
+                        screen.Emit($"   hold: [{action.Text} {screen.Rows}]");
+                        screen.Add("tap", action, ((IMenuItemController)action).Activate, $"{action.Text} {screen.Rows}");
+                    }
                     continue;
                 }
                 screen.Emit("-- " + InnerText(CellContent(cell)) + (cell is TextCell header ? header.Text : "") + " --");

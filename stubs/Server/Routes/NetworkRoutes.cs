@@ -56,7 +56,7 @@ namespace FenleNor.Server
                 return new
                 {
                     items = x.S.Seed.Stops.OrderBy(st => Geo.Metres(lat, lng, st.Lat, st.Lng)).Take(x.QI("limit", 5))
-                        .Select(st => StopModel(st, null, (int)Geo.Metres(lat, lng, st.Lat, st.Lng)))
+                        .Select(st => StopModel(st, x.QB("departures") ? Next(x.S, st.AtcoCode, 3) : null, (int)Geo.Metres(lat, lng, st.Lat, st.Lng)))
                 };
             });
 
@@ -218,6 +218,14 @@ namespace FenleNor.Server
                     }
                 }
             }
+        }
+
+        /// <summary>The next departures from a stop within three hours, soonest first.</summary>
+        static List<Dep> Next(Store s, string atco, int count)
+        {
+            var now = DateTime.Now;
+            return Departures(s, atco, DateTime.Today).Concat(Departures(s, atco, DateTime.Today.AddDays(1)))
+                .Where(d => d.DepartureTime >= now && d.DepartureTime <= now.AddHours(3)).OrderBy(d => d.DepartureTime).Take(count).ToList();
         }
 
         public static Service Svc(Store s, VehicleRec v) => s.Seed.Services.First(x => x.Id == v.ServiceId);

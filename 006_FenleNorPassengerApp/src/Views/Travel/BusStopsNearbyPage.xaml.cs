@@ -6,6 +6,8 @@ using Xamarin.Forms.Xaml;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Linq;
 using System.Threading.Tasks;
 using static Xamarin.Forms.Internals.Profile;
 using GeoPosition = Xamarin.Essentials.Location;
@@ -89,6 +91,41 @@ namespace FenleNor.PassengerApp.Views.Travel
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+            // The sample rows give way to the stops nearest the device, each followed by its next
+            // departures; without a location the list stays empty and the user is told why.
+            ViewModel.Items = new ObservableCollection<object>();
+            if (!await CheckPermissions())
+            {
+                return;
+            }
+            var location = await App.Current.GetLastLocationAsync();
+            if (location == null)
+            {
+                await App.Current.DisplayErrorMessage(Dralenix.App.Resources.ErrorResources.LocationNeededTitle, Dralenix.App.Resources.ErrorResources.LocationNeeded);
+                return;
+            }
+            try
+            {
+                var nearby = await App.Current.TelraVoApiService.StopsNearbyAsync(location.Latitude.ToString(CultureInfo.InvariantCulture), location.Longitude.ToString(CultureInfo.InvariantCulture), true, 5);
+                var position = new Position(location.Latitude, location.Longitude);
+                MyMap.Pins.Clear();
+                MyMap.Pins.Add(new Pin { Type = PinType.Place, Position = position, Label = "" });
+                var items = new List<object>();
+                foreach (var stop in nearby.Items)
+                {
+                    var busStop = BusStopViewModel.Convert(stop);
+                    busStop.AlertOnly = App.Current.AlertOnlyBusStop?.Atcocode == busStop.Atcocode;
+                    items.Add(busStop);
+                    items.AddRange(stop.Items.Select(x => new DepartureViewModel(x)));
+                    MyMap.Pins.Add(new Pin { Type = PinType.Generic, Position = new Position(busStop.Latitude, busStop.Longitude), Label = busStop.Name, Address = busStop.LocalityIndicatorOrBearing });
+                }
+                ViewModel.Items = new ObservableCollection<object>(items);
+                MyMap.MoveToRegion(MapSpan.FromCenterAndRadius(position, Distance.FromMiles(1.0)));
+            }
+            catch (Exception ex)
+            {
+                await App.Current.DisplayErrorMessage(Dralenix.App.Resources.AppResources.BusStopsNearby, string.Format(Dralenix.App.Resources.ErrorResources.CannotGetDepartures, ex.Message));
+            }
         }
 
         async void Item_Selected(object sender, SelectedItemChangedEventArgs e)

@@ -1,0 +1,149 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using Dralenix.App.Controls;
+using Xamarin.Essentials;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace FenleNor.PassengerApp.Tests
+{
+    /// <summary>
+    /// Bus services, stops, departures, timetables and nearby stops (issue 6).
+    /// Coastal Commuter has one service (C3) in two directions; Harbour Commuter has one round-the-clock loop (H1).
+    /// </summary>
+    public class TravelTests
+    {
+        static Phone Home(string region)
+        {
+            var phone = new Phone();
+            phone.Tap("Skip");
+            phone.Tap(region);
+            phone.WaitFor("Services");
+            return phone;
+        }
+
+        [Fact]
+        public void Services_ListTheRegionsServicesByDirection_AndSearchNarrowsThem()
+        {
+            using var phone = Home("Coastal Commuter");
+
+            var screen = phone.Tap("Services");
+            screen = phone.WaitFor("Towards Milford on Sea Green");
+            Assert.Contains("New Milton - Barton - Milford on Sea", screen);
+            Assert.Contains("Towards New Milton Station", screen);
+
+            screen = phone.Type("Enter a bus service name or number...", "W1");
+            Assert.Contains("No match found for \"W1\"", screen);
+            Assert.DoesNotContain("Towards Milford on Sea Green", screen);
+            screen = phone.Type("Enter a bus service name or number...", "c3");
+            Assert.Contains("Towards Milford on Sea Green", screen);
+        }
+
+        [Fact]
+        public void OneServiceOneDirectionOneJourney_OpensItsStopsOnTheMap()
+        {
+            using var phone = Home("Harbour Commuter");
+
+            var screen = phone.Tap("Services");
+            screen = phone.WaitFor("Lymington High Street");
+
+            Assert.StartsWith("# H1", screen.Split('\n').First(l => l.StartsWith("# ")));
+            var map = (BusTrackerMap)DeviceScreen.CurrentPage.FindByName("MyMap");
+            Assert.Equal(4, map.BusStops.Count);
+            // A loop starts and ends at the same stop: one combined start/end pin.
+            Assert.Single(map.StartEnd);
+            Assert.Equal(6, map.RouteCoordinates.SelectMany(g => g).Count());
+        }
+
+        [Fact]
+        public void Journey_ListsItsStops_AndFaresOpenTheTickets()
+        {
+            using var phone = Home("Coastal Commuter");
+            phone.Tap("Services");
+            phone.WaitFor("New Milton Station 3 stops");
+
+            var screen = phone.Tap("New Milton Station 3 stops");
+            Assert.Contains("1. New Milton Station | New Milton, Stop A", screen);
+            Assert.Contains("2. Barton Court | Barton on Sea, opp", screen);
+            Assert.Contains("3. Milford on Sea Green | Milford on Sea, Stop B", screen);
+            Assert.Contains("[pound-sign]", screen);
+
+            screen = phone.Tap("pound-sign");
+            Assert.Contains("# Buy tickets", screen);
+        }
+
+        [Fact]
+        public void Departures_ShowTheNextDeparturesTheServerWorksOut()
+        {
+            using var phone = Home("Harbour Commuter");
+            phone.Tap("Services");
+            phone.WaitFor("Lymington Quay");
+
+            using var http = new HttpClient();
+            var answer = JsonDocument.Parse(http.GetStringAsync(phone.Server.BaseUrl + "api/v2/stops/1900HB02/departures").Result).RootElement;
+            var second = answer.GetProperty("items")[1].GetProperty("departureTime").GetDateTime();
+
+            phone.Tap("Lymington Quay");
+            var screen = phone.WaitFor(second.ToString("HH:mm"));
+            Assert.Contains("# Lymington Quay", screen);
+            Assert.Contains("H1 | Towards | Lymington Pier", screen);
+        }
+
+        [Fact]
+        public void Timetable_ShowsFirstAndLastServicePerStopAndPartOfDay()
+        {
+            using var phone = Home("Coastal Commuter");
+            phone.Tap("Services");
+            phone.WaitFor("Timetable");
+
+            phone.Tap("Timetable");
+            var screen = phone.WaitFor("New Milton Station");
+
+            Assert.Contains("New Milton Station Stop A First Last Morning 07:00 11:48 Afternoon 12:00 15:48 Evening 16:00 20:48", screen);
+            Assert.Contains("Barton Court opp First Last Morning 07:08 11:40", screen);
+        }
+
+        [Fact]
+        public void NearbyStops_ListTheStopsNearTheDevice_AndAlertOneStop()
+        {
+            using var phone = Home("Coastal Commuter");
+            Geolocation.DeviceLocation = new Location(50.7577, -1.5379);
+            try
+            {
+                phone.Tap("Bus stops nearby");
+                var screen = phone.WaitFor("Lymington Quay");
+                Assert.Contains("1. Lymington Quay | Lymington, Quay Hill", screen);
+                Assert.Contains("H1 | Towards | Lymington Pier", screen);
+
+                phone.Tap("Alert me at this stop 1");
+                Assert.Equal("1900HB02", App.Current.AlertOnlyBusStop?.Atcocode);
+                // Another stop takes the alert over; tapping it again turns the alert off.
+                var pier = phone.Screen.Split('\n').First(l => l.Contains(". Lymington Pier |"));
+                var row = pier.Substring(0, pier.IndexOf('.'));
+                phone.Tap("Alert me at this stop " + row);
+                Assert.Equal("1900HB01", App.Current.AlertOnlyBusStop?.Atcocode);
+                phone.Tap("Alert me at this stop " + row);
+                Assert.Null(App.Current.AlertOnlyBusStop);
+            }
+            finally
+            {
+                Geolocation.DeviceLocation = null;
+            }
+        }
+
+        [Fact]
+        public void NearbyStops_WithoutALocation_SayTheLocationIsNeeded()
+        {
+            using var phone = Home("Coastal Commuter");
+            Geolocation.DeviceLocation = null;
+
+            phone.Tap("Bus stops nearby");
+            var screen = phone.WaitFor("Your location is needed for this.");
+
+            Assert.Contains("Location needed", screen);
+            Assert.DoesNotContain("hold:", screen);
+        }
+    }
+}
