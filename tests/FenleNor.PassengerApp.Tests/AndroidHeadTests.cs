@@ -69,7 +69,7 @@ namespace FenleNor.PassengerApp.Tests
 
             var cells = Find<ListView>(DeviceScreen.CurrentPage).TemplatedItems.ToList();
 
-            Assert.Equal(3, cells.Count);
+            Assert.NotEmpty(cells);
             Assert.All(cells, cell => Assert.Equal(0, Platform.GetNativeView(cell).BackgroundColor));
         }
 

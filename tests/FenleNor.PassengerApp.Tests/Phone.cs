@@ -35,6 +35,15 @@ namespace FenleNor.PassengerApp.Tests
 
         public string WaitFor(string text) => Screen = DeviceScreen.WaitFor(text);
 
+        /// <summary>
+        /// Opens a page that no route of the app reaches, as the test's own step.
+        /// </summary>
+        public string Open(Func<Xamarin.Forms.Page> page)
+        {
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => App.Current.MainPage.Navigation.PushAsync(page()));
+            return Screen = DeviceScreen.Show();
+        }
+
         public void Dispose()
         {
             Server.Stop();

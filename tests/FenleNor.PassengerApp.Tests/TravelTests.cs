@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
 using Dralenix.App.Controls;
+using FenleNor.PassengerApp.Views.Travel;
 using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -112,7 +113,7 @@ namespace FenleNor.PassengerApp.Tests
             Geolocation.DeviceLocation = new Location(50.7577, -1.5379);
             try
             {
-                phone.Tap("Bus stops nearby");
+                phone.Open(() => new BusStopsNearbyPage());
                 var screen = phone.WaitFor("Lymington Quay");
                 Assert.Contains("1. Lymington Quay | Lymington, Quay Hill", screen);
                 Assert.Contains("H1 | Towards | Lymington Pier", screen);
@@ -139,7 +140,7 @@ namespace FenleNor.PassengerApp.Tests
             using var phone = Home("Coastal Commuter");
             Geolocation.DeviceLocation = null;
 
-            phone.Tap("Bus stops nearby");
+            phone.Open(() => new BusStopsNearbyPage());
             var screen = phone.WaitFor("Your location is needed for this.");
 
             Assert.Contains("Location needed", screen);

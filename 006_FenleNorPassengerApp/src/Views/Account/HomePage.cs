@@ -266,16 +266,6 @@ namespace FenleNor.PassengerApp.Views.Account
                     RequiresLogin = false
                 });
             }
-            // The stops near the device, with their next departures and the stop alert.
-            menuItems.Add(new MasterDetailPageMenuItem()
-            {
-                Id = 97,
-                Title = Dralenix.App.Resources.AppResources.BusStopsNearby,
-                Icon = "fas, MapPin",
-                TargetType = typeof(Views.Travel.BusStopsNearbyPage),
-                MenuScreen = false,
-                RequiresLogin = false
-            });
 
             #endregion
 
