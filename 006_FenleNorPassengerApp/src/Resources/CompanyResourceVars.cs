@@ -7,8 +7,8 @@ namespace FenleNor.PassengerApp.Resources
     public static class CompanyResourceVars
     {
         public static string WelcomeTitle => "Welcome";
-        public static string WelcomeMessage => "";
-        public static string WelcomeButton => "";
+        public static string WelcomeMessage => "Find your bus, see when it leaves and buy your tickets, all in one place.";
+        public static string WelcomeButton => "Get started";
         public static string RegionTitle => "Choose your ride";
         public static string RegionParagraph => "Transport options and departure times are based on your area.";
         public static string RegionAccessCodeTitle => "Access code";

@@ -346,8 +346,8 @@ namespace FenleNor.PassengerApp.ViewModels
         public ICommand SelectedCommand => new Command<DestinationItemViewModel>(async (r) => await SelectedCommandAsync(r));
 
         /// <summary>
-        /// Copies only the bound fields into a new DestinationModel, then goes home after it has
-        /// been saved.
+        /// Copies only the bound fields into a new DestinationModel, saves it (on the server too for
+        /// a signed-in rider), then goes home.
         /// </summary>
         private async Task SelectedCommandAsync(DestinationItemViewModel r)
         {
@@ -362,6 +362,17 @@ namespace FenleNor.PassengerApp.ViewModels
                 Postcode = r.Postcode,
                 Town = r.Town
             };
+
+            // A signed-in rider's choice is also saved on the server, as the single-destination route
+            // does; a failure leaves the local setting in place.
+            if (await App.Current.AuthenticationManager.EnsureAuthenticated(false))
+            {
+                try
+                {
+                    await App.Current.TelraVoApiService.SetUsersDestination(r.Id, App.Current.AuthenticationManager.AuthAccessToken);
+                }
+                catch { }
+            }
 
             App.Current.Home();
         }
