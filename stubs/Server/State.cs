@@ -70,6 +70,8 @@ namespace FenleNor.Server
         public int Id, RegionId, LineId, LiveOperatorServiceLineId;
         public string Name, VehicleMonitoringCode, Destination, OperationalDescription, TimetablePdf, TimetableUrl, Colour;
         public bool WeekdaysOnly;
+        /// <summary>The operator running the service, when it is not the seed's operator.</summary>
+        public OperatorInfo Operator;
         public BookingOpts BookingOptions = new();
         public List<Pattern> JourneyPatterns = new();
 
@@ -200,6 +202,7 @@ namespace FenleNor.Server
     public sealed class Payment { public string Ref, UserId; public bool Paid; public int? OrderId; public decimal Amount; }
     public sealed class FriendLink { public int Id; public string UserId, FriendUserId; }
     public sealed class Sub { public string UserId, Key, Action; }
+    public sealed class PickupRequest { public int Id; public string UserId, Origin, Destination, Time, DepartArrival; public DateTime Date, Made; }
 
     /// <summary>The whole state of one server instance; every route locks <see cref="Gate"/>.</summary>
     public sealed class Store
@@ -220,6 +223,7 @@ namespace FenleNor.Server
         public readonly Dictionary<string, Payment> Payments = new();
         public readonly List<FriendLink> Friends = new();
         public readonly List<Sub> Subs = new();
+        public readonly List<PickupRequest> PickupRequests = new();
         public readonly Dictionary<(string, int), string> Memberships = new();
         public int NextId = 1000;
 

@@ -101,7 +101,8 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>
         /// Types TEXT into the entry, editor or search bar found by placeholder, name or the label before it, then
-        /// presses the keyboard's Done (Completed, or Search for a search bar).
+        /// presses the keyboard's Done (Completed, or Search for a search bar). A search bar with no search command
+        /// only takes the text and keeps the focus, as the user picks from what the page suggests while typing.
         /// </summary>
         public static string Type(string field, string text) => Command(screen => Run(Find(screen, field, "field").Set(text)));
 
@@ -614,6 +615,8 @@ namespace Xamarin.Forms.Platform.Android
         {
             ((IElementController)input).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             input.Text = value;
+            if (input is SearchBar suggesting && suggesting.SearchCommand == null)
+                return;
             if (input is Entry entry)
                 entry.SendCompleted();
             else if (input is Editor editor)

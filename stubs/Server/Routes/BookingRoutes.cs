@@ -86,7 +86,13 @@ namespace FenleNor.Server
 
             s.Map("POST", "/api/v2/pickup-requests", true, x =>
             {
-                x.Log($"Pick-up request from {x.User.Id}: {x.BS("origin")} -> {x.BS("destination")} {x.BS("date")} {x.BS("time")} ({x.BS("departArrival")})");
+                var r = new PickupRequest
+                {
+                    Id = x.S.Id(), UserId = x.User.Id, Origin = x.BS("origin"), Destination = x.BS("destination"), Time = x.BS("time"),
+                    DepartArrival = x.BS("departArrival"), Date = DateTime.TryParse(x.BS("date"), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var d) ? d.Date : DateTime.Today, Made = DateTime.Now,
+                };
+                x.S.PickupRequests.Add(r);
+                x.Log($"Pick-up request {r.Id} from {r.UserId}: {r.Origin} -> {r.Destination} {r.Date:yyyy-MM-dd} {r.Time} ({r.DepartArrival})");
                 return true;
             });
         }

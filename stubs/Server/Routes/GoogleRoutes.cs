@@ -10,6 +10,8 @@ namespace FenleNor.Server
     static class GoogleRoutes
     {
         const double WalkMps = 1.3;
+        /// <summary>The longest walk to or from a stop that a transit route offers.</summary>
+        const double MaxWalkM = 2000;
 
         public static void Map(StandInServer s)
         {
@@ -84,13 +86,14 @@ namespace FenleNor.Server
             var direct = Geo.Metres(from.lat, from.lng, to.lat, to.lng);
             foreach (var v in s.Seed.Services)
             {
+                var agency = v.Operator ?? s.Seed.Operator;
                 foreach (var p in v.JourneyPatterns)
                 {
                     var stops = p.Stops.Select(s.Stop).ToList();
                     int i = Enumerable.Range(0, stops.Count).OrderBy(k => Geo.Metres(from.lat, from.lng, stops[k].Lat, stops[k].Lng)).First();
                     int j = Enumerable.Range(0, stops.Count).OrderBy(k => Geo.Metres(to.lat, to.lng, stops[k].Lat, stops[k].Lng)).First();
                     double walkIn = Geo.Metres(from.lat, from.lng, stops[i].Lat, stops[i].Lng), walkOut = Geo.Metres(stops[j].Lat, stops[j].Lng, to.lat, to.lng);
-                    if (j <= i || walkIn + walkOut >= direct)
+                    if (j <= i || walkIn + walkOut >= direct || walkIn > MaxWalkM || walkOut > MaxWalkM)
                     {
                         continue;
                     }
@@ -119,10 +122,10 @@ namespace FenleNor.Server
                                     line = new
                                     {
                                         name = v.OperationalDescription ?? v.Destination, short_name = v.Name,
-                                        color = v.Colour ?? s.Seed.Operator.Colour, text_color = s.Seed.Operator.TextColour,
+                                        color = v.Colour ?? agency.Colour, text_color = agency.TextColour,
                                         vehicle = new { name = "Bus", type = "BUS", icon = "~/images/transit/bus.png", local_icon = (string)null },
-                                        agency = new { name = s.Seed.Operator.Name, url = s.Seed.Operator.Url },
-                                        agencies = new[] { new { name = s.Seed.Operator.Name, url = s.Seed.Operator.Url } },
+                                        agency = new { name = agency.Name, url = agency.Url },
+                                        agencies = new[] { new { name = agency.Name, url = agency.Url } },
                                     },
                                 },
                             };

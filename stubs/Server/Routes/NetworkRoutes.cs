@@ -212,7 +212,7 @@ namespace FenleNor.Server
                             ArrivalTime = start.AddMinutes(p.Minutes[j]), RouteDepartureTime = start, LineId = v.LineId,
                             JourneyPatternId = p.JourneyPatternId, JourneyPatternSectionId = p.SectionId, LineName = v.Name, Direction = p.Direction,
                             Towards = s.Stop(p.Stops[^1]).Name, ServiceDescription = v.OperationalDescription, Origin = s.Stop(p.Stops[0]).Name,
-                            Destination = s.Stop(p.Stops[^1]).Name, Operator = new { name = s.Seed.Operator.Name, url = s.Seed.Operator.Url },
+                            Destination = s.Stop(p.Stops[^1]).Name, Operator = new { name = (v.Operator ?? s.Seed.Operator).Name, url = (v.Operator ?? s.Seed.Operator).Url },
                             Service = v, PatternIndex = pi,
                         };
                     }
@@ -299,7 +299,7 @@ namespace FenleNor.Server
             date = s.Loaded.AddHours(-u.HoursAgo),
         };
 
-        /// <summary>The next three hours of trains calling at a station, from the rail timetable.</summary>
+        /// <summary>The next twenty trains calling at a station (through the night into tomorrow's first), from the rail timetable.</summary>
         static IEnumerable<object> Rail(Store s, string station)
         {
             var now = DateTime.Now;
@@ -312,7 +312,7 @@ namespace FenleNor.Server
                     {
                         var arr = day.AddMinutes(t);
                         var dep = arr.AddMinutes(r.Dwell);
-                        if (dep.AddMinutes(r.Late) < now || arr > now.AddHours(3))
+                        if (dep.AddMinutes(r.Late) < now)
                         {
                             continue;
                         }

@@ -83,7 +83,7 @@ namespace FenleNor.Server
                 objects = x.S.Seed.Tweets.Where(t => string.Equals(t.Handle, (x.Q("handle") ?? "").TrimStart('@'), StringComparison.OrdinalIgnoreCase))
                     .OrderBy(t => t.MinutesAgo).Take(x.QI("count", 10)).Select(t => new
                     {
-                        name = t.Name, username = "@" + t.Username, content = t.Content, image = t.Image, url = t.Url,
+                        name = t.Name, username = t.Username, content = t.Content, image = t.Image, url = t.Url,
                         date = x.S.Loaded.AddMinutes(-t.MinutesAgo), subSubTitle = Out.Ago(x.S.Loaded.AddMinutes(-t.MinutesAgo)),
                     })
             });
