@@ -68,7 +68,13 @@ namespace FenleNor.PassengerApp
         public TelraVoApiService TelraVoApiService { get; private set; }
         public ApiService ApiService { get; private set; }
         public GoogleApiService GoogleApiService { get; private set; }
-        public MSAL_AuthService MSAL_AuthService { get; private set; }
+        /// <summary>
+        /// The Microsoft sign-in service, made when the Office365 login first needs it; null for
+        /// the other login types. Kept through a company change, because sign-out uses it after.
+        /// </summary>
+        public MSAL_AuthService MSAL_AuthService => _MSAL_AuthService
+            ?? (NexStopAppSettings?.Login.Type == LoginType.Office365 ? _MSAL_AuthService = new MSAL_AuthService() : null);
+        MSAL_AuthService _MSAL_AuthService;
         public NexStopAppSettings NexStopAppSettings { get; private set; }
         public INative NativeServices { get; private set; }
         public INfc NfcService { get; private set; }
@@ -155,7 +161,6 @@ namespace FenleNor.PassengerApp
             ApiService = new ApiService(baseUrl, AppIdentifier, analytics, () => SettingsService.AuthAccessToken);
             GoogleApiService = new GoogleApiService(baseUrl + "google/");
             NexStopAppSettings = CompanyConfiguration.AppConfiguration.NexStop;
-            MSAL_AuthService = NexStopAppSettings.Login.Type == LoginType.Office365 ? new MSAL_AuthService() : null;
 
             Resources["HasOnlyFrequameNo"] = passenger.HasOnlyFrequameNoDefault;
         }
@@ -171,6 +176,20 @@ namespace FenleNor.PassengerApp
             ApiService = null;
             GoogleApiService = null;
             NexStopAppSettings = null;
+        }
+
+        /// <summary>
+        /// A tapped company link: the password-reset link of the e-mail opens the page that sets
+        /// the new password, with the link's reset token (guid) and user id.
+        /// </summary>
+        protected override void OnAppLinkRequestReceived(Uri uri)
+        {
+            base.OnAppLinkRequestReceived(uri);
+            if (uri.AbsolutePath.TrimEnd('/').EndsWith("/app/reset-password", StringComparison.OrdinalIgnoreCase))
+            {
+                var query = Url.Parse(uri.ToString()).QueryParams;
+                MainPage.Navigation.PushAsync(new ResetPasswordView(query.FirstOrDefault("guid")?.ToString(), query.FirstOrDefault("id")?.ToString()));
+            }
         }
 
         /// <summary>

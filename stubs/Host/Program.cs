@@ -17,11 +17,18 @@ void Print(string screen)
 {
     // Text messages the server sends reach this phone.
     var log = server.Log.ToList();
-    foreach (var line in log.Skip(logShown).Where(l => l.Contains("SMS to ")))
-        Console.WriteLine("sms: " + line);
+    foreach (var line in log.Skip(logShown).Where(l => l.Contains("SMS to ") || l.Contains("E-mail to ")))
+        Console.WriteLine((line.Contains("SMS to ") ? "sms: " : "email: ") + line);
     logShown = log.Count;
     Console.WriteLine(screen);
     Console.WriteLine("> commands: show, tap TEXT|N, type FIELD TEXT, pick FIELD ITEM, toggle FIELD, answer TEXT, back, quit");
+}
+
+// network off | network on: the phone's network, then the screen again.
+string SetNetwork(bool on)
+{
+    Plugin.Connectivity.CrossConnectivity.Device.IsConnected = on;
+    return DeviceScreen.Show();
 }
 
 // A FIELD with spaces is written in quotes: type "Phone number" 07700900123
@@ -53,6 +60,9 @@ while ((input = Console.ReadLine()) != null)
             "tap" => DeviceScreen.Tap(rest),
             "type" => DeviceScreen.Type(field, value),
             "pick" => DeviceScreen.Pick(field, value),
+            // link URL: a link tapped outside the app (e.g. in an e-mail), delivered to the activity as Android does.
+            "link" => DeviceScreen.NewIntent(new Android.Content.Intent("android.intent.action.VIEW").PutExtra("link", rest)),
+            "network" => SetNetwork(rest == "on"),
             "toggle" => DeviceScreen.Toggle(rest),
             "answer" => DeviceScreen.Answer(rest),
             "back" => DeviceScreen.Back(),

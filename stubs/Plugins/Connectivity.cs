@@ -14,14 +14,19 @@ namespace Plugin.Connectivity
 {
     public static class CrossConnectivity
     {
-        public static IConnectivity Current { get; } = new DeviceConnectivity();
+        public static IConnectivity Current => Device;
 
         /// <summary>
-        /// The stand-in phone is always on line: the back-end stand-in runs on the same machine.
+        /// The stand-in phone's network, which a test or the host can turn off and on.
         /// </summary>
-        class DeviceConnectivity : IConnectivity
-        {
-            public bool IsConnected => true;
-        }
+        public static DeviceConnectivity Device { get; } = new DeviceConnectivity();
+    }
+
+    /// <summary>
+    /// The stand-in phone is on line unless turned off: the back-end stand-in runs on the same machine.
+    /// </summary>
+    public class DeviceConnectivity : IConnectivity
+    {
+        public bool IsConnected { get; set; } = true;
     }
 }

@@ -507,11 +507,11 @@ namespace FenleNor.PassengerApp.Helpers
                     await App.Current.HandleWebException(ex, ErrorResources.LoginGeneralMessage, ErrorResources.LoginErrorTitle);
                 }
             }
-            else if (type == LoginType.Phone || type == LoginType.PhoneOrEmail || type == LoginType.PhoneUserPassword)
+            else if (type == LoginType.Phone || type == LoginType.PhoneOrEmail)
             {
                 await App.Current.MainPage.Navigation.PushAsync(new LoginPagePhone());
             }
-            else if (type == LoginType.Email || type == LoginType.EmailOrPhone || type == LoginType.UserPassword)
+            else if (type == LoginType.Email || type == LoginType.EmailOrPhone)
             {
                 await App.Current.MainPage.Navigation.PushAsync(new LoginPageUserPass());
             }
