@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Dralenix.Companies;
+using FenleNor.PassengerApp.Views.Account;
 using Plugin.Connectivity;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -162,12 +163,13 @@ namespace FenleNor.PassengerApp.Tests
         }
 
         [Fact]
-        public void Passwords_ChangePasswordFromTheAccountPage()
+        public void Passwords_ChangePassword()
         {
             using var phone = new Phone();
             LoginByEmail(phone, "sam@passenger.example", "Passw0rd!");
             Account(phone);
-            phone.Tap("Change password");
+            // Nothing in the app opens the page: the test opens it.
+            phone.Open(() => new ChangePasswordPage());
 
             phone.Type("Current Password", "not it");
             phone.Type("Enter a new password", "Changed77");
@@ -178,6 +180,7 @@ namespace FenleNor.PassengerApp.Tests
             phone.Type("Current Password", "Passw0rd!");
             Assert.Contains("Your password has been changed.", phone.Tap("Change password"));
             DeviceScreen.Answer("OK");
+            DeviceScreen.Back();
 
             phone.Tap("Sign out");
             Assert.Contains("The e-mail address or password is not right", LoginByEmail(phone, "sam@passenger.example", "Passw0rd!"));

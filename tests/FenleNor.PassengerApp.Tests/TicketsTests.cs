@@ -49,9 +49,9 @@ namespace FenleNor.PassengerApp.Tests
 
             Assert.Contains("Child | £1.30", phone.Tap("Single"));
             phone.Tap("Adult");
-            screen = CompleteProfile(phone);
+            CompleteProfile(phone);
+            screen = phone.WaitFor("# Basket");
 
-            Assert.Contains("# Basket", screen);
             Assert.Contains("Single (Adult) | £2.60 | Quantity: <1>", screen);
         }
 

@@ -47,7 +47,6 @@ namespace FenleNor.PassengerApp.Views.Account
                 {
                     menu.Insert(0, new MasterDetailPageMenuItem { Id = 0, Title = AppResources.MenuYourDetails, Icon = "fas user-circle", TargetType = typeof(YourDetailsPage), MenuScreen = false, RequiresLogin = true });
                 }
-                menu.Add(new MasterDetailPageMenuItem { Id = 0, Title = AppResources.ChangePassword, Icon = "fas key", TargetType = typeof(ChangePasswordPage), MenuScreen = false, RequiresLogin = true });
 
                 if (App.Current.CompanyConfiguration.AppConfiguration.TelraVoPassenger.Features.Menu.Contains(AppPage.IManageFavouriteFriends))
                 {
