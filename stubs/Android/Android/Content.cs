@@ -146,6 +146,13 @@ namespace Android.Content.Res
             return typeClass?.GetField(entry, BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as int? ?? 0;
         }
 
+        /// <summary>
+        /// The entry name of a resource id (e.g. "bus_marker_90"); null when there is none.
+        /// </summary>
+        public string GetResourceEntryName(int resid) => new[] { typeof(Android.Resource), AppDesigner() }.Where(t => t != null)
+            .SelectMany(t => t.GetNestedTypes()).SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
+            .FirstOrDefault(f => f.FieldType == typeof(int) && (int)f.GetValue(null) == resid)?.Name;
+
         static Type AppDesigner() => AppDomain.CurrentDomain.GetAssemblies()
             .Select(a => (Assembly: a, Designer: a.GetCustomAttribute<Android.Runtime.ResourceDesignerAttribute>()))
             .Where(x => x.Designer != null && x.Designer.IsApplication)

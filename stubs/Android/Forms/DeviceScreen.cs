@@ -595,6 +595,9 @@ namespace Xamarin.Forms.Platform.Android
                 case ListView list:
                     DrawListView(screen, list);
                     return;
+                case Xamarin.Forms.Maps.Map map:
+                    DrawMap(screen, map);
+                    return;
                 case ItemsView items:
                     DrawItemsView(screen, items);
                     return;
@@ -614,6 +617,26 @@ namespace Xamarin.Forms.Platform.Android
             }
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Visit(screen, child);
+        }
+
+        /// <summary>
+        /// A map as its renderer drew it on the Google map: the route lines and each marker (its title, else its icon's
+        /// name, and position). Tap "marker N" (or the icon's name) to touch a marker.
+        /// </summary>
+        static void DrawMap(Screen screen, Xamarin.Forms.Maps.Map map)
+        {
+            var native = (Platform.GetRenderer(map) as Xamarin.Forms.Maps.Android.MapRenderer)?.Control?.Map;
+            if (native == null)
+                return;
+            screen.Emit($"map: {native.Polylines.Count} route lines, {native.Markers.Count} markers");
+            var number = 0;
+            foreach (var marker in native.Markers.ToList())
+            {
+                var icon = marker.Options.Icon == null ? null : Activity.Resources.GetResourceEntryName(marker.Options.Icon.ResourceId);
+                var text = $"marker {++number}: {marker.Title ?? icon} {marker.Position.Latitude:0.00000},{marker.Position.Longitude:0.00000}";
+                screen.Emit($"[{text}]");
+                screen.Add("tap", null, () => native.ClickMarker(marker), $"marker {number}", marker.Title, icon);
+            }
         }
 
         static void TypeInto(InputView input, string value)

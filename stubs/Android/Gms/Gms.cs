@@ -1,5 +1,6 @@
 // Stands in for Google Play services: Android.Gms.Maps (+ .Model) for the map, and Android.Gms.Tasks /
-// Android.Gms.Extensions for its asynchronous results. No map is drawn; the map keeps what is added to it.
+// Android.Gms.Extensions for its asynchronous results. No map is drawn; the map keeps what is drawn on it (polylines,
+// markers, the camera) for the device's screen and the tests to read.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -17,25 +18,60 @@ namespace Android.Gms.Maps
     {
         internal float ScrollX;
         internal float ScrollY;
+        internal LatLngBounds Bounds;
     }
 
     public static class CameraUpdateFactory
     {
         public static CameraUpdate ScrollBy(float xPixel, float yPixel) => new CameraUpdate { ScrollX = xPixel, ScrollY = yPixel };
+
+        public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) => new CameraUpdate { Bounds = bounds };
     }
 
     /// <summary>
-    /// The Google map: keeps its polylines; camera moves end at once (raising CameraIdle).
+    /// The Google map: keeps its polylines and markers and where the camera points. A camera move ends on the next
+    /// turn of the main thread, raising CameraIdle then, as the map does once it stops moving.
     /// </summary>
     public sealed class GoogleMap : Java.Lang.Object
     {
+        int markerIds;
+
         public List<Polyline> Polylines { get; } = new List<Polyline>();
+
+        public List<Marker> Markers { get; } = new List<Marker>();
+
+        /// <summary>
+        /// The centre of the map; null until the camera first moves.
+        /// </summary>
+        public LatLng CameraTarget { get; private set; }
+
+        /// <summary>
+        /// The pixels the camera was last scrolled by (x, y).
+        /// </summary>
+        public (float X, float Y) LastScroll { get; private set; }
+
+        public int MapType { get; set; }
+
+        public bool TrafficEnabled { get; set; }
+
+        public bool MyLocationEnabled { get; set; }
 
         public event EventHandler CameraIdle;
 
+        public event EventHandler<MarkerClickEventArgs> MarkerClick;
+
         public void AnimateCamera(CameraUpdate update)
         {
-            CameraIdle?.Invoke(this, EventArgs.Empty);
+            MoveCamera(update);
+        }
+
+        public void MoveCamera(CameraUpdate update)
+        {
+            if (update.Bounds != null)
+                CameraTarget = update.Bounds.Center;
+            else
+                LastScroll = (update.ScrollX, update.ScrollY);
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => CameraIdle?.Invoke(this, EventArgs.Empty));
         }
 
         public Polyline AddPolyline(PolylineOptions options)
@@ -43,6 +79,37 @@ namespace Android.Gms.Maps
             var polyline = new Polyline(this, options);
             Polylines.Add(polyline);
             return polyline;
+        }
+
+        public Marker AddMarker(MarkerOptions options)
+        {
+            var marker = new Marker(this, "m" + markerIds++, options);
+            Markers.Add(marker);
+            return marker;
+        }
+
+        /// <summary>
+        /// A touch on a marker (the device's screen): MarkerClick runs; unless a handler handled it, the marker's
+        /// info window opens.
+        /// </summary>
+        public void ClickMarker(Marker marker)
+        {
+            var args = new MarkerClickEventArgs(marker);
+            MarkerClick?.Invoke(this, args);
+            if (!args.Handled)
+                marker.ShowInfoWindow();
+        }
+
+        public sealed class MarkerClickEventArgs : EventArgs
+        {
+            public MarkerClickEventArgs(Marker marker)
+            {
+                Marker = marker;
+            }
+
+            public Marker Marker { get; }
+
+            public bool Handled { get; set; }
         }
 
         public interface ICancelableCallback
@@ -55,18 +122,21 @@ namespace Android.Gms.Maps
 
     public class MapView : Android.Views.ViewGroup
     {
-        readonly GoogleMap map = new GoogleMap();
-
         public MapView(Context context) : base(context)
         {
         }
 
         /// <summary>
-        /// The map is ready at once on the stand-in device.
+        /// The stand-in's own: the map this view shows, for the device's screen and the tests.
+        /// </summary>
+        public GoogleMap Map { get; } = new GoogleMap();
+
+        /// <summary>
+        /// The map is ready on the next turn of the main thread, as Play services calls back once it has loaded.
         /// </summary>
         public void GetMapAsync(IOnMapReadyCallback callback)
         {
-            callback.OnMapReady(map);
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => callback.OnMapReady(Map));
         }
     }
 }
@@ -133,22 +203,82 @@ namespace Android.Gms.Maps.Model
         }
     }
 
+    public sealed class LatLngBounds : Java.Lang.Object
+    {
+        public LatLngBounds(LatLng southwest, LatLng northeast)
+        {
+            Southwest = southwest;
+            Northeast = northeast;
+        }
+
+        public LatLng Southwest { get; }
+
+        public LatLng Northeast { get; }
+
+        public LatLng Center => new LatLng((Southwest.Latitude + Northeast.Latitude) / 2, (Southwest.Longitude + Northeast.Longitude) / 2);
+    }
+
+    /// <summary>
+    /// A marker's image: the drawable resource it was made from (0 for the default marker).
+    /// </summary>
     public sealed class BitmapDescriptor : Java.Lang.Object
     {
+        public int ResourceId { get; internal set; }
     }
 
     public static class BitmapDescriptorFactory
     {
-        public static BitmapDescriptor FromResource(int resourceId) => new BitmapDescriptor();
+        public static BitmapDescriptor FromResource(int resourceId) => new BitmapDescriptor { ResourceId = resourceId };
     }
 
+    /// <summary>
+    /// A marker drawn on the map, as its options made it.
+    /// </summary>
     public sealed class Marker : Java.Lang.Object
     {
+        readonly Android.Gms.Maps.GoogleMap map;
+
+        internal Marker(Android.Gms.Maps.GoogleMap map, string id, MarkerOptions options)
+        {
+            this.map = map;
+            Id = id;
+            Options = options;
+        }
+
+        public string Id { get; }
+
+        public MarkerOptions Options { get; }
+
+        public LatLng Position => Options.Position;
+
+        public string Title => Options.Title;
+
+        public bool IsInfoWindowShown { get; private set; }
+
+        public void ShowInfoWindow()
+        {
+            IsInfoWindowShown = true;
+        }
+
+        public void Remove()
+        {
+            map.Markers.Remove(this);
+        }
     }
 
     public sealed class MarkerOptions : Java.Lang.Object
     {
         public LatLng Position { get; private set; }
+
+        public string Title { get; private set; }
+
+        public string Snippet { get; private set; }
+
+        public BitmapDescriptor Icon { get; private set; }
+
+        public (float U, float V) AnchorPoint { get; private set; } = (0.5f, 1f);
+
+        public float ZIndex { get; private set; }
 
         public MarkerOptions SetPosition(LatLng position)
         {
@@ -156,11 +286,35 @@ namespace Android.Gms.Maps.Model
             return this;
         }
 
-        public MarkerOptions SetIcon(BitmapDescriptor icon) => this;
+        public MarkerOptions SetTitle(string title)
+        {
+            Title = title;
+            return this;
+        }
 
-        public MarkerOptions Anchor(float u, float v) => this;
+        public MarkerOptions SetSnippet(string snippet)
+        {
+            Snippet = snippet;
+            return this;
+        }
 
-        public MarkerOptions InvokeZIndex(float zIndex) => this;
+        public MarkerOptions SetIcon(BitmapDescriptor icon)
+        {
+            Icon = icon;
+            return this;
+        }
+
+        public MarkerOptions Anchor(float u, float v)
+        {
+            AnchorPoint = (u, v);
+            return this;
+        }
+
+        public MarkerOptions InvokeZIndex(float zIndex)
+        {
+            ZIndex = zIndex;
+            return this;
+        }
     }
 }
 
