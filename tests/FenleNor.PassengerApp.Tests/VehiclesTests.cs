@@ -92,10 +92,8 @@ namespace FenleNor.PassengerApp.Tests
             Assert.Equal((0f, (float)(map.Height - 20)), native.LastScroll);
 
             // The page asks again every 15 seconds: the bus is drawn afresh where the server now has it.
-            const string pageAsks = "GET /api/v1/live/buses?service=C3&code=C3&units=km";
-            var asked = phone.Server.Log.Count(l => l.StartsWith(pageAsks));
             var until = DateTime.Now.AddSeconds(25);
-            while (phone.Server.Log.Count(l => l.StartsWith(pageAsks)) == asked && DateTime.Now < until)
+            while (Device.InvokeOnMainThreadAsync(() => native.Markers.Contains(marker)).Result && DateTime.Now < until)
                 System.Threading.Thread.Sleep(200);
             bus = BusMarkers(DeviceScreen.Show()).Single();
             server = ServerBus(phone);
@@ -109,13 +107,12 @@ namespace FenleNor.PassengerApp.Tests
         {
             using var phone = Home("Coastal Commuter");
 
-            var component = new VehicleTimingStatusComponent();
-            phone.Open(() => new ContentPage { Content = component });
-            component.VehicleRef = "FC401";
+            VehicleTimingStatusComponent component = null;
+            phone.Open(() => new ContentPage { Content = component = new VehicleTimingStatusComponent { VehicleRef = "FC401" } });
             var screen = phone.WaitFor("7 mins");
             Assert.Contains("Late", screen);
 
-            component.VehicleRef = "XX999";
+            Device.BeginInvokeOnMainThread(() => component.VehicleRef = "XX999");
             screen = phone.WaitFor("No live times");
             Assert.DoesNotContain("7 mins", screen);
         }
@@ -137,6 +134,24 @@ namespace FenleNor.PassengerApp.Tests
             Assert.Equal(map.Pins.Count, native.Markers.Count);
             Assert.Contains("tooltip_start 50.75830,-1.52940", screen);
             Assert.Equal(4, Regex.Matches(screen, "busstop_16_primary").Count);
+        }
+
+        #endregion
+
+        #region Rules
+
+        [Fact]
+        public void LiveBuses_OnlyTheBusesGoingThePagesWayAreDrawn()
+        {
+            using var phone = Home("Coastal Commuter");
+            phone.Tap("Services");
+            phone.WaitFor("Milford on Sea Green 3 stops");
+
+            phone.Tap(ServerBus(phone).Direction == "outbound" ? "Milford on Sea Green 3 stops" : "New Milton Station 3 stops");
+            var screen = phone.WaitFor("busstop_16_primary");
+
+            Assert.Contains(phone.Server.Log, l => l.StartsWith("GET /api/v1/live/buses?service=C3&code=C3&units=km"));
+            Assert.Empty(BusMarkers(screen));
         }
 
         #endregion
