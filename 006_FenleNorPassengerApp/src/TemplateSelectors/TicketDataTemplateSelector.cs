@@ -14,8 +14,8 @@ namespace FenleNor.PassengerApp.TemplateSelectors
         public DataTemplate UnknownTemplate { get; set; }
 
         /// <summary>
-        /// Each status maps to one template: Activated shows as active, Processing as pending, OnHold
-        /// as paused, and Validated with ExpiredTemplate. The cast
+        /// Each status maps to one template: Activated shows as active, Valid (unused) as inactive,
+        /// Processing as pending, OnHold as paused, and Validated or Finished with ExpiredTemplate. The cast
         /// throws for items that are not TicketPurchasedViewModel.
         /// </summary>
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
@@ -26,11 +26,13 @@ namespace FenleNor.PassengerApp.TemplateSelectors
             {
                 return ActiveTemplate;
             }
-            else if (((TicketPurchasedViewModel)item).Status == TicketStatus.Inactive)
+            else if (((TicketPurchasedViewModel)item).Status == TicketStatus.Inactive
+                || ((TicketPurchasedViewModel)item).Status == TicketStatus.Valid)
             {
                 return InactiveTemplate;
             }
-            else if (((TicketPurchasedViewModel)item).Status == TicketStatus.Validated)
+            else if (((TicketPurchasedViewModel)item).Status == TicketStatus.Validated
+                || ((TicketPurchasedViewModel)item).Status == TicketStatus.Finished)
             {
                 return ExpiredTemplate;
             }

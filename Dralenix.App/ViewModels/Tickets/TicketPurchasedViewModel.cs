@@ -59,7 +59,7 @@ namespace Dralenix.App.ViewModels.Tickets
                 : (ActivationAfterDate > DateTime.Now ? DateCanActivateState.PaidNotInDate : DateCanActivateState.OK);
 
             // Only unused tickets can be gifted.
-            CanGift = canGift && !Activated && Status == TicketStatus.Inactive;
+            CanGift = canGift && !Activated && (Status == TicketStatus.Inactive || Status == TicketStatus.Valid);
 
             Trips = new ObservableCollection<PaymentOrderDetailTripViewModel>((item.Trips ?? new System.Collections.Generic.List<DetailTripModel>())
                 .OrderByDescending(x => x.ActivationDate)

@@ -388,6 +388,9 @@ namespace Xamarin.Forms.Platform.Android
                     screen.Emit("notification: " + notification);
             if (browser != null)
                 screen.Emit("browser: " + browser);
+            // Reader mode (set while a ticket is shown) keeps the phone from paying contactlessly.
+            if (global::Android.Nfc.NfcAdapter.GetDefaultAdapter(null).ReaderModeActivity != null)
+                screen.Emit("nfc: reader mode, contactless payment blocked");
             var pages = UpdateLifecycle();
             if (pages.Count == 0)
                 screen.Emit(Application.Current == null ? "(no app)" : "(no page)");

@@ -190,7 +190,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
                 source: AppResources.BuyTicketAgain));
             buyAgainLabel.TextColor = (Color)FindStaticResource("ColorPrimary");
             buyAgainLabel.CharacterSpacing = 1;
-            buyAgainLabel.FontFamily = (string)FindStaticResource("FontDefaultBold");
+            buyAgainLabel.FontFamily = (OnPlatform<string>)FindStaticResource("FontDefaultBold");
             buyAgainStack.Children.Add(buyAgainLabel);
             grid.Children.Add(buyAgainStack);
 

@@ -130,7 +130,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
                 Text = "GIFT",
                 TextColor = (Color)LookupTicketResource ("ColorPrimary"),
                 CharacterSpacing = 1,
-                FontFamily = (string)LookupTicketResource ("FontDefaultBold")
+                FontFamily = (OnPlatform<string>)LookupTicketResource ("FontDefaultBold")
             };
             giftLabel.Triggers.Add (new DataTrigger (typeof (Label)) {
                 Binding = new Binding ("IsRecent"),
@@ -167,7 +167,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
             var activateLabel = new Label {
                 TextColor = Color.White,
                 CharacterSpacing = 1,
-                FontFamily = (string)LookupTicketResource ("FontDefaultBold")
+                FontFamily = (OnPlatform<string>)LookupTicketResource ("FontDefaultBold")
             };
             activateLabel.SetBinding (Label.TextProperty, new Binding (".", converter: upperCaseConverter, source: AppResources.ActivateTicket));
             // Multi-trip tickets activate one trip at a time, so the label changes from activating

@@ -22,7 +22,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
                 IValueConverter upperCaseConverter = (IValueConverter)FindResource("stringToUpperCaseStringConverter");
                 object colorPrimary = FindResource("ColorPrimary");
                 object colorDanger = FindResource("ColorDanger");
-                string fontDefaultBold = (string)FindResource("FontDefaultBold");
+                string fontDefaultBold = (OnPlatform<string>)FindResource("FontDefaultBold");
                 // Used below as a binding Source with Path ".", so the label triggers compare
                 // against this resource's own value rather than a property of the ticket item.
                 object hasOnlyFrequameNo = FindResource("HasOnlyFrequameNo");

@@ -56,7 +56,11 @@ namespace Dralenix.App.Services.Models.ApiV2.Response
     {
         public int Id { get; set; }
         public string Name { get; set; }
-        public TicketFareItemModel Fare { get; set; }
+
+        /// <summary>
+        /// The fare's name, shown after the ticket's name.
+        /// </summary>
+        public string Fare { get; set; }
         public int MaximumPassengers { get; set; }
     }
 
