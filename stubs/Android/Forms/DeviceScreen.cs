@@ -397,6 +397,9 @@ namespace Xamarin.Forms.Platform.Android
                 screen.Emit("browser: " + browser);
             if (activity != null)
                 screen.Emit("activity: " + activity);
+            // Reader mode (set while a ticket is shown) keeps the phone from paying contactlessly.
+            if (global::Android.Nfc.NfcAdapter.GetDefaultAdapter(null).ReaderModeActivity != null)
+                screen.Emit("nfc: reader mode, contactless payment blocked");
             var pages = UpdateLifecycle();
             if (pages.Count == 0)
                 screen.Emit(Application.Current == null ? "(no app)" : "(no page)");
