@@ -322,22 +322,21 @@ namespace FenleNor.PassengerApp
         }
 
         /// <summary>
-        /// Forgets the push token at sign-out, and removes it from the server while a token to
-        /// do so is still held.
+        /// Forgets the push token at sign-out and removes it from the server. Sign-out has already
+        /// dropped the session, so the call names the device by its token alone.
         /// </summary>
         public async Task DeleteToken()
         {
             var stored = SettingsService.FirebaseToken;
             SettingsService.FirebaseToken = null;
 
-            if (stored == null || string.IsNullOrEmpty(SettingsService.AuthAccessToken) || CompanyConfiguration == null)
+            if (stored == null || CompanyConfiguration == null)
                 return;
 
             try
             {
                 await DeviceTokenUrl()
                     .WithHeader("identifier", AppIdentifier)
-                    .WithOAuthBearerToken(SettingsService.AuthAccessToken)
                     .SendJsonAsync(System.Net.Http.HttpMethod.Delete, new { token = stored.Token });
             }
             catch (Exception)

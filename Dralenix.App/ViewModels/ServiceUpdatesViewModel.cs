@@ -8,7 +8,7 @@ namespace Dralenix.App.ViewModels
     /// <summary>
     /// One service update (disruption) and the services it affects.
     /// </summary>
-    public class ServiceUpdateViewModel
+    public class ServiceUpdateViewModel : BaseViewModelExtendable
     {
         public ServiceUpdateViewModel(ServiceUpdateItemModel item)
         {

@@ -56,6 +56,8 @@ while ((input = Console.ReadLine()) != null)
             "toggle" => DeviceScreen.Toggle(rest),
             "answer" => DeviceScreen.Answer(rest),
             "back" => DeviceScreen.Back(),
+            // push TITLE | BODY: a push message reaches the phone.
+            "push" => DeviceScreen.Push(rest.Split('|', 2)[0].Trim(), rest.Contains('|') ? rest.Split('|', 2)[1].Trim() : ""),
             _ => throw new InvalidOperationException($"Unknown command '{command}'."),
         });
     }

@@ -70,11 +70,12 @@ namespace Android.App
         public Window Window { get; } = new Window();
 
         /// <summary>
-        /// The stand-in phone has no other apps or settings screens: the request is only logged.
+        /// The stand-in phone has no other apps: the screen shows which one (e.g. the app's settings) was opened.
         /// </summary>
         public void StartActivity(Intent intent)
         {
             Android.Util.Log.Debug("ActivityManager", "START " + (intent.Action ?? intent.Component?.Name));
+            Xamarin.Forms.Platform.Android.DeviceScreen.StartActivity(intent);
         }
 
         protected virtual void OnCreate(Bundle savedInstanceState)

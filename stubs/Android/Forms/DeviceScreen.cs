@@ -33,6 +33,7 @@ namespace Xamarin.Forms.Platform.Android
         static readonly Dictionary<Type, FieldInfo[]> nameFields = new Dictionary<Type, FieldInfo[]>();
         static List<Page> shownPages = new List<Page>();
         static string browser;
+        static string started;
         static int crashesSeen;
 
         /// <summary>
@@ -69,7 +70,11 @@ namespace Xamarin.Forms.Platform.Android
             HttpWatch.Start();
             MainLooper.Instance.Invoke(() =>
             {
+                // A new process: no app yet, until the activity loads it, and no messages subscribed.
+                Application.Current = null;
+                typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic)?.Invoke(null, null);
                 global::Android.App.Application.Context = new global::Android.App.Application(typeof(TActivity).Assembly.GetName().Name);
+                Run(() => global::Firebase.Messaging.FirebaseMessaging.Instance.Start(typeof(TActivity).Assembly));
                 Activity = new TActivity();
                 Activity.PerformCreate(null);
             });
@@ -82,6 +87,14 @@ namespace Xamarin.Forms.Platform.Android
         public static string NewIntent(global::Android.Content.Intent intent) => Command(_ => Activity.PerformNewIntent(intent));
 
         public static string Show() => Settle();
+
+        /// <summary>
+        /// A push message with a notification part (TITLE and BODY) reaches the phone: Firebase hands it to the app's
+        /// messaging service. What the app posts shows as "notification:" lines.
+        /// </summary>
+        public static string Push(string title, string body) => Command(_ => Run(() =>
+            global::Firebase.Messaging.FirebaseMessaging.Instance.Deliver(Activity.GetType().Assembly,
+                new global::Firebase.Messaging.RemoteMessage(new global::Firebase.Messaging.RemoteMessage.Notification(title, body), null))));
 
         /// <summary>
         /// Taps a button, tappable label/image/frame, toolbar item, tab or list row whose text is TEXT (else holds
@@ -176,6 +189,12 @@ namespace Xamarin.Forms.Platform.Android
 
         internal static void OpenBrowser(Uri uri) => browser = uri.ToString();
 
+        /// <summary>
+        /// Another app's screen (e.g. the phone's settings) opened by the app, shown until the next command.
+        /// </summary>
+        internal static void StartActivity(global::Android.Content.Intent intent) =>
+            started = (intent.Action ?? intent.Component?.Name) + (intent.Extras == null ? "" : " " + string.Join(" ", intent.Extras.KeySet().Select(k => $"{k}={intent.Extras.GetString(k)}")));
+
         static void AnswerDialog(string text)
         {
             if (dialogs.Count == 0)
@@ -256,6 +275,7 @@ namespace Xamarin.Forms.Platform.Android
                 crashesSeen = crashes.Count;
             }
             browser = null;
+            started = null;
             MainLooper.Instance.Invoke(() => act(Draw()));
             return Settle();
         }
@@ -388,6 +408,8 @@ namespace Xamarin.Forms.Platform.Android
                     screen.Emit("notification: " + notification);
             if (browser != null)
                 screen.Emit("browser: " + browser);
+            if (started != null)
+                screen.Emit("opened: " + started);
             var pages = UpdateLifecycle();
             if (pages.Count == 0)
                 screen.Emit(Application.Current == null ? "(no app)" : "(no page)");

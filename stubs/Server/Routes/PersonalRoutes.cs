@@ -140,13 +140,25 @@ namespace FenleNor.Server
 
             s.Map("PUT", "/api/v2/notifications/device-token", true, x =>
             {
+                // One phone, one rider: the token moves to whoever signed in on it last.
+                foreach (var other in x.S.Users.Values.Where(u => u != x.User && u.PushToken == x.BS("token")))
+                {
+                    other.PushToken = null;
+                }
                 x.User.PushToken = x.BS("token");
+                x.Log($"Push token for {x.User.Id}: {x.User.PushToken}");
                 return null;
             });
 
-            s.Map("DELETE", "/api/v2/notifications/device-token", true, x =>
+            // The phone removes its token as it signs out, when it holds no session any more: the token names it.
+            s.Map("DELETE", "/api/v2/notifications/device-token", false, x =>
             {
-                x.User.PushToken = null;
+                var token = x.BS("token");
+                foreach (var u in x.S.Users.Values.Where(u => !string.IsNullOrEmpty(token) && u.PushToken == token))
+                {
+                    u.PushToken = null;
+                    x.Log($"Push token removed for {u.Id}: {token}");
+                }
                 return null;
             });
 
