@@ -75,6 +75,8 @@ while ((input = Console.ReadLine()) != null)
             "answer" => DeviceScreen.Answer(rest),
             "back" => DeviceScreen.Back(),
             "location" => Locate(field, value),
+            // push TITLE | BODY: a push message reaches the phone.
+            "push" => DeviceScreen.Push(rest.Split('|', 2)[0].Trim(), rest.Contains('|') ? rest.Split('|', 2)[1].Trim() : ""),
             _ => throw new InvalidOperationException($"Unknown command '{command}'."),
         });
     }

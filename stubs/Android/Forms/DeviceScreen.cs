@@ -69,7 +69,11 @@ namespace Xamarin.Forms.Platform.Android
             HttpWatch.Start();
             MainLooper.Instance.Invoke(() =>
             {
+                // A new process: no app yet, until the activity loads it, and no messages subscribed.
+                Application.Current = null;
+                typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic)?.Invoke(null, null);
                 global::Android.App.Application.Context = new global::Android.App.Application(typeof(TActivity).Assembly.GetName().Name);
+                Run(() => global::Firebase.Messaging.FirebaseMessaging.Instance.Start(typeof(TActivity).Assembly));
                 Activity = new TActivity();
                 Activity.PerformCreate(null);
             });
@@ -82,6 +86,14 @@ namespace Xamarin.Forms.Platform.Android
         public static string NewIntent(global::Android.Content.Intent intent) => Command(_ => Activity.PerformNewIntent(intent));
 
         public static string Show() => Settle();
+
+        /// <summary>
+        /// A push message with a notification part (TITLE and BODY) reaches the phone: Firebase hands it to the app's
+        /// messaging service. What the app posts shows as "notification:" lines.
+        /// </summary>
+        public static string Push(string title, string body) => Command(_ => Run(() =>
+            global::Firebase.Messaging.FirebaseMessaging.Instance.Deliver(Activity.GetType().Assembly,
+                new global::Firebase.Messaging.RemoteMessage(new global::Firebase.Messaging.RemoteMessage.Notification(title, body), null))));
 
         /// <summary>
         /// Taps a button, tappable label/image/frame, toolbar item, tab or list row whose text is TEXT (else holds
