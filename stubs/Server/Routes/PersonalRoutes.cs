@@ -36,7 +36,7 @@ namespace FenleNor.Server
 
             s.Map("POST", "/api/v2/friends", true, x =>
             {
-                var email = x.BS("email")?.Trim();
+                var email = x.BS("emailAddress")?.Trim();
                 if (string.IsNullOrEmpty(email) || !email.Contains('@'))
                 {
                     throw new ApiError(400, "Please enter your friend's e-mail address");
@@ -156,12 +156,33 @@ namespace FenleNor.Server
                 var topic = x.S.Seed.HelpTopics.FirstOrDefault(t => t.Code == code) ?? x.S.Seed.HelpTopics.First(t => t.Code == null);
                 var reference = "SR-" + x.S.Id();
                 x.Log($"Support {reference} to {topic.Team}: {x.BS("enquiryType") ?? code} from {x.BS("firstName")} {x.BS("lastName")} <{x.BS("emailAddress")}> {x.BS("mobileNumber")} (user {x.BS("userId") ?? x.User?.Id}): {x.BS("message")} {x.B("extras")}");
+                if (code == "DeleteAccount" && x.User != null)
+                {
+                    DeleteUser(x, x.User);
+                }
                 return Out.Ok(new { reference }, $"{topic.Reply} Your reference is {reference}.");
             });
         }
 
         static readonly string[] Actions = { "All_Notifications", "Region", "Service", "ServiceLiveMap", "Plan", "Scheduled", "Disruption", "ROI" };
-        static readonly string[] Issues = { "RequestTicket", "BookingRequest", "BookACoach", "BusFeedback", "AdditionalCapacityRequired" };
+        static readonly string[] Issues = { "RequestTicket", "BookingRequest", "BookACoach", "BusFeedback", "AdditionalCapacityRequired", "DeleteAccount" };
+
+        /// <summary>A signed-in rider's deletion request: the account, its sessions, friendships, basket and subscriptions go.</summary>
+        static void DeleteUser(Ctx x, UserRec u)
+        {
+            x.S.Users.Remove(u.Id);
+            foreach (var tokens in new[] { x.S.Access, x.S.Refresh })
+            {
+                foreach (var key in tokens.Where(t => t.Value.UserId == u.Id).Select(t => t.Key).ToList())
+                {
+                    tokens.Remove(key);
+                }
+            }
+            x.S.Friends.RemoveAll(f => f.UserId == u.Id || f.FriendUserId == u.Id);
+            x.S.Carts.Remove(u.Id);
+            x.S.Subs.RemoveAll(sub => sub.UserId == u.Id);
+            x.Log($"Account {u.Id} deleted");
+        }
 
         /// <summary>An enum sent by name or by number (the client's default JSON writes numbers).</summary>
         static string Name(string[] names, string value) =>

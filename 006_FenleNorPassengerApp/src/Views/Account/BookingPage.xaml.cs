@@ -47,12 +47,12 @@ namespace FenleNor.PassengerApp.Views.Account
                 {
                     ((HelpViewModel)BindingContext).Reason = Tuple.Create(HelpIssue.BookingRequest, "Booking Request");
 
-                    // Email, reason, first name and message must be non-empty. Last name and
-                    // mobile number are not checked and may be sent empty.
+                    // Email, reason, first and last name and message must be non-empty. The
+                    // mobile number is not checked and may be sent empty.
                     if (!string.IsNullOrEmpty(ViewModel.Email) &&
                         (ViewModel.Reason != null) &&
                         !string.IsNullOrEmpty(ViewModel.FirstName) &&
-                        !string.IsNullOrEmpty(ViewModel.FirstName) &&
+                        !string.IsNullOrEmpty(ViewModel.LastName) &&
                         !string.IsNullOrEmpty(ViewModel.Message))
                     {
                         // This check still runs even though the email entry has its own validator.

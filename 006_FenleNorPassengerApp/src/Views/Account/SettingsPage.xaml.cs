@@ -128,7 +128,7 @@ namespace FenleNor.PassengerApp.Views.Account
                 // If the stored user's image no longer matches what is shown (for example after
                 // editing details on another page), force a full reload even though the page has
                 // loaded before.
-                if (this.ViewModel.Image != ImagePathHelper.WebImage(App.Current.SettingsService.User.Image))
+                if (this.ViewModel.Image != ImagePathHelper.WebImage(App.Current.SettingsService.User?.Image))
                 {
                     this.firstLoad = true;
                 }
