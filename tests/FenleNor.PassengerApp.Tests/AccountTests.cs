@@ -135,6 +135,7 @@ namespace FenleNor.PassengerApp.Tests
             Assert.Contains("Sam | Walker", phone.Tap("Friends"));
 
             phone.Tap("ADD FRIEND");
+            phone.WaitFor("Their first name");
             phone.Type("Their first name", "Alex");
             phone.Type("Their last name", "Moss");
             phone.Type("Their email address", "alex@passenger.example");
@@ -173,6 +174,7 @@ namespace FenleNor.PassengerApp.Tests
         {
             using var phone = new Phone();
             SignIn(phone);
+            WaitGone("Any additional comments?");
 
             phone.Tap("Yes");
             phone.WaitFor("Any additional comments?");
