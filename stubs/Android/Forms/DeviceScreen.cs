@@ -17,7 +17,8 @@ namespace Xamarin.Forms.Platform.Android
 {
     /// <summary>
     /// The device's screen as text. Every command runs on the device's main thread and returns the screen once the
-    /// app has settled (no work queued, no request in flight and the screen unchanged for 250 ms; at most 15 s).
+    /// app has settled (no work queued, no request in flight, no animation running and the screen unchanged for 250 ms;
+    /// at most 15 s).
     /// A command that finds nothing to act on throws InvalidOperationException; an exception thrown by the app
     /// is a crash: it is kept in <see cref="Crashes"/> and shown on the screen as a "!! crash" line.
     /// </summary>
@@ -298,7 +299,7 @@ namespace Xamarin.Forms.Platform.Android
             long stableSince = 0;
             while (true)
             {
-                var idle = MainLooper.Instance.IsIdle && HttpWatch.InFlight == 0;
+                var idle = MainLooper.Instance.IsIdle && HttpWatch.InFlight == 0 && !AndroidTicker.Running;
                 var text = Render();
                 if (!idle || text != last)
                 {

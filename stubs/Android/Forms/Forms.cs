@@ -184,15 +184,22 @@ namespace Xamarin.Forms.Platform.Android
     {
         Timer timer;
 
+        /// <summary>
+        /// True while an animation runs (the screen is still changing).
+        /// </summary>
+        public static bool Running { get; private set; }
+
         protected override void EnableTimer()
         {
             timer = new Timer(_ => MainLooper.Instance.Post(__ => SendSignals(), null), null, 16, 16);
+            Running = true;
         }
 
         protected override void DisableTimer()
         {
             timer?.Dispose();
             timer = null;
+            Running = false;
         }
     }
 
