@@ -69,6 +69,17 @@ namespace FenleNor.PassengerApp.Tests
         }
 
         [Fact]
+        public void Cart_ClaimingAFreeTicketEmptiesTheBasketFirst()
+        {
+            using var phone = WithInBasket("Single", "Adult");
+            DeviceScreen.Back();
+
+            Assert.Contains("tabs: *PURCHASED*", phone.Tap("Free Trial Ride"));
+            Assert.Contains(phone.Server.Log, l => l.StartsWith("DELETE /api/v2/cart ->"));
+            Assert.Contains(phone.Server.Log, l => l.StartsWith("Order ") && l.EndsWith("1 ticket(s), Free (BH-App)"));
+        }
+
+        [Fact]
         public void Pay_MarkedPaidOnTheHostedPageCreatesTheOrderAndOpensMyTickets()
         {
             using var phone = WithInBasket("Single", "Adult");
