@@ -21,7 +21,7 @@ void Print(string screen)
         Console.WriteLine((line.Contains("SMS to ") ? "sms: " : "email: ") + line);
     logShown = log.Count;
     Console.WriteLine(screen);
-    Console.WriteLine("> commands: show, tap TEXT|N, type FIELD TEXT, pick FIELD ITEM, toggle FIELD, answer TEXT, back, quit");
+    Console.WriteLine("> commands: show, tap TEXT|N, type FIELD TEXT, pick FIELD ITEM, toggle FIELD, answer TEXT, back, location LAT LNG, push TITLE | BODY, link URL, network on|off, quit");
 }
 
 // network off | network on: the phone's network, then the screen again.
