@@ -1,23 +1,20 @@
 using System.Collections;
-using System.Collections.Specialized;
 using Xamarin.Forms;
 
 namespace Dralenix.App.Controls
 {
     /// <summary>
     /// A FlexLayout that makes one child per item of <see cref="ItemsSource"/>, from
-    /// <see cref="ItemTemplate"/> or <see cref="ItemTemplateSelector"/>, and follows changes of the list.
+    /// <see cref="ItemTemplate"/> or <see cref="ItemTemplateSelector"/>, and follows changes of the list
+    /// (Xamarin.Forms' bindable layout on this layout).
     /// </summary>
     public class ExtendedFlexLayout : FlexLayout
     {
-        public static readonly BindableProperty ItemsSourceProperty =
-            BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(ExtendedFlexLayout), null, propertyChanged: OnItemsSourceChanged);
+        public static readonly BindableProperty ItemsSourceProperty = BindableLayout.ItemsSourceProperty;
 
-        public static readonly BindableProperty ItemTemplateProperty =
-            BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ExtendedFlexLayout), null, propertyChanged: OnTemplateChanged);
+        public static readonly BindableProperty ItemTemplateProperty = BindableLayout.ItemTemplateProperty;
 
-        public static readonly BindableProperty ItemTemplateSelectorProperty =
-            BindableProperty.Create(nameof(ItemTemplateSelector), typeof(DataTemplateSelector), typeof(ExtendedFlexLayout), null, propertyChanged: OnTemplateChanged);
+        public static readonly BindableProperty ItemTemplateSelectorProperty = BindableLayout.ItemTemplateSelectorProperty;
 
         public IEnumerable ItemsSource
         {
@@ -35,44 +32,6 @@ namespace Dralenix.App.Controls
         {
             get => (DataTemplateSelector)GetValue(ItemTemplateSelectorProperty);
             set => SetValue(ItemTemplateSelectorProperty, value);
-        }
-
-        private static void OnItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)
-        {
-            var layout = (ExtendedFlexLayout)bindable;
-            if (oldValue is INotifyCollectionChanged oldList)
-            {
-                oldList.CollectionChanged -= layout.ItemsSource_CollectionChanged;
-            }
-            if (newValue is INotifyCollectionChanged newList)
-            {
-                newList.CollectionChanged += layout.ItemsSource_CollectionChanged;
-            }
-            layout.Populate();
-        }
-
-        private static void OnTemplateChanged(BindableObject bindable, object oldValue, object newValue)
-        {
-            ((ExtendedFlexLayout)bindable).Populate();
-        }
-
-        private void ItemsSource_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            Device.BeginInvokeOnMainThread(Populate);
-        }
-
-        private void Populate()
-        {
-            Children.Clear();
-            if (ItemsSource == null || (ItemTemplate == null && ItemTemplateSelector == null))
-            {
-                return;
-            }
-
-            foreach (var item in ItemsSource)
-            {
-                Children.Add(ItemViewFactory.Create(item, ItemTemplate, ItemTemplateSelector, this));
-            }
         }
     }
 }

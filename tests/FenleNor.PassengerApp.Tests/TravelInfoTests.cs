@@ -147,7 +147,8 @@ namespace FenleNor.PassengerApp.Tests
             var update = phone.Tap("Milford carnival");
 
             Assert.DoesNotContain("Marchwood roadworks", list);
-            Assert.DoesNotContain("1. ", update);
+            Assert.Contains("1. Milford carnival", list);
+            Assert.DoesNotContain("1. Milford carnival", update);
             Assert.Contains("Milford carnival", update);
             Assert.Contains("Sunday", update);
         }
