@@ -71,7 +71,7 @@ while ((input = Console.ReadLine()) != null)
             // link URL: a link tapped outside the app (e.g. in an e-mail), delivered to the activity as Android does.
             "link" => DeviceScreen.NewIntent(new Android.Content.Intent("android.intent.action.VIEW").PutExtra("link", rest)),
             "network" => SetNetwork(rest == "on"),
-            "toggle" => DeviceScreen.Toggle(rest),
+            "toggle" => DeviceScreen.Toggle(rest.Trim('"')),
             "answer" => DeviceScreen.Answer(rest),
             "back" => DeviceScreen.Back(),
             "location" => Locate(field, value),
