@@ -29,10 +29,15 @@ namespace Dralenix.App.ViewModels.Booking
         /// </summary>
         public string DepartureDate { get; set; }
 
+        string _Status;
         /// <summary>
-        /// The booking status by name, e.g. "CONFIRMED".
+        /// The booking status as the views read it: "CONFIRMED" is kept as "Confirmed".
         /// </summary>
-        public string Status { get; set; }
+        public string Status
+        {
+            get => _Status;
+            set => _Status = string.IsNullOrEmpty(value) ? value : value.Substring(0, 1).ToUpperInvariant() + value.Substring(1).ToLowerInvariant();
+        }
 
         /// <summary>
         /// "Outbound" or "Inbound".

@@ -542,7 +542,8 @@ namespace Xamarin.Forms.Platform.Android
                 case ImageButton imageButton:
                     var imageName = name ?? ImageName(imageButton.Source);
                     screen.Emit($"[image {imageName}]");
-                    screen.Add("tap", imageButton, imageButton.SendClicked, imageName);
+                    // An icon button is also found by the label before it (e.g. a section heading's toggle).
+                    screen.Add("tap", imageButton, imageButton.SendClicked, imageName, screen.LastLabel);
                     return;
                 case InputView input when input is Entry || input is Editor || input is SearchBar:
                     var placeholder = (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder ?? (input as SearchBar)?.Placeholder;

@@ -56,7 +56,7 @@ namespace Dralenix.App.Services.Models.ApiV2.Response
     {
         public int Id { get; set; }
         public string Name { get; set; }
-        public TicketFareItemModel Fare { get; set; }
+        public string Fare { get; set; }
         public int MaximumPassengers { get; set; }
     }
 
