@@ -161,8 +161,8 @@ namespace FenleNor.PassengerApp.ViewModels
         }
 
         /// <summary>
-        /// Does nothing until every passenger on the current leg has a ticket. IsLoading is set
-        /// here and never cleared in this method.
+        /// Does nothing until every passenger on the current leg has a ticket. IsLoading is cleared
+        /// once the next page is shown, so the page is usable again after going back.
         /// </summary>
         private async Task ConfirmCommandAsync(bool isRequestNow = false)
         {
@@ -181,6 +181,8 @@ namespace FenleNor.PassengerApp.ViewModels
             {
                 await App.Current.MainPage.Navigation.PushAsync(new BookingSummaryToConfirmPage(Items));
             }
+
+            IsLoading = false;
         }
 
         public async Task GetTicketsCommandAsync()

@@ -164,8 +164,7 @@ namespace FenleNor.PassengerApp.ViewModels
 		
 		/// <summary>
 		/// Outbound constructor. The return-leg stops, service and passenger count are kept only to
-		/// build the return screen after a time is picked. HoursBeforeBooking stays 0 here, so that
-		/// return screen gets 0.
+		/// build the return screen after a time is picked, which gets the same HoursBeforeBooking.
 		/// </summary>
 		public SelectDepartureTimeViewModel(
 			BookingConfigResponseModel config, 
@@ -187,6 +186,8 @@ namespace FenleNor.PassengerApp.ViewModels
 			// Must run before Date is set, because the Date setter reads _canRequest and the fetch
 			// filters on _EarliestBookableTime.
 			SetRequestToday(outboundDate, canRequest, hoursBeforeBooking);
+
+			HoursBeforeBooking = hoursBeforeBooking;
 
 			MinimumDate = outboundDate;
 			MaximumDate = DateTime.Now.AddMonths(3);

@@ -484,6 +484,12 @@ namespace Xamarin.Forms.Platform.Android
         static string ItemText(MenuItem item) => !string.IsNullOrEmpty(item.Text) || !(item.IconImageSource is FontImageSource font) ? item.Text
             : Application.Current.Resources.MergedDictionaries.SelectMany(d => d).FirstOrDefault(kv => kv.Key.StartsWith("fa-") && Equals(kv.Value, font.Glyph)).Key?.Substring(3);
 
+        /// <summary>
+        /// An icon font glyph's name (its "fa-" key), or null.
+        /// </summary>
+        static string IconName(ImageSource source) => source is FontImageSource font
+            ? Application.Current.Resources.MergedDictionaries.SelectMany(d => d).FirstOrDefault(kv => kv.Key.StartsWith("fa-") && Equals(kv.Value, font.Glyph)).Key?.Substring(3) : null;
+
         static string LabelText(Label label) => label.FormattedText != null ? label.FormattedText.ToString() : label.Text;
 
         /// <summary>
@@ -540,10 +546,10 @@ namespace Xamarin.Forms.Platform.Android
                     screen.Add("tap", button, button.SendClicked, button.Text);
                     return;
                 case ImageButton imageButton:
-                    var imageName = name ?? ImageName(imageButton.Source);
+                    var imageName = name ?? IconName(imageButton.Source) ?? ImageName(imageButton.Source);
                     screen.Emit($"[image {imageName}]");
-                    // An icon button is also found by the label before it (e.g. a section heading's toggle).
-                    screen.Add("tap", imageButton, imageButton.SendClicked, imageName, screen.LastLabel);
+                    // An icon button is also found by its glyph and by the label before it (e.g. a section heading's toggle).
+                    screen.Add("tap", imageButton, imageButton.SendClicked, imageName, ImageName(imageButton.Source), screen.LastLabel);
                     return;
                 case InputView input when input is Entry || input is Editor || input is SearchBar:
                     var placeholder = (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder ?? (input as SearchBar)?.Placeholder;

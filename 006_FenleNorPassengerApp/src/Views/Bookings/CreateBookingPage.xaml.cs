@@ -121,9 +121,8 @@ namespace FenleNor.PassengerApp.Views.Bookings {
 		}
 
 		void ResetClicked(object sender, EventArgs e) {
-			// Reset swaps in a new view model without the initial service or Config, so
-			// Config-bound fields lose their values.
-			BindingContext = new CreateBookingViewModel();
+			// Reset swaps in a new view model without the initial service; the Config is kept.
+			BindingContext = new CreateBookingViewModel { Config = ViewModel.Config };
 		}
 	}
 }
