@@ -21,7 +21,7 @@ void Print(string screen)
         Console.WriteLine((line.Contains("SMS to ") ? "sms: " : "email: ") + line);
     logShown = log.Count;
     Console.WriteLine(screen);
-    Console.WriteLine("> commands: show, tap TEXT|N, type FIELD TEXT, pick FIELD ITEM, toggle FIELD, answer TEXT, back, location LAT LNG, push TITLE | BODY, link URL, network on|off, quit");
+    Console.WriteLine("> commands: show, tap TEXT|N, type FIELD TEXT, pick FIELD ITEM, toggle FIELD, answer TEXT, back, refresh, location LAT LNG, push TITLE | BODY, link URL, network on|off, quit");
 }
 
 // network off | network on: the phone's network, then the screen again.
@@ -74,6 +74,7 @@ while ((input = Console.ReadLine()) != null)
             "toggle" => DeviceScreen.Toggle(rest.Trim('"')),
             "answer" => DeviceScreen.Answer(rest),
             "back" => DeviceScreen.Back(),
+            "refresh" => DeviceScreen.Refresh(),
             "location" => Locate(field, value),
             // push TITLE | BODY: a push message reaches the phone.
             "push" => DeviceScreen.Push(rest.Split('|', 2)[0].Trim(), rest.Contains('|') ? rest.Split('|', 2)[1].Trim() : ""),

@@ -155,6 +155,16 @@ namespace FenleNor.PassengerApp.Tests
             Assert.Contains($"| {Tomorrow:ddd dd MMM yyyy} | OUT | 08:30 | Lyndhurst Car Park | Lyndhurst, Stop A | 09:00 | Lymington Town Station | Lymington, Stop D | [CANCEL] | [VIEW]", screen);
             Assert.Equal(1, Booked(phone));
 
+            // VIEW opens the booked journey: the booking, its stops and the route on the map.
+            phone.Tap("VIEW");
+            screen = phone.WaitFor("4. Lymington Town Station");
+            Assert.Contains("[Your booking ", screen);
+            Assert.Contains("Ref: ", screen);
+            Assert.Contains("1. Lyndhurst Car Park", screen);
+            Assert.Contains("map: 1 route lines", screen);
+            DeviceScreen.Back();
+            phone.WaitFor("Scheduled bookings");
+
             phone.Tap("CANCEL");
             phone.WaitFor("Are you sure you want to cancel this booking?");
             phone.Tap("YES");

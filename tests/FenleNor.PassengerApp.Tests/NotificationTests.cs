@@ -12,7 +12,7 @@ namespace FenleNor.PassengerApp.Tests
         /// Signs the seeded rider in with the texted code, picks Coastal Commuter and accepts the offers to
         /// subscribe to its service updates; ends on the home page.
         /// </summary>
-        static Phone SignIn()
+        internal static Phone SignIn()
         {
             var phone = new Phone();
             phone.Tap("Login");

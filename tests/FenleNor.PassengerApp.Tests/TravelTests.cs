@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
 using Dralenix.App.Controls;
+using FenleNor.PassengerApp.ViewModels;
 using FenleNor.PassengerApp.Views.Travel;
 using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
@@ -40,6 +41,26 @@ namespace FenleNor.PassengerApp.Tests
             Assert.DoesNotContain("Towards Milford on Sea Green", screen);
             screen = phone.Type("Enter a bus service name or number...", "c3");
             Assert.Contains("Towards Milford on Sea Green", screen);
+        }
+
+        [Fact]
+        public void Bell_SubscribesASignedInRiderToTheService_AndPullToRefreshKeepsIt()
+        {
+            using var phone = NotificationTests.SignIn();
+            phone.Tap("Services");
+            phone.WaitFor("[bell]");
+
+            phone.Tap("bell");
+            Assert.Contains("POST /api/v2/notifications/subscriptions -> 204", phone.Server.Log);
+            var fetches = phone.Server.Log.Count(l => l.StartsWith("GET /api/v2/regions/3/services"));
+            DeviceScreen.Refresh();
+            Assert.True(phone.Server.Log.Count(l => l.StartsWith("GET /api/v2/regions/3/services")) > fetches);
+            // The rebuilt list shows the saved subscription again.
+            Assert.True(((BusServicesViewModel)DeviceScreen.CurrentPage.BindingContext).Items.Single().IsSubscribed);
+
+            phone.Tap("bell");
+            Assert.Contains("DELETE /api/v2/notifications/subscriptions?key=C3&type=ServiceLiveMap -> 204", phone.Server.Log);
+            Assert.False(((BusServicesViewModel)DeviceScreen.CurrentPage.BindingContext).Items.Single().IsSubscribed);
         }
 
         [Fact]

@@ -130,6 +130,11 @@ namespace Xamarin.Forms.Platform.Android
         public static string Toggle(string field) => Command(screen => Run(Find(screen, field, "toggle").Tap));
 
         /// <summary>
+        /// Pulls down the page's refreshable list as a finger does: it shows refreshing and runs its command.
+        /// </summary>
+        public static string Refresh() => Command(screen => Run(Find(screen, "refresh", "refresh").Tap));
+
+        /// <summary>
         /// Answers the alert or action sheet shown with the button TEXT.
         /// </summary>
         public static string Answer(string text) => Command(_ => AnswerDialog(text));
@@ -629,8 +634,12 @@ namespace Xamarin.Forms.Platform.Android
                     foreach (var child in layout.Children.OfType<View>())
                         DrawRow(screen, child, child, () => TapInside(child));
                     return;
+                case RefreshView refresh:
+                    screen.Add("refresh", refresh, () => refresh.IsRefreshing = true, "refresh");
+                    break;
                 case View view when Taps(view).Any():
-                    var inner = InnerText(view);
+                    // A tappable icon alone (e.g. a bell) shows its icon's name.
+                    var inner = (view as Image)?.Source is FontImageSource ? IconName(((Image)view).Source) : InnerText(view);
                     screen.Add("tap", view, () => Taps(view).First().SendTapped(view), inner, name);
                     if (!HasControls(view))
                     {
