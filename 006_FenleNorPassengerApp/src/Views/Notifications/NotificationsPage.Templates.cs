@@ -46,27 +46,16 @@ namespace FenleNor.PassengerApp.Views.Notifications
         object LoadRegionUpdateTemplate() => CreateMessageCell("ic_service_update_48_colour", "Details.ServiceUpdate", "Title", "Description", null, null);
 
         /// <summary>
-        /// The common row: the humanized date at the top right, an icon, and a title over a text.
-        /// The text column binds to <paramref name="contextPath"/>; each line shows the bound path
-        /// when one is given and the fixed text otherwise.
+        /// The common row of <see cref="CreateNotificationCell"/> with a text under its title. The text
+        /// column binds to <paramref name="contextPath"/>; each line shows the bound path when one is
+        /// given and the fixed text otherwise.
         /// </summary>
         ViewCell CreateMessageCell(string icon, string contextPath, string titlePath, string textPath, string title, string text)
         {
-            var dateLabel = new Label
-            {
-                Margin = new Thickness(0, 0, 0, -10),
-                VerticalOptions = LayoutOptions.Start,
-                HorizontalOptions = LayoutOptions.End,
-                HorizontalTextAlignment = TextAlignment.End,
-                StyleClass = new List<string> { "Small", "Muted", "NoWrap" }
-            };
-            dateLabel.SetBinding(Label.TextProperty, new Binding("Date", converter: FindHumanizeConverter()));
-
-            var titleLabel = new Label
-            {
-                Text = title,
-                StyleClass = new List<string> { "ListTitle" }
-            };
+            var cell = CreateNotificationCell(icon, title);
+            // The cell's view holds the date, then the row of icon, text column and spacer.
+            var textStack = (StackLayout)((StackLayout)((StackLayout)cell.View).Children[1]).Children[1];
+            var titleLabel = (Label)textStack.Children[0];
             var textLabel = new Label
             {
                 Text = text,
@@ -74,6 +63,7 @@ namespace FenleNor.PassengerApp.Views.Notifications
                 MaxLines = 2,
                 LineBreakMode = LineBreakMode.TailTruncation
             };
+            textStack.Children.Add(textLabel);
             if (titlePath != null)
             {
                 titleLabel.SetBinding(Label.TextProperty, titlePath);
@@ -82,49 +72,8 @@ namespace FenleNor.PassengerApp.Views.Notifications
             {
                 textLabel.SetBinding(Label.TextProperty, textPath);
             }
-
-            var textStack = new StackLayout
-            {
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                VerticalOptions = LayoutOptions.Center,
-                Spacing = 2,
-                Children = { titleLabel, textLabel }
-            };
             textStack.SetBinding(BindableObject.BindingContextProperty, contextPath);
-
-            var row = new StackLayout
-            {
-                Orientation = StackOrientation.Horizontal,
-                Spacing = 15,
-                Children =
-                {
-                    new Image
-                    {
-                        Source = icon,
-                        WidthRequest = 48,
-                        HeightRequest = 48,
-                        VerticalOptions = LayoutOptions.Center,
-                        HorizontalOptions = LayoutOptions.Start
-                    },
-                    textStack,
-                    new BoxView
-                    {
-                        BackgroundColor = Color.Transparent,
-                        WidthRequest = 75
-                    }
-                }
-            };
-
-            return new ViewCell
-            {
-                View = new StackLayout
-                {
-                    BackgroundColor = Color.White,
-                    Padding = new Thickness(15),
-                    Spacing = 0,
-                    Children = { dateLabel, row }
-                }
-            };
+            return cell;
         }
     }
 }
