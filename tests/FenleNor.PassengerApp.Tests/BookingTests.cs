@@ -26,13 +26,7 @@ namespace FenleNor.PassengerApp.Tests
         static Phone MyBookings()
         {
             var phone = new Phone();
-            phone.Tap("Login");
-            phone.Type("Mobile number", "07700900001");
-            DeviceScreen.Toggle("Phone number");
-            phone.Tap("Next");
-            var sms = phone.Server.Log.Last(l => l.StartsWith("SMS to 07700900001: "));
-            phone.Type("Code", sms.Substring(sms.LastIndexOf(' ') + 1));
-            phone.Tap("Next");
+            phone.SignInWithCode();
             var screen = phone.Tap("Forest Commuter");
             while (screen.Contains("*** alert: Service Updates"))
             {

@@ -15,12 +15,7 @@ namespace FenleNor.PassengerApp.Tests
         internal static Phone SignIn()
         {
             var phone = new Phone();
-            phone.Tap("Login");
-            phone.Type("Mobile number", "07700900001");
-            DeviceScreen.Toggle("Phone number");
-            phone.Tap("Next");
-            phone.Type("Code", phone.Server.Log.Last(l => l.StartsWith("SMS to 07700900001: ")).Split(' ').Last());
-            phone.Tap("Next");
+            phone.SignInWithCode();
             var screen = phone.Tap("Coastal Commuter");
             while (screen.Contains("*** alert: Service Updates"))
                 screen = DeviceScreen.Answer("Yes");

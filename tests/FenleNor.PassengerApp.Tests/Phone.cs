@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using FenleNor.PassengerApp.Droid;
 using FenleNor.Server;
 using Xamarin.Forms.Platform.Android;
@@ -34,6 +35,20 @@ namespace FenleNor.PassengerApp.Tests
         public string Type(string field, string text) => Screen = DeviceScreen.Type(field, text);
 
         public string WaitFor(string text) => Screen = DeviceScreen.WaitFor(text);
+
+        /// <summary>
+        /// Signs in from the landing page with the mobile NUMBER and the code the server texted to it; returns the
+        /// screen that follows (the regions).
+        /// </summary>
+        public string SignInWithCode(string number = "07700900001")
+        {
+            Tap("Login");
+            Type("Mobile number", number);
+            DeviceScreen.Toggle("Phone number");
+            Tap("Next");
+            Type("Code", Server.Log.Last(l => l.StartsWith($"SMS to {number}: ")).Split(": ")[1]);
+            return Tap("Next");
+        }
 
         /// <summary>
         /// Opens a page that no route of the app reaches, as the test's own step.

@@ -228,13 +228,7 @@ namespace FenleNor.PassengerApp.Tests
         /// </summary>
         static void SignIn(Phone phone, string number)
         {
-            phone.Tap("Login");
-            phone.Type("Mobile number", number);
-            DeviceScreen.Toggle("Phone number");
-            phone.Tap("Next");
-            var code = phone.Server.Log.Last(l => l.StartsWith($"SMS to {number}: ")).Split(": ")[1];
-            phone.Type("Code", code);
-            phone.Tap("Next");
+            phone.SignInWithCode(number);
             phone.WaitFor("Choose your ride");
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -19,13 +18,7 @@ namespace FenleNor.PassengerApp.Tests
         /// </summary>
         static void SignIn(Phone phone)
         {
-            phone.Tap("Login");
-            phone.Type("Mobile number", "07700900001");
-            DeviceScreen.Toggle("Phone number");
-            phone.Tap("Next");
-            var sms = phone.Server.Log.Last(l => l.StartsWith("SMS to 07700900001: "));
-            phone.Type("Code", Regex.Match(sms, @"\d+$").Value);
-            phone.Tap("Next");
+            phone.SignInWithCode();
             DeclineServiceUpdates(phone.Tap("Coastal Commuter"));
             phone.WaitFor("Welcome to Coastal Commuter");
         }

@@ -17,7 +17,7 @@ namespace FenleNor.PassengerApp.Tests
     /// </summary>
     public class TravelTests
     {
-        static Phone Home(string region)
+        internal static Phone Home(string region)
         {
             var phone = new Phone();
             phone.Tap("Skip");

@@ -18,15 +18,6 @@ namespace FenleNor.PassengerApp.Tests
     /// </summary>
     public class VehiclesTests
     {
-        static Phone Home(string region)
-        {
-            var phone = new Phone();
-            phone.Tap("Skip");
-            phone.Tap(region);
-            phone.WaitFor("Services");
-            return phone;
-        }
-
         /// <summary>
         /// Where the server says the bus is now (its latitude, longitude and direction).
         /// </summary>
@@ -52,7 +43,7 @@ namespace FenleNor.PassengerApp.Tests
         [Fact]
         public void Vehicles_ListTheRegionsVehicles_AndTappingOneShowsItsStatus()
         {
-            using var phone = Home("Coastal Commuter");
+            using var phone = TravelTests.Home("Coastal Commuter");
 
             phone.Tap("Vehicle status");
             var screen = phone.WaitFor("FC401");
@@ -70,7 +61,7 @@ namespace FenleNor.PassengerApp.Tests
         [Fact]
         public void BusTracker_ShowsTheServicesBusWhereTheServerHasIt_AndTheRefreshMovesIt()
         {
-            using var phone = Home("Coastal Commuter");
+            using var phone = TravelTests.Home("Coastal Commuter");
             phone.Tap("Services");
             phone.WaitFor("Milford on Sea Green 3 stops");
 
@@ -105,7 +96,7 @@ namespace FenleNor.PassengerApp.Tests
         [Fact]
         public void VehicleTimingStatus_ShowsTheServersTiming_AndNoLiveTimesForAnUnknownVehicle()
         {
-            using var phone = Home("Coastal Commuter");
+            using var phone = TravelTests.Home("Coastal Commuter");
 
             VehicleTimingStatusComponent component = null;
             phone.Open(() => new ContentPage { Content = component = new VehicleTimingStatusComponent { VehicleRef = "FC401" } });
@@ -120,7 +111,7 @@ namespace FenleNor.PassengerApp.Tests
         [Fact]
         public void MapRenderer_DrawsTheRouteAndThePinsOnTheGoogleMap()
         {
-            using var phone = Home("Harbour Commuter");
+            using var phone = TravelTests.Home("Harbour Commuter");
             phone.Tap("Services");
             var screen = phone.WaitFor("busstop_16_primary");
 
@@ -143,7 +134,7 @@ namespace FenleNor.PassengerApp.Tests
         [Fact]
         public void LiveBuses_OnlyTheBusesGoingThePagesWayAreDrawn()
         {
-            using var phone = Home("Coastal Commuter");
+            using var phone = TravelTests.Home("Coastal Commuter");
             phone.Tap("Services");
             phone.WaitFor("Milford on Sea Green 3 stops");
 
