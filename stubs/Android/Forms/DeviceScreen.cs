@@ -639,7 +639,7 @@ namespace Xamarin.Forms.Platform.Android
                     break;
                 case View view when Taps(view).Any():
                     // A tappable icon alone (e.g. a bell) shows its icon's name.
-                    var inner = (view as Image)?.Source is FontImageSource ? IconName(((Image)view).Source) : InnerText(view);
+                    var inner = view is Image icon && icon.Source is FontImageSource ? IconName(icon.Source) : InnerText(view);
                     screen.Add("tap", view, () => Taps(view).First().SendTapped(view), inner, name);
                     if (!HasControls(view))
                     {
