@@ -1,6 +1,8 @@
 // Stands in for Xamarin.Essentials.AppInfo: what the device knows of the installed app.
 using System;
+using System.IO;
 using System.Reflection;
+using System.Xml.Linq;
 
 namespace Xamarin.Essentials
 {
@@ -28,20 +30,20 @@ namespace Xamarin.Essentials
         }
 
         /// <summary>
-        /// Major.minor.build of the app's assembly version.
+        /// android:versionName of the installed app's manifest.
         /// </summary>
         public static string VersionString
         {
-            get => versionString ?? AppAssembly.GetName().Version.ToString(3);
+            get => versionString ?? Manifest("versionName");
             set => versionString = value;
         }
 
         /// <summary>
-        /// The revision part of the app's assembly version.
+        /// android:versionCode of the installed app's manifest.
         /// </summary>
         public static string BuildString
         {
-            get => buildString ?? AppAssembly.GetName().Version.Revision.ToString();
+            get => buildString ?? Manifest("versionCode");
             set => buildString = value;
         }
 
@@ -52,6 +54,12 @@ namespace Xamarin.Essentials
         {
             Console.WriteLine("Settings: " + PackageName);
         }
+
+        /// <summary>
+        /// An attribute of the AndroidManifest.xml installed with the app (in AppContext.BaseDirectory), as Android reads it.
+        /// </summary>
+        static string Manifest(string attribute) =>
+            (string)XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")).Root.Attribute(XName.Get(attribute, "http://schemas.android.com/apk/res/android"));
 
         static Assembly AppAssembly => Xamarin.Forms.Application.Current?.GetType().Assembly ?? Assembly.GetEntryAssembly() ?? typeof(AppInfo).Assembly;
     }

@@ -21,8 +21,10 @@ void Print(string screen)
         Console.WriteLine((line.Contains("SMS to ") ? "sms: " : "email: ") + line);
     logShown = log.Count;
     Console.WriteLine(screen);
-    Console.WriteLine("> commands: show, tap TEXT|N, type FIELD TEXT, pick FIELD ITEM, toggle FIELD, answer TEXT, back, refresh, location LAT LNG, push TITLE | BODY, link URL, network on|off, quit");
+    Prompt();
 }
+
+void Prompt() => Console.WriteLine("> commands: show, tap TEXT|N, type FIELD TEXT, pick FIELD ITEM, toggle FIELD, answer TEXT, back, refresh, location LAT LNG, push TITLE | BODY, link URL, network on|off, quit");
 
 // network off | network on: the phone's network, then the screen again.
 string SetNetwork(bool on)
@@ -84,6 +86,7 @@ while ((input = Console.ReadLine()) != null)
     catch (Exception ex)
     {
         Console.WriteLine("? " + ex.Message);
+        Prompt();
     }
 }
 

@@ -146,7 +146,7 @@ namespace FenleNor.Server
     public sealed class ServiceUpdate { public string Region, Title, SubTitle, Description; public List<string> AffectedServices = new(); public int HoursAgo; }
     public sealed class RailRun { public string Station, Origin, Destination, Via, Platform, From, To; public int Every, Dwell, Late; public bool Terminates, Starts; }
     public sealed class Place { public string Id, Name, Address; public double Lat, Lng; }
-    public sealed class NoteSeed { public string UserId, Type, Event, Subject, Message, LineName, StopName; public int HoursAgo, FareId; public ServiceUpdate ServiceUpdate; }
+    public sealed class NoteSeed { public string UserId, Type, Event, Subject, Message, LineName, StopName, FirstName; public int HoursAgo, FareId; public ServiceUpdate ServiceUpdate; }
     public sealed class OwnedSeed { public string UserId, Code, Status; public int FareId, ProductId; }
     public sealed class FriendSeed { public string UserId, FriendUserId; }
 
@@ -243,7 +243,7 @@ namespace FenleNor.Server
                 Notes.Add(new Note
                 {
                     UserId = n.UserId, Type = n.Type, Event = n.Event, Subject = n.Subject, Message = n.Message, LineName = n.LineName,
-                    StopName = n.StopName, FareId = n.FareId == 0 ? null : n.FareId, ServiceUpdate = n.ServiceUpdate, Date = Loaded.AddHours(-n.HoursAgo)
+                    StopName = n.StopName, FirstName = n.FirstName, FareId = n.FareId == 0 ? null : n.FareId, ServiceUpdate = n.ServiceUpdate, Date = Loaded.AddHours(-n.HoursAgo)
                 });
             }
             foreach (var t in seed.OwnedTickets)

@@ -135,6 +135,14 @@ namespace FenleNor.PassengerApp.Tests
             Assert.Contains("\"StudentNumber\":\"S1234\"", saved);
             Assert.Contains("\"Terms\":{\"Accepted\":true}", saved);
             Assert.Contains("\"Number\":\"BA123\"", saved);
+
+            // The new rider gave no phone number and still reaches Support.
+            phone.WaitFor(" Support]");
+            phone.Tap("Support");
+            DeviceScreen.Pick("Issue", "Bus feedback");
+            phone.Type("Details of the problem", "No phone here");
+            phone.Tap("SEND MESSAGE");
+            phone.WaitFor("Your message has been sent.");
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Linq;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
 
@@ -35,6 +36,10 @@ namespace FenleNor.PassengerApp.Tests
             phone.Tap("ACTIVATE");
             return phone.WaitFor("Ticket ID: DAYROBIN01");
         }
+
+        static bool ShowsImage(Element element, string address) =>
+            element is Image image && image.IsVisible && (image.Source as UriImageSource)?.Uri.ToString().Contains(address) == true
+            || ((IElementController)element).LogicalChildren.Any(child => ShowsImage(child, address));
 
         [Fact]
         public void MyTickets_ShowsTheRidersOwnCardsInTabs()
@@ -77,9 +82,18 @@ namespace FenleNor.PassengerApp.Tests
         }
 
         [Fact]
-        public void OpenTicket_ShowsTheLiveTicketAndBlocksContactlessPaymentWhileShown()
+        public void OpenTicket_ShowsTheLiveTicketWithTheRidersPhotoAndBlocksContactlessPaymentWhileShown()
         {
-            using var phone = SignedInAt("My tickets");
+            using var phone = SignedInAt("Account");
+            phone.Tap("Your details");
+            phone.Tap("Change photo");
+            DeviceScreen.Answer("Choose a photo");
+            phone.Tap("USE THIS PHOTO");
+            phone.WaitFor("images/users/u-robin.jpg");
+            DeviceScreen.Back();
+            phone.Tap("Home");
+            DeviceScreen.Answer("No");
+            phone.Tap("My tickets");
             Activate(phone);
             phone.Tap("Close");
             phone.WaitFor("[OPEN TICKET]");
@@ -90,6 +104,7 @@ namespace FenleNor.PassengerApp.Tests
             Assert.Contains(Blocked, screen);
             Assert.Contains("Ticket ID: DAYROBIN01", screen);
             Assert.Contains("New code in", screen);
+            Assert.True(ShowsImage(DeviceScreen.CurrentPage, "images/users/u-robin.jpg"));
             screen = phone.Tap("Close");
             Assert.Contains("# PURCHASED", screen);
             Assert.DoesNotContain(Blocked, screen);

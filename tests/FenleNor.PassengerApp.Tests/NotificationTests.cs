@@ -12,10 +12,10 @@ namespace FenleNor.PassengerApp.Tests
         /// Signs the seeded rider in with the texted code, picks Coastal Commuter and accepts the offers to
         /// subscribe to its service updates; ends on the home page.
         /// </summary>
-        internal static Phone SignIn()
+        internal static Phone SignIn(string number = "07700900001")
         {
             var phone = new Phone();
-            phone.SignInWithCode();
+            phone.SignInWithCode(number);
             var screen = phone.Tap("Coastal Commuter");
             while (screen.Contains("*** alert: Service Updates"))
                 screen = DeviceScreen.Answer("Yes");
@@ -41,13 +41,26 @@ namespace FenleNor.PassengerApp.Tests
             Assert.Contains("Marchwood roadworks", list);
             Assert.Contains("Your M-ticket is about to expire", list);
             Assert.Contains("Coastal Commuter extended", list);
-            Assert.Contains("(NotificationDetailPage)", phone.Tap("Coastal Commuter extended"));
+            var detail = phone.Tap("Coastal Commuter extended");
+            Assert.Contains("(NotificationDetailPage)", detail);
+            Assert.Contains("(web page Coastal Commuter now serves Barton on Sea.)", detail);
             DeviceScreen.Back();
             var update = phone.Tap("C3 timetable change");
             Assert.Contains("(ServiceUpdatePage)", update);
             Assert.Contains("From Monday", update);
+            Assert.Contains("(web page Evening C3 journeys leave Lymington 10 minutes later.)", update);
             DeviceScreen.Back();
             Assert.Contains("Day Rider (Adult)", phone.Tap("M-ticket"));
+        }
+
+        [Fact]
+        public void Notifications_ABusScanShowsTheRiderItNamesInItsOwnCell()
+        {
+            using var phone = SignIn("07700900002");
+
+            var list = phone.Tap("Notifications");
+
+            Assert.Contains("Sam has scanned on at Marchwood Village", list);
         }
 
         [Fact]

@@ -63,6 +63,18 @@ namespace FenleNor.PassengerApp.Tests
         }
 
         [Fact]
+        public void Cart_TheWarningOfALineOverItsLimitGoesWithTheLine()
+        {
+            using var phone = WithInBasket("Day Rider", "Group of 4");
+
+            Assert.Contains("Only 2 of Day Rider can be bought at once", DeviceScreen.Pick("Quantity", "3"));
+
+            Assert.DoesNotContain("Only 2 of Day Rider", phone.Tap("DELETE"));
+            Assert.DoesNotContain("Only 2 of Day Rider", DeviceScreen.Back());
+            Assert.DoesNotContain("Only 2 of Day Rider", phone.Tap("Cart"));
+        }
+
+        [Fact]
         public void Cart_ClaimingAFreeTicketEmptiesTheBasketFirst()
         {
             using var phone = WithInBasket("Single", "Adult");
@@ -126,7 +138,7 @@ namespace FenleNor.PassengerApp.Tests
         }
 
         [Fact]
-        public void PaymentMethods_OpensTheHostedPageAndClosesOnSuccess()
+        public void PaymentMethods_OpensTheHostedPageAndClosesOnCancel()
         {
             using var phone = SignedIn();
             phone.Tap("Account");

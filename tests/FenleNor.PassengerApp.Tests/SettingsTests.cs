@@ -54,7 +54,7 @@ namespace FenleNor.PassengerApp.Tests
             SignIn(phone);
 
             Assert.Contains("Sign out", phone.Tap("Account"));
-            phone.Tap("Settings and info");
+            Assert.Contains("App version 1.0.1", phone.Tap("Settings and info"));
             Assert.Contains("Conditions of carriage", phone.Tap("Policies"));
             DeviceScreen.Back();
             DeviceScreen.Back();

@@ -57,6 +57,15 @@ namespace FenleNor.PassengerApp.Tests
             Assert.Contains("Includes routes from other operators.", results);
             Assert.Contains("Walk to Barton Court", details);
             Assert.Contains("Shoreline Community Transport", details);
+
+            // Another origin on the same page: the field the app unfocused is focused again by typing.
+            DeviceScreen.Back();
+            DeviceScreen.Back();
+            Place(phone, "Where from", "Totton", "Totton Precinct");
+            phone.Tap("SEARCH");
+            results = phone.WaitFor("Journey results");
+            Assert.Contains("Totton Precinct, Commercial Road, Totton", results);
+            Assert.Contains("Milford Beach", results);
         }
 
         [Fact]

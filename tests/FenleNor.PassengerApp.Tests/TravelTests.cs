@@ -5,6 +5,7 @@ using System.Text.Json;
 using Dralenix.App.Controls;
 using FenleNor.PassengerApp.ViewModels;
 using FenleNor.PassengerApp.Views.Travel;
+using FenleNor.Server;
 using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -92,14 +93,24 @@ namespace FenleNor.PassengerApp.Tests
             Assert.Contains("3. Milford on Sea Green | Milford on Sea, Stop B", screen);
             Assert.Contains("[pound-sign]", screen);
 
+            // A stop's marker shows its card; tapping the card opens its departures.
+            phone.Tap("marker 4");
+            Assert.Contains("# Barton Court", phone.Tap("Barton Court"));
+            DeviceScreen.Back();
+
             screen = phone.Tap("pound-sign");
             Assert.Contains("# Buy tickets", screen);
         }
 
         [Fact]
-        public void Departures_ShowTheNextDeparturesTheServerWorksOut()
+        public void Departures_ShowTheNextDeparturesTheServerWorksOut_WithTheLatenessOfATrackedBus()
         {
             using var phone = Home("Harbour Commuter");
+            // A bus sets off round the H1 loop now, running the journey due at the last quarter hour, 2 to 16 minutes late.
+            var minute = (int)DateTime.Now.TimeOfDay.TotalMinutes;
+            var late = minute % 15 + 2;
+            lock (phone.Server.S.Gate)
+                phone.Server.S.Seed.Vehicles.Add(new VehicleRec { Ref = "FC601", Name = "Bus 601", ServiceId = 6, LateMinutes = late, Offset = late - minute });
             phone.Tap("Services");
             phone.WaitFor("Lymington Quay");
 
@@ -111,6 +122,12 @@ namespace FenleNor.PassengerApp.Tests
             var screen = phone.WaitFor(second.ToString("HH:mm"));
             Assert.Contains("# Lymington Quay", screen);
             Assert.Contains("H1 | Towards | Lymington Pier", screen);
+            Assert.Contains("Estimated Time", screen);
+
+            // Pull-to-refresh fetches them again.
+            var fetches = phone.Server.Log.Count(l => l.StartsWith("GET /api/v2/stops/1900HB02/departures"));
+            DeviceScreen.Refresh();
+            Assert.True(phone.Server.Log.Count(l => l.StartsWith("GET /api/v2/stops/1900HB02/departures")) > fetches);
         }
 
         [Fact]

@@ -55,6 +55,7 @@ namespace FenleNor.PassengerApp.Tests
             Assert.Contains("Last cleaned 1 day ago", screen);
             Assert.Contains("Busy", screen);
             Assert.Contains("#FC401", screen);
+            Assert.Contains("Double Decker", screen);
             Assert.Contains(phone.Server.Log, l => l.StartsWith("GET /api/v2/vehicles/FC401?"));
         }
 

@@ -619,7 +619,7 @@ namespace Xamarin.Forms.Platform.Android
                         screen.Emit("(loading)");
                     return;
                 case WebView web:
-                    screen.Emit($"(web page {(web.Source as UrlWebViewSource)?.Url})");
+                    screen.Emit($"(web page {(web.Source as UrlWebViewSource)?.Url ?? (Platform.GetRenderer(web) as WebViewRenderer)?.PageText})");
                     return;
                 case ListView list:
                     DrawListView(screen, list);
@@ -744,6 +744,8 @@ namespace Xamarin.Forms.Platform.Android
 
         static void DrawListView(Screen screen, ListView list)
         {
+            if (list.IsPullToRefreshEnabled)
+                screen.Add("refresh", list, ((IListViewController)list).SendRefreshing, "refresh");
             DrawHeader(screen, list.Header);
             var cells = list.TemplatedItems;
             Element CellContent(Cell cell) => cell is ViewCell viewCell ? viewCell.View : cell;

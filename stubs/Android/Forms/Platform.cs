@@ -111,11 +111,15 @@ namespace Xamarin.Forms.Platform.Android
             if (oldElement != null)
             {
                 oldElement.PropertyChanged -= OnElementPropertyChanged;
+                oldElement.FocusChangeRequested -= OnFocusChangeRequested;
                 ((IElementController)oldElement).EffectControlProvider = null;
             }
             Element = (TView)element;
             if (Element != null)
+            {
                 Element.PropertyChanged += OnElementPropertyChanged;
+                Element.FocusChangeRequested += OnFocusChangeRequested;
+            }
             OnElementChanged(new ElementChangedEventArgs<TView>(oldElement, Element));
             if (Element != null)
                 ((IElementController)Element).EffectControlProvider = this;
@@ -135,6 +139,15 @@ namespace Xamarin.Forms.Platform.Android
         {
         }
 
+        /// <summary>
+        /// The app's Focus() and Unfocus(): the native view takes or gives up the focus, which the element then shows.
+        /// </summary>
+        void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)
+        {
+            e.Result = true;
+            ((IElementController)Element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+        }
+
         void IEffectControlProvider.RegisterEffect(Effect effect)
         {
             if (effect is PlatformEffect platformEffect)
@@ -152,6 +165,7 @@ namespace Xamarin.Forms.Platform.Android
             if (disposing && Element != null)
             {
                 Element.PropertyChanged -= OnElementPropertyChanged;
+                Element.FocusChangeRequested -= OnFocusChangeRequested;
                 ((IElementController)Element).EffectControlProvider = null;
                 Platform.Forget(Element);
                 Element = null;

@@ -4,7 +4,9 @@
 // servers are); any other address fails to load, as with no connection.
 using System;
 using System.ComponentModel;
+using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Android.Content;
 using AView = Android.Views.View;
 
@@ -91,10 +93,14 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// The app's pages load addresses only.
+        /// The text of the HTML page loaded last (its head, styles and scripts left out), as the screen shows it.
         /// </summary>
+        public string PageText { get; private set; }
+
         public void LoadHtml(string html, string baseUrl)
         {
+            var body = Regex.Replace(html ?? "", "<(head|style|script)[^>]*>.*?</\\1>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            PageText = Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(body, "<[^>]*>", " ")), "\\s+", " ").Trim();
         }
 
         bool Navigating(string url)

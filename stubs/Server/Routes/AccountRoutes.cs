@@ -205,7 +205,7 @@ namespace FenleNor.Server
         public static object User(Ctx x, UserRec u) => new
         {
             id = u.Id, username = u.Phone ?? u.Email, email = u.Email, firstName = u.FirstName, lastName = u.LastName, image = u.Image,
-            dateOfBirth = u.DateOfBirth, phoneNumber = u.Phone == null ? null : new { number = u.Phone }, destinationId = u.DestinationId,
+            dateOfBirth = u.DateOfBirth, phoneNumber = new { number = u.Phone }, destinationId = u.DestinationId,
         };
     }
 }

@@ -65,9 +65,9 @@ namespace FenleNor.Server
                 var st = x.S.Stop(x.R("atco")) ?? throw new ApiError(404, "No such stop");
                 var now = DateTime.Now;
                 var today = Departures(x.S, st.AtcoCode, DateTime.Today).ToList();
-                var items = today.Concat(Departures(x.S, st.AtcoCode, DateTime.Today.AddDays(1)))
+                var items = today.Concat(Departures(x.S, st.AtcoCode, DateTime.Today.AddDays(1))).Select(d => Live(x.S, d))
                     .Where(d => d.DepartureTime >= now && d.DepartureTime <= now.AddHours(3)).OrderBy(d => d.DepartureTime).Take(20).ToList();
-                var next = items.FirstOrDefault() ?? Enumerable.Range(1, 7).SelectMany(n => Departures(x.S, st.AtcoCode, DateTime.Today.AddDays(n))).Where(d => d.DepartureTime >= now).OrderBy(d => d.DepartureTime).FirstOrDefault();
+                var next = items.FirstOrDefault() ?? Enumerable.Range(0, 8).SelectMany(n => Departures(x.S, st.AtcoCode, DateTime.Today.AddDays(n))).Where(d => d.DepartureTime >= now).OrderBy(d => d.DepartureTime).FirstOrDefault();
                 var last = today.OrderBy(d => d.DepartureTime).LastOrDefault();
                 var model = StopModel(st, items, null);
                 if (next != null)
@@ -224,8 +224,30 @@ namespace FenleNor.Server
         static List<Dep> Next(Store s, string atco, int count)
         {
             var now = DateTime.Now;
-            return Departures(s, atco, DateTime.Today).Concat(Departures(s, atco, DateTime.Today.AddDays(1)))
+            return Departures(s, atco, DateTime.Today).Concat(Departures(s, atco, DateTime.Today.AddDays(1))).Select(d => Live(s, d))
                 .Where(d => d.DepartureTime >= now && d.DepartureTime <= now.AddHours(3)).OrderBy(d => d.DepartureTime).Take(count).ToList();
+        }
+
+        /// <summary>
+        /// A departure whose journey a bus in service is running carries that bus's lateness (its timing and minutes)
+        /// and leaves that much later; the others stay scheduled. A bus runs the journey of its pattern that was due to
+        /// start nearest to when it set off less its lateness.
+        /// </summary>
+        static Dep Live(Store s, Dep d)
+        {
+            var pattern = d.Service.JourneyPatterns[d.PatternIndex];
+            foreach (var v in s.Seed.Vehicles.Where(v => v.ServiceId == d.Service.Id && InService(s, v)))
+            {
+                var pos = Position(s, v);
+                if (pos.p == pattern && Math.Abs((pos.start.AddMinutes(-v.LateMinutes) - d.RouteDepartureTime).TotalMinutes) * 2 < pattern.Runs.Every)
+                {
+                    d.RealTime = true;
+                    d.RealTimeStatus = Timing(s, v);
+                    d.RealTimeMinutes = Math.Abs(v.LateMinutes);
+                    d.DepartureTime = d.ScheduledDepartureTime.AddMinutes(v.LateMinutes);
+                }
+            }
+            return d;
         }
 
         public static Service Svc(Store s, VehicleRec v) => s.Seed.Services.First(x => x.Id == v.ServiceId);

@@ -187,7 +187,7 @@ namespace FenleNor.Server
 
             s.Map("GET", "/pay/{ref}", false, PayPage);
             s.Map("GET", "/pay/{ref}/wallet", false, PayPage);
-            s.Map("GET", "/payment-methods", false, x => Back(x, x.Q("success_url"), "Payment methods saved"));
+            s.Map("GET", "/payment-methods", false, x => Back(x, x.Q("cancel_url"), "Payment methods not saved"));
 
             s.Map("GET", "/api/v2/orders", true, x => new
             {
@@ -389,7 +389,9 @@ namespace FenleNor.Server
 
         static object RemoveLine(Ctx x, CartLine line)
         {
-            x.S.Cart(x.User.Id).Lines.Remove(line);
+            var cart = x.S.Cart(x.User.Id);
+            cart.Lines.Remove(line);
+            cart.Warning = null;
             return CartOut(x);
         }
 

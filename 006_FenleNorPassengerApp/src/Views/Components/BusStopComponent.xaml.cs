@@ -132,8 +132,7 @@ namespace FenleNor.PassengerApp.Views.Components
                 return;
 
             IsLoading = true;
-            
-            
+            await App.Current.NavigationService.Departures(BusStop);
             IsLoading = false;
         }
     }

@@ -157,7 +157,7 @@ namespace FenleNor.PassengerApp.Views.Components
             detailsFlex.Children.Add(CreateFeature("Vehicle.Features.HasAudioAnnouncements", "fas, volume-up", AppResources.AudioVisualSystem, fontAwesome, primary));
 
             var sizeStack = new StackLayout();
-            sizeStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("Vehicle.Size") { FallbackValue = false });
+            sizeStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("Vehicle.Size", converter: nullToBool) { FallbackValue = false });
             var sizeIcon = new Image { WidthRequest = 16, HeightRequest = 16 };
             sizeIcon.Triggers.Add(CreateSizeTrigger(typeof(Image), "SingleDecker", Image.SourceProperty,
                 new Binding(".", converter: fontAwesome, converterParameter: primary, source: "fas, bus-alt")));
