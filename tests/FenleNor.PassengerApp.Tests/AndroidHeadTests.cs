@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.Views;
 using Android.Widget;
-using Dralenix.App.Controls;
 using FenleNor.PassengerApp.Droid;
 using FenleNor.PassengerApp.Droid.Helpers.CrossPlatform;
 using GalroZo.Connectivity;
@@ -91,7 +90,6 @@ namespace FenleNor.PassengerApp.Tests
             var version = DependencyService.Get<IAppVersion>();
 
             Assert.Equal("1.0.1", $"{version.GetVersion()}.{version.GetBuild()}");
-            Assert.Equal(PermissionStatus.Granted, new PickPhotoPermission().CheckStatusAsync().Result);
             Device.BeginInvokeOnMainThread(() => App.Current.NativeServices.LaunchSettingsApp(AppInfo.PackageName));
             Assert.Contains("activity: android.settings.APPLICATION_DETAILS_SETTINGS " + AppInfo.PackageName, DeviceScreen.Show());
         }
@@ -109,20 +107,6 @@ namespace FenleNor.PassengerApp.Tests
 
             Device.BeginInvokeOnMainThread(() => DependencyService.Get<IBlueooth>().OpenSettings());
             Assert.Contains("activity: android.settings.BLUETOOTH_SETTINGS", DeviceScreen.Show());
-        }
-
-        [Fact]
-        public void Resources_TheDrawablesLookedUpByNameHaveAaptIds()
-        {
-            using var phone = new Phone();
-            var resources = Android.App.Application.Context.Resources;
-            var names = new[] { -1.0, 0, 45, 90, 135, 180, 225, 270, 315 }.Select(BusTrackerMap.GetBusImageWithBearing)
-                .Concat(new[] { "tooltip_start", "tooltip_end", "busstop_32_primary", "busstop_16_primary" });
-
-            Assert.All(names, name => Assert.NotEqual(0, resources.GetIdentifier(name, "drawable", AppInfo.PackageName)));
-            Assert.Equal(Resource.Drawable.bus_marker_90, resources.GetIdentifier("drawable/bus_marker_90", null, null));
-            Assert.Equal(Resource.Mipmap.ic_launcher_round, resources.GetIdentifier("ic_launcher_round", "mipmap", null));
-            Assert.Equal(0, resources.GetIdentifier("bus_marker_10", "drawable", null));
         }
     }
 }

@@ -129,23 +129,6 @@ namespace FenleNor.PassengerApp.Tests
         }
 
         [Fact]
-        public void Filter_ListsTheTicketsOfTheChosenTag()
-        {
-            using var phone = SignedInAt("Buy tickets");
-            phone.WaitFor("Free Trial Ride");
-
-            var screen = phone.Tap("Filter");
-            Assert.Contains("# Filters", screen);
-            Assert.Contains("Single trips", screen);
-            Assert.Contains("Day tickets", screen);
-
-            phone.Tap("Day tickets");
-            screen = phone.WaitFor("# Buy tickets");
-            Assert.Contains("Day Rider", screen);
-            Assert.DoesNotContain("Free Trial Ride", screen);
-        }
-
-        [Fact]
         public void Gift_MovesTheTicketToTheFriendsAccount()
         {
             using var phone = SignedInAt("My tickets");

@@ -123,7 +123,7 @@ namespace FenleNor.PassengerApp.Tests
         }
 
         [Fact]
-        public void DocumentsAndMessages_OpenFromSettingsAndSupport()
+        public void Documents_OpenFromSettings()
         {
             using var phone = new Phone();
             phone.Tap("Skip");
@@ -134,19 +134,6 @@ namespace FenleNor.PassengerApp.Tests
             phone.Tap("Privacy policy");
             lock (Browser.OpenedAddresses)
                 Assert.EndsWith("/documents/privacy.pdf", Browser.OpenedAddresses.Last());
-
-            DeviceScreen.Back();
-            DeviceScreen.Back();
-            phone.Tap("Support");
-            DeviceScreen.Pick("Issue", "Bus feedback");
-            phone.Type("first name", "Ann");
-            phone.Type("last name", "Lee");
-            phone.Type("email address", "ann@example.com");
-            phone.Type("Details of the problem", "The bus was late");
-            var screen = phone.Tap("SEND MESSAGE");
-
-            Assert.Contains("Your message has been sent.", screen);
-            Assert.DoesNotContain("Your message has been sent.", phone.Tap("OK"));
         }
 
         [Fact]

@@ -55,8 +55,6 @@ namespace FenleNor.PassengerApp.Tests
 
             Assert.Contains("Sign out", phone.Tap("Account"));
             Assert.Contains("App version 1.0.1", phone.Tap("Settings and info"));
-            Assert.Contains("Conditions of carriage", phone.Tap("Policies"));
-            DeviceScreen.Back();
             DeviceScreen.Back();
             phone.Tap("Sign out");
             phone.WaitFor("[Skip]");

@@ -2,7 +2,6 @@ using System.Linq;
 using FenleNor.PassengerApp.Views;
 using FenleNor.PassengerApp.Views.Travel;
 using Xamarin.Essentials;
-using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
 
@@ -29,15 +28,6 @@ namespace FenleNor.PassengerApp.Tests
             phone.Type(field, text);
             phone.WaitFor("1. " + suggestion);
             phone.Tap("1");
-        }
-
-        /// <summary>
-        /// Opens a page that nothing in the app opens, on top of the current one.
-        /// </summary>
-        static void Open(System.Func<Page> page)
-        {
-            var top = DeviceScreen.CurrentPage;
-            Device.BeginInvokeOnMainThread(() => top.Navigation.PushAsync(page()));
         }
 
         [Fact]
@@ -120,7 +110,7 @@ namespace FenleNor.PassengerApp.Tests
             while (screen.Contains("subscribe to service updates"))
                 screen = DeviceScreen.Answer("No");
 #pragma warning disable CS0618
-            Open(() => new RequestPickUp());
+            phone.Open(() => new RequestPickUp());
 #pragma warning restore CS0618
 
             Place(phone, "Where from", "Barton", "Barton Cliff Top");
@@ -151,7 +141,7 @@ namespace FenleNor.PassengerApp.Tests
         {
             using var phone = Home(new Phone());
 
-            Open(() => new ServiceUpdatesPage());
+            phone.Open(() => new ServiceUpdatesPage());
             var list = phone.WaitFor("Milford carnival");
             var update = phone.Tap("Milford carnival");
 
