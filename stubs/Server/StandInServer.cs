@@ -223,15 +223,15 @@ namespace FenleNor.Server
         public string Base => $"{Http.Request.Scheme}://{Http.Request.Host}/";
         public void Log(string line) => Server.Write(line);
 
-        public string R(string name) => Uri.UnescapeDataString(Http.Request.RouteValues[name]?.ToString() ?? "");
-        public int RI(string name) => int.TryParse(R(name), out var i) ? i : throw new ApiError(404, "Not found");
-        public string Q(string name) => Http.Request.Query[name].FirstOrDefault();
-        public string[] QA(string name) => Http.Request.Query[name].Where(v => !string.IsNullOrWhiteSpace(v)).SelectMany(v => v.Split(',')).ToArray();
-        public int QI(string name, int fallback) => int.TryParse(Q(name), out var i) ? i : fallback;
-        public bool QB(string name) => bool.TryParse(Q(name), out var b) && b;
-        public DateTime? QD(string name) => DateTime.TryParse(Q(name), CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var d) ? d.ToLocalTime() : null;
+        public string Route(string name) => Uri.UnescapeDataString(Http.Request.RouteValues[name]?.ToString() ?? "");
+        public int RouteInt(string name) => int.TryParse(Route(name), out var i) ? i : throw new ApiError(404, "Not found");
+        public string Query(string name) => Http.Request.Query[name].FirstOrDefault();
+        public string[] QueryList(string name) => Http.Request.Query[name].Where(v => !string.IsNullOrWhiteSpace(v)).SelectMany(v => v.Split(',')).ToArray();
+        public int QueryInt(string name, int fallback) => int.TryParse(Query(name), out var i) ? i : fallback;
+        public bool QueryBool(string name) => bool.TryParse(Query(name), out var b) && b;
+        public DateTime? QueryDate(string name) => DateTime.TryParse(Query(name), CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var d) ? d.ToLocalTime() : null;
 
-        public JsonElement? B(string name)
+        public JsonElement? BodyValue(string name)
         {
             if (Body.ValueKind == JsonValueKind.Object)
             {
@@ -246,13 +246,13 @@ namespace FenleNor.Server
             return null;
         }
 
-        public string BS(string name)
+        public string BodyString(string name)
         {
-            var v = B(name);
+            var v = BodyValue(name);
             return v == null || v.Value.ValueKind == JsonValueKind.Null ? null : v.Value.ValueKind == JsonValueKind.String ? v.Value.GetString() : v.Value.ToString();
         }
 
-        public int BI(string name) => int.TryParse(BS(name), out var i) ? i : 0;
+        public int BodyInt(string name) => int.TryParse(BodyString(name), out var i) ? i : 0;
         public T Bind<T>() => Body.ValueKind == JsonValueKind.Undefined ? default : Body.Deserialize<T>(Server.Json);
     }
 }

@@ -13,7 +13,7 @@ namespace FenleNor.Server
         {
             s.Map("POST", P + "/app/login", false, x =>
             {
-                var number = (x.BS("number") ?? "").Replace(" ", "");
+                var number = (x.BodyString("number") ?? "").Replace(" ", "");
                 if (number.Length < 6 || !number.TrimStart('+').All(char.IsDigit))
                 {
                     throw new ApiError(400, "Please enter a valid mobile number");
@@ -32,8 +32,8 @@ namespace FenleNor.Server
 
             s.Map("POST", P + "/app/login/confirm", false, x =>
             {
-                var number = (x.BS("username") ?? "").Replace(" ", "");
-                if (!x.S.SmsCodes.TryGetValue(number, out var code) || code != (x.BS("verificationCode") ?? "").Trim())
+                var number = (x.BodyString("username") ?? "").Replace(" ", "");
+                if (!x.S.SmsCodes.TryGetValue(number, out var code) || code != (x.BodyString("verificationCode") ?? "").Trim())
                 {
                     throw new ApiError(400, "That code is not right. Please check the SMS or send a new code.");
                 }
@@ -43,7 +43,7 @@ namespace FenleNor.Server
 
             s.Map("POST", P + "/refresh", false, x =>
             {
-                var token = x.BS("refreshToken") ?? "";
+                var token = x.BodyString("refreshToken") ?? "";
                 if (!x.S.Refresh.TryGetValue(token, out var t) || t.Expires < DateTime.UtcNow)
                 {
                     throw new ApiError(401, "The session has ended. Please sign in again.");
@@ -54,9 +54,9 @@ namespace FenleNor.Server
 
             s.Map("POST", P + "/login", false, x =>
             {
-                var name = x.BS("username") ?? x.BS("email");
+                var name = x.BodyString("username") ?? x.BodyString("email");
                 var user = x.S.UserByEmail(name) ?? x.S.Users.Values.FirstOrDefault(u => u.Phone != null && u.Phone == name);
-                if (user == null || user.Password == null || user.Password != x.BS("password"))
+                if (user == null || user.Password == null || user.Password != x.BodyString("password"))
                 {
                     throw new ApiError(400, "The e-mail address or password is not right");
                 }
@@ -65,8 +65,8 @@ namespace FenleNor.Server
 
             s.Map("POST", P + "/register", false, x =>
             {
-                var email = x.BS("email")?.Trim();
-                var password = x.BS("password");
+                var email = x.BodyString("email")?.Trim();
+                var password = x.BodyString("password");
                 if (string.IsNullOrEmpty(email) || !email.Contains('@') || string.IsNullOrEmpty(password))
                 {
                     throw new ApiError(400, "An e-mail address and a password are needed");
@@ -78,9 +78,9 @@ namespace FenleNor.Server
                 }
                 user ??= new UserRec { Id = Guid.NewGuid().ToString(), Email = email };
                 user.Password = password;
-                user.FirstName = x.BS("firstName") ?? user.FirstName;
-                user.LastName = x.BS("lastName") ?? user.LastName;
-                if (x.BS("terms") == "true" || x.BS("terms") == "True")
+                user.FirstName = x.BodyString("firstName") ?? user.FirstName;
+                user.LastName = x.BodyString("lastName") ?? user.LastName;
+                if (x.BodyString("terms") == "true" || x.BodyString("terms") == "True")
                 {
                     user.TermsDate = DateTime.UtcNow;
                 }
@@ -98,7 +98,7 @@ namespace FenleNor.Server
 
             s.Map("POST", P + "/loginMSAL", false, x =>
             {
-                if (string.IsNullOrEmpty(x.BS("token")))
+                if (string.IsNullOrEmpty(x.BodyString("token")))
                 {
                     throw new ApiError(400, "Microsoft sign-in did not return a token");
                 }
@@ -107,10 +107,10 @@ namespace FenleNor.Server
 
             s.Map("POST", P + "/forgot-password", false, x =>
             {
-                var user = x.S.UserByEmail(x.BS("email"));
+                var user = x.S.UserByEmail(x.BodyString("email"));
                 if (user == null)
                 {
-                    x.Log($"Password reset asked for unknown address {x.BS("email")}");
+                    x.Log($"Password reset asked for unknown address {x.BodyString("email")}");
                     return null;
                 }
                 var guid = Guid.NewGuid().ToString("N");
@@ -121,13 +121,13 @@ namespace FenleNor.Server
 
             s.Map("POST", P + "/reset-password", false, x =>
             {
-                var guid = x.BS("guid") ?? "";
-                if (!x.S.Resets.TryGetValue(guid, out var userId) || userId != x.BS("id") || string.IsNullOrEmpty(x.BS("newPassword")))
+                var guid = x.BodyString("guid") ?? "";
+                if (!x.S.Resets.TryGetValue(guid, out var userId) || userId != x.BodyString("id") || string.IsNullOrEmpty(x.BodyString("newPassword")))
                 {
                     throw new ApiError(400, "This reset link is not valid any more");
                 }
                 x.S.Resets.Remove(guid);
-                x.S.Users[userId].Password = x.BS("newPassword");
+                x.S.Users[userId].Password = x.BodyString("newPassword");
                 return null;
             });
 
@@ -136,9 +136,9 @@ namespace FenleNor.Server
             s.Map("PATCH", P, true, x =>
             {
                 var u = x.User;
-                u.FirstName = x.BS("firstName") ?? u.FirstName;
-                u.LastName = x.BS("lastName") ?? u.LastName;
-                var email = x.BS("email");
+                u.FirstName = x.BodyString("firstName") ?? u.FirstName;
+                u.LastName = x.BodyString("lastName") ?? u.LastName;
+                var email = x.BodyString("email");
                 if (!string.IsNullOrEmpty(email) && !string.Equals(email, u.Email, StringComparison.OrdinalIgnoreCase))
                 {
                     if (x.S.UserByEmail(email) != null)
@@ -147,11 +147,11 @@ namespace FenleNor.Server
                     }
                     u.Email = email.Trim();
                 }
-                if (DateTime.TryParse(x.BS("dateOfBirth"), out var dob))
+                if (DateTime.TryParse(x.BodyString("dateOfBirth"), out var dob))
                 {
                     u.DateOfBirth = dob;
                 }
-                var image = x.BS("image");
+                var image = x.BodyString("image");
                 if (!string.IsNullOrEmpty(image))
                 {
                     try
@@ -169,21 +169,21 @@ namespace FenleNor.Server
 
             s.Map("POST", P + "/change-password", true, x =>
             {
-                if (x.User.Password != null && x.User.Password != x.BS("oldPassword"))
+                if (x.User.Password != null && x.User.Password != x.BodyString("oldPassword"))
                 {
                     return new { success = false, messages = new[] { "The current password is not right" } };
                 }
-                if (string.IsNullOrEmpty(x.BS("newPassword")))
+                if (string.IsNullOrEmpty(x.BodyString("newPassword")))
                 {
                     return new { success = false, messages = new[] { "Please enter a new password" } };
                 }
-                x.User.Password = x.BS("newPassword");
+                x.User.Password = x.BodyString("newPassword");
                 return new { success = true, messages = new[] { "Password changed" } };
             });
 
             s.Map("GET", "/images/{**path}", false, x =>
             {
-                var path = x.R("path");
+                var path = x.Route("path");
                 var user = x.S.Users.Values.FirstOrDefault(u => u.Photo != null && path == $"users/{u.Id}.jpg");
                 return user != null ? Results.Bytes(user.Photo, "image/jpeg") : Results.Bytes(Pixel, "image/png");
             });

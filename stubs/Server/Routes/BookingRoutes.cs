@@ -24,9 +24,9 @@ namespace FenleNor.Server
 
             s.Map("GET", "/api/v2/lines/{lineId}/booking-times", true, x =>
             {
-                var v = x.S.ServiceByLine(x.RI("lineId")) ?? throw new ApiError(404, "No such line");
-                var day = (x.QD("date") ?? DateTime.Today).Date;
-                var items = NetworkRoutes.Departures(x.S, x.Q("pickup"), day, x.Q("dropoff")).Where(d => d.Service == v).OrderBy(d => d.DepartureTime).ToList();
+                var v = x.S.ServiceByLine(x.RouteInt("lineId")) ?? throw new ApiError(404, "No such line");
+                var day = (x.QueryDate("date") ?? DateTime.Today).Date;
+                var items = NetworkRoutes.Departures(x.S, x.Query("pickup"), day, x.Query("dropoff")).Where(d => d.Service == v).OrderBy(d => d.DepartureTime).ToList();
                 foreach (var d in items)
                 {
                     d.BookingOptions = new { capacity = v.BookingOptions.Capacity, bookings = Booked(x.S, v, d.PatternIndex, d.RouteDepartureTime) };
@@ -63,14 +63,14 @@ namespace FenleNor.Server
 
             s.Map("GET", "/api/v2/bookings", true, x =>
             {
-                var regionId = x.QI("regionId", 0);
+                var regionId = x.QueryInt("regionId", 0);
                 return x.S.Bookings.Where(b => b.UserId == x.User.Id && (regionId == 0 || x.S.Seed.Services.First(v => v.Id == b.ServiceId).RegionId == regionId))
                     .OrderBy(b => b.PickupTime).Select(b => BookingOut(x.S, b));
             });
 
             s.Map("DELETE", "/api/v2/bookings/{id}", true, x =>
             {
-                var b = x.S.Bookings.FirstOrDefault(b => b.Id == x.RI("id") && b.UserId == x.User.Id) ?? throw new ApiError(404, "No such booking");
+                var b = x.S.Bookings.FirstOrDefault(b => b.Id == x.RouteInt("id") && b.UserId == x.User.Id) ?? throw new ApiError(404, "No such booking");
                 if (b.Status == "CANCELLED")
                 {
                     throw new ApiError(400, "This booking is already cancelled");
@@ -88,8 +88,8 @@ namespace FenleNor.Server
             {
                 var r = new PickupRequest
                 {
-                    Id = x.S.Id(), UserId = x.User.Id, Origin = x.BS("origin"), Destination = x.BS("destination"), Time = x.BS("time"),
-                    DepartArrival = x.BS("departArrival"), Date = DateTime.TryParse(x.BS("date"), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var d) ? d.Date : DateTime.Today, Made = DateTime.Now,
+                    Id = x.S.Id(), UserId = x.User.Id, Origin = x.BodyString("origin"), Destination = x.BodyString("destination"), Time = x.BodyString("time"),
+                    DepartArrival = x.BodyString("departArrival"), Date = DateTime.TryParse(x.BodyString("date"), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var d) ? d.Date : DateTime.Today, Made = DateTime.Now,
                 };
                 x.S.PickupRequests.Add(r);
                 x.Log($"Pick-up request {r.Id} from {r.UserId}: {r.Origin} -> {r.Destination} {r.Date:yyyy-MM-dd} {r.Time} ({r.DepartArrival})");

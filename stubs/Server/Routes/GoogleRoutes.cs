@@ -17,8 +17,8 @@ namespace FenleNor.Server
         {
             s.Map("GET", "/google/place/autocomplete/json", false, x =>
             {
-                var input = (x.Q("input") ?? "").Trim();
-                var near = Point(x.S, x.Q("location"));
+                var input = (x.Query("input") ?? "").Trim();
+                var near = Point(x.S, x.Query("location"));
                 var found = x.S.Seed.Places
                     .Where(p => input.Length > 0 && $"{p.Name} {p.Address}".Contains(input, StringComparison.OrdinalIgnoreCase))
                     .OrderBy(p => near == null ? 0 : Geo.Metres(near.Value.lat, near.Value.lng, p.Lat, p.Lng)).Take(5).ToList();
@@ -35,14 +35,14 @@ namespace FenleNor.Server
 
             s.Map("GET", "/google/directions/json", false, x =>
             {
-                var from = Point(x.S, x.Q("origin"));
-                var to = Point(x.S, x.Q("destination"));
+                var from = Point(x.S, x.Query("origin"));
+                var to = Point(x.S, x.Query("destination"));
                 if (from == null || to == null)
                 {
                     return new { status = "NOT_FOUND", routes = Array.Empty<object>() };
                 }
-                bool arriveBy = x.Q("arrival_time") != null;
-                var when = Time(x.Q("arrival_time") ?? x.Q("departure_time"));
+                bool arriveBy = x.Query("arrival_time") != null;
+                var when = Time(x.Query("arrival_time") ?? x.Query("departure_time"));
                 var routes = Transit(x.S, from.Value, to.Value, when, arriveBy);
                 if (routes.Count == 0)
                 {

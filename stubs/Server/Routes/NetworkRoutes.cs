@@ -13,25 +13,25 @@ namespace FenleNor.Server
 
             s.Map("POST", "/api/v2/regions/{id}/pin", false, x =>
             {
-                var r = x.S.Region(x.RI("id")) ?? throw new ApiError(404, "No such region");
-                return r.Pin == null || r.Pin == (x.BS("code") ?? "").Trim();
+                var r = x.S.Region(x.RouteInt("id")) ?? throw new ApiError(404, "No such region");
+                return r.Pin == null || r.Pin == (x.BodyString("code") ?? "").Trim();
             });
 
             s.Map("GET", "/api/v2/regions/{id}/services", false, x =>
             {
-                var date = x.QD("date");
-                return new { items = x.S.Seed.Services.Where(v => v.RegionId == x.RI("id") && (date == null || v.RunsOn(date.Value))).Select(v => ServiceOut(x.S, v)) };
+                var date = x.QueryDate("date");
+                return new { items = x.S.Seed.Services.Where(v => v.RegionId == x.RouteInt("id") && (date == null || v.RunsOn(date.Value))).Select(v => ServiceOut(x.S, v)) };
             });
 
             s.Map("GET", "/api/v2/regions/{id}/services/{serviceId}/journey-patterns", false, x =>
             {
-                var v = x.S.Seed.Services.FirstOrDefault(v => v.Id == x.RI("serviceId") && v.RegionId == x.RI("id")) ?? throw new ApiError(404, "No such service");
+                var v = x.S.Seed.Services.FirstOrDefault(v => v.Id == x.RouteInt("serviceId") && v.RegionId == x.RouteInt("id")) ?? throw new ApiError(404, "No such service");
                 return new { journeyPatterns = v.JourneyPatterns.Select(p => PatternOut(x.S, p)) };
             });
 
             s.Map("GET", "/api/v2/lines/{lineId}/timetable", false, x =>
             {
-                var v = x.S.ServiceByLine(x.RI("lineId")) ?? throw new ApiError(404, "No such line");
+                var v = x.S.ServiceByLine(x.RouteInt("lineId")) ?? throw new ApiError(404, "No such line");
                 var day = DateTime.Today;
                 while (!v.RunsOn(day))
                 {
@@ -52,17 +52,17 @@ namespace FenleNor.Server
 
             s.Map("GET", "/api/v2/stops/nearby", false, x =>
             {
-                double lat = Geo.Num(x.Q("lat")), lng = Geo.Num(x.Q("lng"));
+                double lat = Geo.Num(x.Query("lat")), lng = Geo.Num(x.Query("lng"));
                 return new
                 {
-                    items = x.S.Seed.Stops.OrderBy(st => Geo.Metres(lat, lng, st.Lat, st.Lng)).Take(x.QI("limit", 5))
-                        .Select(st => StopModel(st, x.QB("departures") ? Next(x.S, st.AtcoCode, 3) : null, (int)Geo.Metres(lat, lng, st.Lat, st.Lng)))
+                    items = x.S.Seed.Stops.OrderBy(st => Geo.Metres(lat, lng, st.Lat, st.Lng)).Take(x.QueryInt("limit", 5))
+                        .Select(st => StopModel(st, x.QueryBool("departures") ? Next(x.S, st.AtcoCode, 3) : null, (int)Geo.Metres(lat, lng, st.Lat, st.Lng)))
                 };
             });
 
             s.Map("GET", "/api/v2/stops/{atco}/departures", false, x =>
             {
-                var st = x.S.Stop(x.R("atco")) ?? throw new ApiError(404, "No such stop");
+                var st = x.S.Stop(x.Route("atco")) ?? throw new ApiError(404, "No such stop");
                 var now = DateTime.Now;
                 var today = Departures(x.S, st.AtcoCode, DateTime.Today).ToList();
                 var items = today.Concat(Departures(x.S, st.AtcoCode, DateTime.Today.AddDays(1))).Select(d => Live(x.S, d))
@@ -83,30 +83,30 @@ namespace FenleNor.Server
 
             s.Map("GET", "/api/v2/regions/{id}/vehicles", false, x => new
             {
-                objects = x.S.Seed.Vehicles.Where(v => Svc(x.S, v).RegionId == x.RI("id")).Select(v => VehicleOut(x.S, v, true))
+                objects = x.S.Seed.Vehicles.Where(v => Svc(x.S, v).RegionId == x.RouteInt("id")).Select(v => VehicleOut(x.S, v, true))
             });
 
             s.Map("GET", "/api/v2/vehicles/{ref}", false, x =>
             {
-                var regionId = x.QI("regionId", 0);
-                var v = x.S.Seed.Vehicles.Where(v => v.Ref == x.R("ref") && (regionId == 0 || Svc(x.S, v).RegionId == regionId));
-                return new { objects = v.Select(v => VehicleOut(x.S, v, x.Q("timing") == null || x.QB("timing"))) };
+                var regionId = x.QueryInt("regionId", 0);
+                var v = x.S.Seed.Vehicles.Where(v => v.Ref == x.Route("ref") && (regionId == 0 || Svc(x.S, v).RegionId == regionId));
+                return new { objects = v.Select(v => VehicleOut(x.S, v, x.Query("timing") == null || x.QueryBool("timing"))) };
             });
 
             s.Map("GET", "/api/v2/vehicles/{ref}/timing", false, x =>
             {
-                var v = x.S.Seed.Vehicles.FirstOrDefault(v => v.Ref == x.R("ref")) ?? throw new ApiError(404, "No such vehicle");
+                var v = x.S.Seed.Vehicles.FirstOrDefault(v => v.Ref == x.Route("ref")) ?? throw new ApiError(404, "No such vehicle");
                 return new { minutes = Math.Abs(v.LateMinutes), status = Timing(x.S, v) };
             });
 
             s.Map("GET", "/api/v1/live/buses", false, x =>
             {
-                string code = x.Q("code"), service = x.Q("service"), region = x.Q("region");
+                string code = x.Query("code"), service = x.Query("service"), region = x.Query("region");
                 var regionRec = string.IsNullOrEmpty(region) ? null : x.S.RegionByName(region);
                 var buses = x.S.Seed.Vehicles.Where(v =>
                 {
                     var svc = Svc(x.S, v);
-                    return (InService(x.S, v) || x.QB("notInService"))
+                    return (InService(x.S, v) || x.QueryBool("notInService"))
                         && (string.IsNullOrEmpty(code) || svc.VehicleMonitoringCode == code)
                         && (!string.IsNullOrEmpty(code) || string.IsNullOrEmpty(service) || svc.Name == service)
                         && (string.IsNullOrEmpty(region) || svc.RegionId == regionRec?.Id);
@@ -116,7 +116,7 @@ namespace FenleNor.Server
 
             s.Map("GET", "/api/v1/service-updates", false, x =>
             {
-                var region = x.Q("region");
+                var region = x.Query("region");
                 return Out.Ok(new
                 {
                     items = x.S.Seed.ServiceUpdates.Where(u => string.IsNullOrEmpty(region) || u.Region == null || string.Equals(u.Region, region, StringComparison.OrdinalIgnoreCase))
@@ -126,7 +126,7 @@ namespace FenleNor.Server
 
             s.Map("GET", "/api/v1/rail/{stationId}/departures", false, x =>
             {
-                var id = x.R("stationId");
+                var id = x.Route("stationId");
                 if (!x.S.Seed.Regions.SelectMany(r => r.RailStations).Any(r => string.Equals(r.Id, id, StringComparison.OrdinalIgnoreCase)))
                 {
                     return Out.Fail("Unknown station " + id);

@@ -10,7 +10,7 @@ namespace FenleNor.Server
         {
             s.Map("PUT", "/api/v2/me/destination", true, x =>
             {
-                var id = x.BI("destinationId");
+                var id = x.BodyInt("destinationId");
                 if (!x.S.Seed.Regions.SelectMany(r => r.Destinations).Any(d => d.Id == id))
                 {
                     throw new ApiError(400, "No such destination");
@@ -28,7 +28,7 @@ namespace FenleNor.Server
 
             s.Map("GET", "/api/v2/friends", true, x =>
             {
-                var search = (x.Q("search") ?? "").Trim();
+                var search = (x.Query("search") ?? "").Trim();
                 return x.S.Friends.Where(f => f.UserId == x.User.Id).Select(f => (f, u: x.S.Users[f.FriendUserId]))
                     .Where(p => search == "" || $"{p.u.FirstName} {p.u.LastName} {p.u.Email} {p.u.Phone}".Contains(search, StringComparison.OrdinalIgnoreCase))
                     .Select(p => FriendOut(p.f, p.u));
@@ -36,7 +36,7 @@ namespace FenleNor.Server
 
             s.Map("POST", "/api/v2/friends", true, x =>
             {
-                var email = x.BS("emailAddress")?.Trim();
+                var email = x.BodyString("emailAddress")?.Trim();
                 if (string.IsNullOrEmpty(email) || !email.Contains('@'))
                 {
                     throw new ApiError(400, "Please enter your friend's e-mail address");
@@ -48,7 +48,7 @@ namespace FenleNor.Server
                 var friend = x.S.UserByEmail(email);
                 if (friend == null)
                 {
-                    friend = new UserRec { Id = Guid.NewGuid().ToString(), Email = email, FirstName = x.BS("firstName"), LastName = x.BS("lastName") };
+                    friend = new UserRec { Id = Guid.NewGuid().ToString(), Email = email, FirstName = x.BodyString("firstName"), LastName = x.BodyString("lastName") };
                     x.S.Users[friend.Id] = friend;
                     x.Log($"E-mail to {email}: {x.User.FirstName} added you as a friend; sign up to share tickets");
                 }
@@ -63,7 +63,7 @@ namespace FenleNor.Server
 
             s.Map("DELETE", "/api/v2/friends/{id}", true, x =>
             {
-                if (x.S.Friends.RemoveAll(f => f.UserId == x.User.Id && f.Id == x.RI("id")) == 0)
+                if (x.S.Friends.RemoveAll(f => f.UserId == x.User.Id && f.Id == x.RouteInt("id")) == 0)
                 {
                     throw new ApiError(404, "No such friend");
                 }
@@ -72,7 +72,7 @@ namespace FenleNor.Server
 
             s.Map("POST", "/api/v2/health-status", true, x =>
             {
-                x.Log($"Health status from {x.User.Id}: {x.BS("reason")} on {x.BS("date")}");
+                x.Log($"Health status from {x.User.Id}: {x.BodyString("reason")} on {x.BodyString("date")}");
                 return true;
             });
 
@@ -80,8 +80,8 @@ namespace FenleNor.Server
 
             s.Map("GET", "/api/v2/social/tweets", false, x => new
             {
-                objects = x.S.Seed.Tweets.Where(t => string.Equals(t.Handle, (x.Q("handle") ?? "").TrimStart('@'), StringComparison.OrdinalIgnoreCase))
-                    .OrderBy(t => t.MinutesAgo).Take(x.QI("count", 10)).Select(t => new
+                objects = x.S.Seed.Tweets.Where(t => string.Equals(t.Handle, (x.Query("handle") ?? "").TrimStart('@'), StringComparison.OrdinalIgnoreCase))
+                    .OrderBy(t => t.MinutesAgo).Take(x.QueryInt("count", 10)).Select(t => new
                     {
                         name = t.Name, username = t.Username, content = t.Content, image = t.Image, url = t.Url,
                         date = x.S.Loaded.AddMinutes(-t.MinutesAgo), subSubTitle = Out.Ago(x.S.Loaded.AddMinutes(-t.MinutesAgo)),
@@ -100,7 +100,7 @@ namespace FenleNor.Server
 
             s.Map("POST", "/api/v2/notifications/subscriptions", true, x =>
             {
-                string key = x.BS("key"), type = Name(Actions, x.BS("type")) ?? "All_Notifications";
+                string key = x.BodyString("key"), type = Name(Actions, x.BodyString("type")) ?? "All_Notifications";
                 if (string.IsNullOrEmpty(key))
                 {
                     throw new ApiError(400, "Nothing to subscribe to");
@@ -114,7 +114,7 @@ namespace FenleNor.Server
 
             s.Map("DELETE", "/api/v2/notifications/subscriptions", true, x =>
             {
-                x.S.Subs.RemoveAll(b => b.UserId == x.User.Id && b.Key == x.Q("key") && (string.IsNullOrEmpty(x.Q("type")) || b.Action == Name(Actions, x.Q("type"))));
+                x.S.Subs.RemoveAll(b => b.UserId == x.User.Id && b.Key == x.Query("key") && (string.IsNullOrEmpty(x.Query("type")) || b.Action == Name(Actions, x.Query("type"))));
                 return null;
             });
 
@@ -129,23 +129,23 @@ namespace FenleNor.Server
 
             s.Map("GET", "/api/v2/notifications/users/{userId}", true, x =>
             {
-                var userId = x.R("userId");
+                var userId = x.Route("userId");
                 if (userId != x.User.Id && !x.S.Friends.Any(f => f.UserId == x.User.Id && f.FriendUserId == userId))
                 {
                     throw new ApiError(403, "You do not follow this person");
                 }
-                DateTime from = x.QD("from") ?? DateTime.Today, to = x.QD("to") ?? from.Date.AddDays(1);
+                DateTime from = x.QueryDate("from") ?? DateTime.Today, to = x.QueryDate("to") ?? from.Date.AddDays(1);
                 return new { objects = x.S.Notes.Where(n => n.UserId == userId && n.Date >= from && n.Date <= to).OrderByDescending(n => n.Date).Select(NoteOut) };
             });
 
             s.Map("PUT", "/api/v2/notifications/device-token", true, x =>
             {
                 // One phone, one rider: the token moves to whoever signed in on it last.
-                foreach (var other in x.S.Users.Values.Where(u => u != x.User && u.PushToken == x.BS("token")))
+                foreach (var other in x.S.Users.Values.Where(u => u != x.User && u.PushToken == x.BodyString("token")))
                 {
                     other.PushToken = null;
                 }
-                x.User.PushToken = x.BS("token");
+                x.User.PushToken = x.BodyString("token");
                 x.Log($"Push token for {x.User.Id}: {x.User.PushToken}");
                 return null;
             });
@@ -153,7 +153,7 @@ namespace FenleNor.Server
             // The phone removes its token as it signs out, when it holds no session any more: the token names it.
             s.Map("DELETE", "/api/v2/notifications/device-token", false, x =>
             {
-                var token = x.BS("token");
+                var token = x.BodyString("token");
                 foreach (var u in x.S.Users.Values.Where(u => !string.IsNullOrEmpty(token) && u.PushToken == token))
                 {
                     u.PushToken = null;
@@ -164,10 +164,10 @@ namespace FenleNor.Server
 
             s.Map("POST", "/api/v1/support", false, x =>
             {
-                var code = Name(Issues, x.BS("enquiryTypeCode"));
+                var code = Name(Issues, x.BodyString("enquiryTypeCode"));
                 var topic = x.S.Seed.HelpTopics.FirstOrDefault(t => t.Code == code) ?? x.S.Seed.HelpTopics.First(t => t.Code == null);
                 var reference = "SR-" + x.S.Id();
-                x.Log($"Support {reference} to {topic.Team}: {x.BS("enquiryType") ?? code} from {x.BS("firstName")} {x.BS("lastName")} <{x.BS("emailAddress")}> {x.BS("mobileNumber")} (user {x.BS("userId") ?? x.User?.Id}): {x.BS("message")} {x.B("extras")}");
+                x.Log($"Support {reference} to {topic.Team}: {x.BodyString("enquiryType") ?? code} from {x.BodyString("firstName")} {x.BodyString("lastName")} <{x.BodyString("emailAddress")}> {x.BodyString("mobileNumber")} (user {x.BodyString("userId") ?? x.User?.Id}): {x.BodyString("message")} {x.BodyValue("extras")}");
                 if (code == "DeleteAccount" && x.User != null)
                 {
                     DeleteUser(x, x.User);

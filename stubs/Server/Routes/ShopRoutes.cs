@@ -23,7 +23,7 @@ namespace FenleNor.Server
 
             s.Map("GET", "/api/v2/ticket-groups", true, x =>
             {
-                var region = x.S.RegionByName(x.Q("region"));
+                var region = x.S.RegionByName(x.Query("region"));
                 return new { objects = x.S.Seed.Groups.Where(g => region == null || g.RegionId == region.Id).Select(g => GroupOut(x, g)) };
             });
 
@@ -40,7 +40,7 @@ namespace FenleNor.Server
             s.Map("POST", "/api/v2/ticket-groups/{id}/join", true, x =>
             {
                 var g = Group(x);
-                var code = x.BS("code");
+                var code = x.BodyString("code");
                 if (!string.IsNullOrEmpty(code))
                 {
                     if (!string.Equals(code.Trim(), g.JoinCode, StringComparison.OrdinalIgnoreCase))
@@ -95,7 +95,7 @@ namespace FenleNor.Server
                 t.ActivationsUsed++;
                 t.Status = "Activated";
                 t.ExpiryDate = trip.Expiry;
-                x.Log($"Ticket {t.Code} activated at {x.BS("lat")},{x.BS("lng")} until {trip.Expiry:HH:mm}");
+                x.Log($"Ticket {t.Code} activated at {x.BodyString("lat")},{x.BodyString("lng")} until {trip.Expiry:HH:mm}");
                 return TicketItem(x, t);
             });
 
@@ -113,7 +113,7 @@ namespace FenleNor.Server
             s.Map("POST", "/api/v2/tickets/mine/{code}/gift", true, x =>
             {
                 var t = Mine(x);
-                var link = x.S.Friends.FirstOrDefault(f => f.UserId == x.User.Id && f.Id == x.BI("friendId")) ?? throw new ApiError(404, "No such friend");
+                var link = x.S.Friends.FirstOrDefault(f => f.UserId == x.User.Id && f.Id == x.BodyInt("friendId")) ?? throw new ApiError(404, "No such friend");
                 if (t.Status != "Valid" || t.ActivationsUsed > 0)
                 {
                     throw new ApiError(400, "Only unused tickets can be gifted");
@@ -129,11 +129,11 @@ namespace FenleNor.Server
             });
 
             s.Map("GET", "/api/v2/cart", true, x => CartOut(x));
-            s.Map("POST", "/api/v2/cart/items", true, x => AddToCart(x, x.BI("id"), Math.Max(1, x.B("quantity") == null ? 1 : x.BI("quantity"))));
+            s.Map("POST", "/api/v2/cart/items", true, x => AddToCart(x, x.BodyInt("id"), Math.Max(1, x.BodyValue("quantity") == null ? 1 : x.BodyInt("quantity"))));
             s.Map("PUT", "/api/v2/cart/items/{id}", true, x =>
             {
-                var line = x.S.Cart(x.User.Id).Lines.FirstOrDefault(l => l.Id == x.RI("id")) ?? throw new ApiError(404, "That item is not in your basket");
-                if (x.BI("quantity") <= 0)
+                var line = x.S.Cart(x.User.Id).Lines.FirstOrDefault(l => l.Id == x.RouteInt("id")) ?? throw new ApiError(404, "That item is not in your basket");
+                if (x.BodyInt("quantity") <= 0)
                 {
                     return RemoveLine(x, line);
                 }
@@ -141,7 +141,7 @@ namespace FenleNor.Server
                 line.Quantity = 0;
                 try
                 {
-                    return AddToCart(x, line.Id, x.BI("quantity"));
+                    return AddToCart(x, line.Id, x.BodyInt("quantity"));
                 }
                 catch (ApiError)
                 {
@@ -150,7 +150,7 @@ namespace FenleNor.Server
                 }
             });
             s.Map("DELETE", "/api/v2/cart/items/{id}", true, x =>
-                RemoveLine(x, x.S.Cart(x.User.Id).Lines.FirstOrDefault(l => l.Id == x.RI("id")) ?? throw new ApiError(404, "That item is not in your basket")));
+                RemoveLine(x, x.S.Cart(x.User.Id).Lines.FirstOrDefault(l => l.Id == x.RouteInt("id")) ?? throw new ApiError(404, "That item is not in your basket")));
             s.Map("DELETE", "/api/v2/cart", true, x =>
             {
                 x.S.Carts[x.User.Id] = new Cart();
@@ -158,7 +158,7 @@ namespace FenleNor.Server
             });
             s.Map("POST", "/api/v2/cart/promo", true, x =>
             {
-                var promo = x.S.Seed.PromoCodes.FirstOrDefault(p => string.Equals(p.Code, (x.BS("code") ?? "").Trim(), StringComparison.OrdinalIgnoreCase))
+                var promo = x.S.Seed.PromoCodes.FirstOrDefault(p => string.Equals(p.Code, (x.BodyString("code") ?? "").Trim(), StringComparison.OrdinalIgnoreCase))
                     ?? throw new ApiError(400, "That promo code is not recognised");
                 x.S.Cart(x.User.Id).Promo = promo.Code;
                 return CartOut(x);
@@ -187,17 +187,17 @@ namespace FenleNor.Server
 
             s.Map("GET", "/pay/{ref}", false, PayPage);
             s.Map("GET", "/pay/{ref}/wallet", false, PayPage);
-            s.Map("GET", "/payment-methods", false, x => Back(x, x.Q("cancel_url"), "Payment methods not saved"));
+            s.Map("GET", "/payment-methods", false, x => Back(x, x.Query("cancel_url"), "Payment methods not saved"));
 
             s.Map("GET", "/api/v2/orders", true, x => new
             {
                 objects = x.S.Orders.Where(o => o.UserId == x.User.Id).OrderByDescending(o => o.Date).ThenByDescending(o => o.Id)
-                    .Skip(Math.Max(0, x.QI("offset", 0))).Take(x.QI("limit", 20)).Select(o => OrderOut(x, o))
+                    .Skip(Math.Max(0, x.QueryInt("offset", 0))).Take(x.QueryInt("limit", 20)).Select(o => OrderOut(x, o))
             });
 
             s.Map("GET", "/api/v1/users/{userId}/tickets", true, x =>
             {
-                if (x.R("userId") != x.User.Id)
+                if (x.Route("userId") != x.User.Id)
                 {
                     return Out.Fail("These tickets belong to another account");
                 }
@@ -218,15 +218,15 @@ namespace FenleNor.Server
                 {
                     return Out.Fail("This basket needs paying for");
                 }
-                var order = CreateOrder(x, x.User.Id, x.BS("source") ?? "App");
+                var order = CreateOrder(x, x.User.Id, x.BodyString("source") ?? "App");
                 return Out.Ok(new { orderId = order.Id }, "Complete");
             });
         }
 
         static IEnumerable<Product> Products(Ctx x, int? groupId)
         {
-            var region = x.S.RegionByName(x.Q("region"));
-            var tags = x.QA("tags");
+            var region = x.S.RegionByName(x.Query("region"));
+            var tags = x.QueryList("tags");
             return x.S.Seed.Products.Where(p => p.GroupId == groupId
                 && (region == null || p.RegionIds.Contains(region.Id))
                 && (tags.Length == 0 || p.Tags.Any(tags.Contains))
@@ -234,7 +234,7 @@ namespace FenleNor.Server
         }
 
         static IEnumerable<object> Page(Ctx x, IEnumerable<Product> products) =>
-            products.Skip(x.QI("offset", 0)).Take(x.QI("limit", 100)).Select(p => ProductOut(x, p));
+            products.Skip(x.QueryInt("offset", 0)).Take(x.QueryInt("limit", 100)).Select(p => ProductOut(x, p));
 
         public static object ProductOut(Ctx x, Product p) => new
         {
@@ -253,7 +253,7 @@ namespace FenleNor.Server
             validRoutes = x.S.Seed.Services.Where(v => p.RegionIds.Contains(v.RegionId)).Select(v => v.Name),
         };
 
-        static Group Group(Ctx x) => x.S.Seed.Groups.FirstOrDefault(g => g.Id == x.RI("id")) ?? throw new ApiError(404, "No such group");
+        static Group Group(Ctx x) => x.S.Seed.Groups.FirstOrDefault(g => g.Id == x.RouteInt("id")) ?? throw new ApiError(404, "No such group");
         static string Status(Ctx x, Group g) => x.S.Memberships.TryGetValue((x.User.Id, g.Id), out var st) ? st : "NotInGroup";
 
         static object GroupOut(Ctx x, Group g) => new
@@ -263,7 +263,7 @@ namespace FenleNor.Server
         };
 
         static Owned Mine(Ctx x) =>
-            x.S.Age(x.S.Tickets.FirstOrDefault(t => t.Code == x.R("code") && t.UserId == x.User.Id) ?? throw new ApiError(404, "No such ticket"));
+            x.S.Age(x.S.Tickets.FirstOrDefault(t => t.Code == x.Route("code") && t.UserId == x.User.Id) ?? throw new ApiError(404, "No such ticket"));
 
         /// <summary>The v2 ticket with a fresh barcode valid for one minute.</summary>
         public static object TicketItem(Ctx x, Owned t)
@@ -482,21 +482,21 @@ namespace FenleNor.Server
         /// <summary>The billing service's hosted page: unpaid goes back to cancel_url; paid creates the order once and goes to success_url.</summary>
         static object PayPage(Ctx x)
         {
-            if (!x.S.Payments.TryGetValue(x.R("ref"), out var pay))
+            if (!x.S.Payments.TryGetValue(x.Route("ref"), out var pay))
             {
                 throw new ApiError(404, "No such payment");
             }
             if (!pay.Paid)
             {
                 x.Log($"Payment {pay.Ref}: not paid");
-                return Back(x, x.Q("cancel_url"), "Payment not completed");
+                return Back(x, x.Query("cancel_url"), "Payment not completed");
             }
             if (pay.OrderId == null)
             {
                 pay.OrderId = CreateOrder(x, pay.UserId, "Card").Id;
             }
             x.Log($"Payment {pay.Ref}: paid, order {pay.OrderId}");
-            return Back(x, x.Q("success_url"), "Payment complete");
+            return Back(x, x.Query("success_url"), "Payment complete");
         }
 
         static IResult Back(Ctx x, string url, string text) =>
