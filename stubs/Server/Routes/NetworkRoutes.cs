@@ -65,8 +65,7 @@ namespace FenleNor.Server
                 var st = x.S.Stop(x.Route("atco")) ?? throw new ApiError(404, "No such stop");
                 var now = DateTime.Now;
                 var today = Departures(x.S, st.AtcoCode, DateTime.Today).ToList();
-                var items = today.Concat(Departures(x.S, st.AtcoCode, DateTime.Today.AddDays(1))).Select(d => Live(x.S, d))
-                    .Where(d => d.DepartureTime >= now && d.DepartureTime <= now.AddHours(3)).OrderBy(d => d.DepartureTime).Take(20).ToList();
+                var items = Next(x.S, st.AtcoCode, 20);
                 var next = items.FirstOrDefault() ?? Enumerable.Range(0, 8).SelectMany(n => Departures(x.S, st.AtcoCode, DateTime.Today.AddDays(n))).Where(d => d.DepartureTime >= now).OrderBy(d => d.DepartureTime).FirstOrDefault();
                 var last = today.OrderBy(d => d.DepartureTime).LastOrDefault();
                 var model = StopModel(st, items, null);
