@@ -138,11 +138,7 @@ namespace FenleNor.PassengerApp.Tests
 
             // The new rider gave no phone number and still reaches Support.
             phone.WaitFor(" Support]");
-            phone.Tap("Support");
-            DeviceScreen.Pick("Issue", "Bus feedback");
-            phone.Type("Details of the problem", "No phone here");
-            phone.Tap("SEND MESSAGE");
-            phone.WaitFor("Your message has been sent.");
+            SettingsTests.SendFeedback(phone, "No phone here");
         }
 
         [Fact]

@@ -102,18 +102,25 @@ namespace FenleNor.PassengerApp.Tests
             Assert.Contains("Account u-robin deleted", phone.Server.Log);
         }
 
+        /// <summary>
+        /// Sends bus feedback with DETAILS from Support and waits for the thanks.
+        /// </summary>
+        internal static void SendFeedback(Phone phone, string details)
+        {
+            phone.Tap("Support");
+            DeviceScreen.Pick("Issue", "Bus feedback");
+            phone.Type("Details of the problem", details);
+            phone.Tap("SEND MESSAGE");
+            phone.WaitFor("Your message has been sent.");
+        }
+
         [Fact]
         public void Help_SendsTheSupportRequest()
         {
             using var phone = new Phone();
             SignIn(phone);
-            phone.Tap("Support");
+            SendFeedback(phone, "The 7:40 was late");
 
-            DeviceScreen.Pick("Issue", "Bus feedback");
-            phone.Type("Details of the problem", "The 7:40 was late");
-            phone.Tap("SEND MESSAGE");
-
-            phone.WaitFor("Your message has been sent.");
             Assert.Contains(phone.Server.Log, l => l.Contains("to Operations: Bus feedback from Robin Rider") && l.EndsWith("The 7:40 was late "));
         }
 
