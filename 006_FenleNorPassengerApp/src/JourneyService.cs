@@ -378,10 +378,10 @@ namespace FenleNor.PassengerApp
         {
             var originName = origin.Name;
             // Chooses the first pattern that serves the destination and has a stop named like the
-            // origin positioned before it. First() throws when no pattern qualifies. IndexOf
+            // origin positioned before it. The result is null when no pattern qualifies. IndexOf
             // returns -1 when destination is not found by equality, and that pattern is then
             // rejected.
-            var sameRouteServices = service.JourneyPatterns.Where(s => s.JourneyPatterns.Any(b => b.AtcoCode == destination.AtcoCode)).Where(s => s.JourneyPatterns.Any(b => b.Name == originName)).Where(s => s.JourneyPatterns.FindIndex(b => b.Name == originName) < s.JourneyPatterns.IndexOf(destination)).First();
+            var sameRouteServices = service.JourneyPatterns.Where(s => s.JourneyPatterns.Any(b => b.AtcoCode == destination.AtcoCode)).Where(s => s.JourneyPatterns.Any(b => b.Name == originName)).Where(s => s.JourneyPatterns.FindIndex(b => b.Name == originName) < s.JourneyPatterns.IndexOf(destination)).FirstOrDefault();
             // Returns the first stop with the origin's name in that pattern, which may not be the
             // stop used in the position check.
             return sameRouteServices?.JourneyPatterns.Find(b => b.Name == originName);
