@@ -89,7 +89,7 @@ namespace FenleNor.PassengerApp
                 {
                     // This indexOf searches for the FIRST element that matches the atcocode, so firstOrDefault will be utilised.
                     int indexOf = journey.JourneyPatterns.IndexOf(journeyPattern);
-                    destinations.AddRange(journey.JourneyPatterns.Take(journey.JourneyPatterns.Count - indexOf));
+                    destinations.AddRange(journey.JourneyPatterns.Take(indexOf));
                 }
             }
 
@@ -114,7 +114,7 @@ namespace FenleNor.PassengerApp
                 {
                     // This indexOf searches for the FIRST element that matches the atcocode, so firstOrDefault will be utilised.
                     int indexOf = journey.JourneyPatterns.IndexOf(journeyPattern);
-                    destinations.AddRange(journey.JourneyPatterns.Take(journey.JourneyPatterns.Count - indexOf));
+                    destinations.AddRange(journey.JourneyPatterns.Take(indexOf));
                 }
             }
 
