@@ -60,6 +60,7 @@ namespace FenleNor.PassengerApp.Services
         public bool IsRefreshNeeded => IsAuthenticated && _settingsService.TokenExpiry.AddSeconds(-30) < DateTime.Now.ToUniversalTime();
 
         TaskCompletionSource<bool> SuccessTask;
+        readonly object successTaskLock = new object();
 
         /// <summary>
         /// Callers that arrive while a check is still running share one TaskCompletionSource, so
@@ -68,24 +69,27 @@ namespace FenleNor.PassengerApp.Services
         /// </summary>
         public Task<bool> EnsureAuthenticated(bool required = true)
         {
-            if (SuccessTask == null || SuccessTask.Task.IsCompleted)
+            lock (successTaskLock)
             {
-                SuccessTask = new TaskCompletionSource<bool>();
-                // With required false and no user, the result is false at once, with no network
-                // call and no "UnAuthorised" message.
-                if (!required && !HasUser)
+                if (SuccessTask == null || SuccessTask.Task.IsCompleted)
                 {
-                    SuccessTask.SetResult(false);
-                }
-                else
-                {
-                    // This is fire-and-forget. The outcome reaches callers only through
-                    // SuccessTask, so every path in that method must complete it.
-                    _EnsureAuthenticated();
-                }
+                    SuccessTask = new TaskCompletionSource<bool>();
+                    // With required false and no user, the result is false at once, with no network
+                    // call and no "UnAuthorised" message.
+                    if (!required && !HasUser)
+                    {
+                        SuccessTask.SetResult(false);
+                    }
+                    else
+                    {
+                        // This is fire-and-forget. The outcome reaches callers only through
+                        // SuccessTask, so every path in that method must complete it.
+                        _EnsureAuthenticated();
+                    }
 
+                }
+                return SuccessTask.Task;
             }
-            return SuccessTask.Task;
         }
 
         /// <summary>
