@@ -209,10 +209,10 @@ namespace FenleNor.PassengerApp.Services
                 }
                 catch (Exception ex)
                 {
-                    // On failure, the cached services are returned only if they were saved before
+                    // On failure, the cached services are returned only if they were saved
                     // today; otherwise the error is rethrown.
                     if (result != null)
-                        if (App.Current.SettingsService.SavedServicesDate < DateTime.Now.Date)
+                        if (App.Current.SettingsService.SavedServicesDate >= DateTime.Now.Date)
                             return result;
                     throw ex;
                 }
