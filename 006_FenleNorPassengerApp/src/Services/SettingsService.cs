@@ -162,12 +162,12 @@ namespace FenleNor.PassengerApp.Services
             set => Preferences.Set(IdUsername, value);
         }
         /// <summary>
-        /// Stored in Preferences under the same key on every set.
+        /// Stored in SecureStorage when possible, under the same key on every set.
         /// </summary>
         public string Password
         {
-            get => Preferences.Get(IdPassword, string.Empty);
-            set => Preferences.Set(IdPassword, value);
+            get => GetSecureStorageIfPossible(IdPassword).GetAwaiter().GetResult();
+            set => SetSecureStorageIfPossible(IdPassword, value).GetAwaiter().GetResult();
         }
 
         public string AuthRefreshToken
@@ -193,9 +193,10 @@ namespace FenleNor.PassengerApp.Services
             {
                 if (localTokenExpiry.HasValue)
                     return localTokenExpiry.Value;
-                // If nothing is stored, the fallback returns an empty string, and DateTime.Parse
-                // throws FormatException.
-                var token = DateTime.Parse(GetSecureStorageIfPossible(IdExpiryDate).GetAwaiter().GetResult());
+                // If nothing is stored, the fallback returns an empty string, and the default
+                // expiry is parsed instead.
+                var stored = GetSecureStorageIfPossible(IdExpiryDate).GetAwaiter().GetResult();
+                var token = DateTime.Parse(string.IsNullOrEmpty(stored) ? ExpiryDateDefault : stored);
                 localTokenExpiry = token;
                 return token;
             }
