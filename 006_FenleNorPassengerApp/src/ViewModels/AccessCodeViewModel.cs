@@ -139,11 +139,12 @@ namespace FenleNor.PassengerApp.ViewModels
                     await App.Current.NavigationService.DestinationOrHome(_region.Destinations);
 
                 }
-                catch
+                catch (Exception ex)
                 {
                     // Any failure in the pin check, user update or navigation clears busy so login
                     // can be tried again.
                     IsBusy = false;
+                    await App.Current.HandleWebException(ex, null, Dralenix.App.Resources.ErrorResources.ValidationTitle);
                 }
             }
         }
