@@ -43,9 +43,10 @@ namespace FenleNor.PassengerApp.ViewModels.Account
                             IsLoading = false;
                             return;
                         }
-                        // The bool result is ignored. Only a thrown error stops the move to the
-                        // login page.
-                        await App.Current.AuthenticationManager.ResetPasswordAsync(token, UserId, Password);
+                        // A false result is reported below as a failed change and stops the move
+                        // to the login page.
+                        if (!await App.Current.AuthenticationManager.ResetPasswordAsync(token, UserId, Password))
+                            throw new InvalidOperationException();
                         await App.Current.NavigationService.GoToLoginPage();
                     }
                     catch (Exception ex)
