@@ -96,10 +96,9 @@ namespace FenleNor.PassengerApp.ViewModels
 
                 var input = Items.Select(x => BookingSummaryModel.Convert(x));
 
-                // BookingComplete is async void and not awaited, so IsLoading is cleared before
-                // its navigation or free checkout finishes, and its errors are not caught by the
-                // handler below.
-                BookingComplete(await App.Current.TelraVoApiService.CreateBookingTimesAsync(new BookingsInputModel(input.ToArray()), App.Current.SettingsService.AuthAccessToken));
+                // BookingComplete is awaited, so IsLoading stays set until its navigation or free
+                // checkout finishes, and its errors are caught by the handler below.
+                await BookingComplete(await App.Current.TelraVoApiService.CreateBookingTimesAsync(new BookingsInputModel(input.ToArray()), App.Current.SettingsService.AuthAccessToken));
 
             }
             catch (Exception ex)
@@ -116,7 +115,7 @@ namespace FenleNor.PassengerApp.ViewModels
         /// The caches are cleared before branching so every path, including a failed free checkout,
         /// shows the new booking on the next load.
         /// </summary>
-        private async void BookingComplete(Dralenix.App.Services.Models.ApiV2.Response.BookingsResponseModel booking)
+        private async Task BookingComplete(Dralenix.App.Services.Models.ApiV2.Response.BookingsResponseModel booking)
         {
             App.Current.DataManagementService.ClearMyTicketsCache();
             App.Current.DataManagementService.ClearMyBookingsCache();
