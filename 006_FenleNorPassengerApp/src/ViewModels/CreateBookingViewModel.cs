@@ -20,8 +20,8 @@ namespace FenleNor.PassengerApp.ViewModels
         public CreateBookingViewModel()
         {
             // MinimumDate is the start of today, but OutboundDate keeps the current time of day.
-            // IsOutboundValid needs OutboundDate to be after midnight today, so a date chosen
-            // today only passes if it carries a time later than 00:00.
+            // IsOutboundValid needs OutboundDate to be at or after midnight today, so any date
+            // chosen today passes, including one that carries 00:00.
             MinimumDate = DateTime.Now.Date;
             OutboundDate = DateTime.Now;
             OutboundPassengers = 1;
@@ -251,7 +251,7 @@ namespace FenleNor.PassengerApp.ViewModels
         }
         public bool IsOutboundValid =>
             OutboundPassengers > 0
-            && OutboundDate > DateTime.Now.Date
+            && OutboundDate >= DateTime.Now.Date
             && OutboundService != null
             && OutboundOrigin != null
             && OutboundDestination != null;
@@ -320,10 +320,10 @@ namespace FenleNor.PassengerApp.ViewModels
             // picks an outbound service if it is passed with services
             if (!string.IsNullOrEmpty(InitialServiceIdentifier) && OutboundService == null)
             {
-                // First throws if no bookable service on that date matches
-                // InitialServiceIdentifier. The check on OutboundService being null means the
+                // FirstOrDefault leaves OutboundService null if no bookable service on that date
+                // matches InitialServiceIdentifier. The check on OutboundService being null means the
                 // preset applies only until a service is chosen.
-                OutboundService = OutboundServices.First(x => x.VehicleMonitoringCode == InitialServiceIdentifier);
+                OutboundService = OutboundServices.FirstOrDefault(x => x.VehicleMonitoringCode == InitialServiceIdentifier);
             }
             else if (OutboundServices.Count == 1)
             {
@@ -551,8 +551,8 @@ namespace FenleNor.PassengerApp.ViewModels
         }
 
         /// <summary>
-        /// This returns only the services whose BookingOptions.CanBook is true. Any failure,
-        /// including a null BookingOptions on an item, yields an empty collection instead of
+        /// This returns only the services whose BookingOptions.CanBook is true. Items without
+        /// BookingOptions are skipped. Any failure yields an empty collection instead of
         /// throwing, so callers can count and enumerate the result.
         /// </summary>
         public async Task<ObservableCollection<ServiceBaseItem>> GetServices(DateTime date)
@@ -569,7 +569,7 @@ namespace FenleNor.PassengerApp.ViewModels
                 );
                 // Where runs lazily, so an exception thrown while filtering shows up at
                 // ToObservableCollection, which is still inside the try.
-                var response = servicesReponse.Items.Where(x=> x.BookingOptions.CanBook);
+                var response = servicesReponse.Items.Where(x=> x.BookingOptions?.CanBook == true);
                 return response.ToObservableCollection();
             }
             catch (Exception)
