@@ -335,7 +335,7 @@ namespace FenleNor.PassengerApp.Views.Components
             await Backdrop(false);
             // This faults the task awaited in Test, so the caller's await throws after the
             // backdrop has faded out.
-            SuccessTask.SetException(new Exception("Cancelled"));
+            SuccessTask.TrySetException(new Exception("Cancelled"));
         }
 
         internal static async Task<PermissionStatus> CheckAndRequestPermissionAsync<T>(T permission)
