@@ -113,7 +113,9 @@ namespace FenleNor.PassengerApp.Views.Components
         {
             // The fade runs before IsVisible changes, so the fade-out can be seen. A hidden
             // backdrop also stops catching taps.
-            await ModalBackdrop.FadeTo(show ? 1 : 0, t, null);
+            // A fade that was interrupted by a newer one leaves visibility to the newer call.
+            if (await ModalBackdrop.FadeTo(show ? 1 : 0, t, null))
+                return;
             ModalBackdrop.IsVisible = show;
 
             if (!show)
