@@ -14,7 +14,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
     {
         public MyTicketsTabbedPage()
         {
-            MessagingCenter.Instance.Unsubscribe<object, bool>(null, SharedData.UpdatquameNotatusKey);
+            MessagingCenter.Instance.Unsubscribe<object, bool>(this, SharedData.UpdatquameNotatusKey);
 
             InitializeComponent();
 
