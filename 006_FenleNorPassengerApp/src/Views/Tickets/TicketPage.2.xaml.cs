@@ -16,7 +16,6 @@ using FenleNor.PassengerApp.BusinessObjects.Entities;
 
 namespace FenleNor.PassengerApp.Views.Tickets
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TicketPage : ContentPage
     {
         /// <summary>
