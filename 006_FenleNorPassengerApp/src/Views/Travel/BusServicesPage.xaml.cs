@@ -263,8 +263,8 @@ namespace FenleNor.PassengerApp.Views.Travel
 		void DateSelected_Event(object sender, DateChangedEventArgs e)
 		{
 			var newDate = e.NewDate;
-			// Today and earlier dates are ignored, so choosing today again does not reload.
-			if (newDate > DateTime.Now.Date)
+			// Earlier dates are ignored; choosing today again reloads today's services.
+			if (newDate >= DateTime.Now.Date)
 			{
 				getServices(newDate);
 			}
