@@ -223,6 +223,10 @@ namespace FenleNor.PassengerApp.Views.Travel
                     // by the last departure of the day, and otherwise by a generic message.
                     if (!departures.Items.Any())
                     {
+                        Device.InvokeOnMainThreadAsync(() =>
+                        {
+                            ViewModel.Departures = new System.Collections.ObjectModel.ObservableCollection<DepartureViewModel>();
+                        });
                         if (departures.NextDeparture != null)
                         {
                             ViewModel.NoDepartures = string.Format(AppResources.NextDepartureIsOn, departures.NextDeparture.LineName, departures.NextDeparture.DepartureTime.ToString("dddd',' HH:mm"));
