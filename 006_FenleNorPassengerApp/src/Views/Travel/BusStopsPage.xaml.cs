@@ -27,6 +27,7 @@ namespace FenleNor.PassengerApp.Views.Travel
         private List<Position> busStopPositions;
         private DirectionEnum tripDirection;
         private bool isShowingPage = true;
+        private int liveBusesGeneration;
 
         private BusStopListViewModel ViewModel => (BusStopListViewModel)this.BindingContext;
 
@@ -161,6 +162,7 @@ namespace FenleNor.PassengerApp.Views.Travel
             MyMap.StartEnd = null;
             MyMap.Pins.Clear();
             isShowingPage = false;
+            liveBusesGeneration++;
             base.OnDisappearing();
         }
         
@@ -266,8 +268,10 @@ namespace FenleNor.PassengerApp.Views.Travel
                 }
             });
 
+            var generation = liveBusesGeneration;
             await GetLiveBuses();
-            StartLiveBusesTimer();
+            if (generation == liveBusesGeneration)
+                StartLiveBusesTimer();
             // The list opens at one third of the screen height in device-independent units (for
             // example 2400 px / 3.0 density / 3 = about 267).
             ItemList.HeightRequest = mainDisplayInfo.Height / mainDisplayInfo.Density / 3.0;
@@ -307,6 +311,7 @@ namespace FenleNor.PassengerApp.Views.Travel
             // Device.StartTimer fires once here because the callback returns false; the next
             // 15-second tick is armed only after the fetch finishes, so a slow request never
             // overlaps the next one.
+            var generation = liveBusesGeneration;
             Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(15), () =>
                  {
                      // The fetch runs on a pool thread, so every map change it makes goes through
@@ -316,10 +321,11 @@ namespace FenleNor.PassengerApp.Views.Travel
                          await GetLiveBuses();
                          Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                          {
-                             // Re-arming is tied to isShowingPage, so leaving the page ends the
-                             // polling chain after the fetch already in flight; OnAppearing starts
-                             // a fresh chain when the page returns.
-                             if (isShowingPage)
+                             // Re-arming is tied to isShowingPage and to the visit the chain was
+                             // started in, so leaving the page ends the polling chain after the
+                             // fetch already in flight; OnAppearing starts a fresh chain when the
+                             // page returns.
+                             if (isShowingPage && generation == liveBusesGeneration)
                                  StartLiveBusesTimer();
                          });
                      });
