@@ -46,7 +46,7 @@ namespace FenleNor.PassengerApp.Views.Travel
         {
             Menu.HighlightMenu("home");
             // The location lookup starts here without being awaited, so the page is not held up.
-            // Handlers read it later and may block on it.
+            // Handlers await it later through PositionText.
             Position = App.Current.GetLastLocationAsync();
             base.OnAppearing();
         }
@@ -107,19 +107,9 @@ namespace FenleNor.PassengerApp.Views.Travel
 
             try
             {
-                string position;
-
-                try
-                {
-                    // Reading Result blocks until the location lookup started in OnAppearing
-                    // finishes, and rethrows if it failed. The catch turns a failed lookup into no
-                    // position, so autocomplete still runs without location bias.
-                    position = Position?.Result != null ? $"{Position.Result.Latitude},{Position.Result.Longitude}" : null;
-                }
-                catch (Exception _)
-                {
-                    position = null;
-                }
+                // A failed location lookup gives no position, so autocomplete still runs without
+                // location bias.
+                string position = await PositionText();
 
                 var results = await App.Current.GoogleApiService.Autocomplete(searchBar.Text, Session.ToString(), position);
                 
@@ -185,28 +175,44 @@ namespace FenleNor.PassengerApp.Views.Travel
                 ViewModel.FilteredItems.Clear();
         }
 
-        private void Origin_location_Clicked(object sender, EventArgs e)
+        private async void Origin_location_Clicked(object sender, EventArgs e)
         {
-            // Reading Result here blocks the UI thread until the location task completes, and a
-            // faulted task throws out of this handler. With no known location the origin becomes
-            // empty, so the empty-origin check in Button_Clicked rejects the search while the box
-            // still shows "My location".
-            string position = Position?.Result != null ? $"{Position.Result.Latitude},{Position.Result.Longitude}" : null;
+            // A failed location lookup counts as no location. With no known location the origin
+            // becomes empty, so the empty-origin check in Button_Clicked rejects the search while
+            // the box still shows "My location".
+            string position = await PositionText();
 
             ViewModel.Origin = position ?? "";
             ViewModel.OriginText = "My location";
             Origin.Unfocus();
         }
 
-        private void Destination_location_Clicked(object sender, EventArgs e)
+        private async void Destination_location_Clicked(object sender, EventArgs e)
         {
             // Same rule as the origin button: no location leaves Destination empty, and
             // Button_Clicked then refuses the search.
-            string position = Position?.Result != null ? $"{Position.Result.Latitude},{Position.Result.Longitude}" : null;
+            string position = await PositionText();
 
             ViewModel.Destination = position ?? "";
             ViewModel.DestinationText = "My location";
             Destination.Unfocus();
+        }
+
+        /// <summary>
+        /// The location lookup started in OnAppearing as "latitude,longitude" in the invariant
+        /// culture; null when there is no location or the lookup failed.
+        /// </summary>
+        private async Task<string> PositionText()
+        {
+            try
+            {
+                var location = Position != null ? await Position : null;
+                return location != null ? FormattableString.Invariant($"{location.Latitude},{location.Longitude}") : null;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
     }
 }
