@@ -95,6 +95,8 @@ namespace Dralenix.FenleNor.Droid.CustomRenderers
         protected override void OnMapReady(GoogleMap map)
         {
             base.OnMapReady(map);
+            if (Element is BusTrackerMap customMap)
+                routeCoordinates = customMap.RouteCoordinates;
             DrawRouteCoordinates();
         }
 
