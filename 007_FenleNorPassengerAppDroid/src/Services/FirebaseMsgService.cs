@@ -48,13 +48,15 @@ namespace FenleNor.PassengerApp.Droid.Services
             App.Current.FirebaseTokenNotification(token);
         }
 
-        // GetNotification returns only the notification payload; the body is read without a null
-        // check, so data-only messages reach the log line with a null notification.
+        // GetNotification returns only the notification payload; data-only messages carry none,
+        // so they are logged and no local notification is posted.
         public override void OnMessageReceived(RemoteMessage message)
         {
             var notification = message.GetNotification();
             var data = message.Data;
-            Log.Debug(TAG, $"Notification Message Body: {notification.Body}");
+            Log.Debug(TAG, $"Notification Message Body: {notification?.Body}");
+            if (notification == null)
+                return;
             SendLocalNotification(notification, data);
         }
 
@@ -62,7 +64,7 @@ namespace FenleNor.PassengerApp.Droid.Services
         // posts the result as a local notification.
         void SendLocalNotification(RemoteMessage.Notification notification, IDictionary<string, string> data)
         {
-            var intent = new Intent(this, typeof(FirebaseMsgService));
+            var intent = new Intent(this, typeof(MainActivity));
             intent.AddFlags(ActivityFlags.ClearTop);
             intent.PutExtra("message", notification.Body);
 
