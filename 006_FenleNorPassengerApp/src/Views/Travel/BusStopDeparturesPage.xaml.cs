@@ -8,6 +8,7 @@ using Dralenix.App.ViewModels.Travel;
 using FenleNor.PassengerApp.Views.Components;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
@@ -109,7 +110,7 @@ namespace FenleNor.PassengerApp.Views.Travel
         {
             try
             {
-                var nearby = await App.Current.TelraVoApiService.StopsNearbyAsync(ThisStop.Position.Latitude.ToString(), ThisStop.Position.Longitude.ToString(), false, 5);
+                var nearby = await App.Current.TelraVoApiService.StopsNearbyAsync(ThisStop.Position.Latitude.ToString(CultureInfo.InvariantCulture), ThisStop.Position.Longitude.ToString(CultureInfo.InvariantCulture), false, 5);
 
                 // With no nearby results the map keeps only the pin added in OnAppearing.
                 if (nearby.Items.Any())

@@ -113,7 +113,7 @@ namespace FenleNor.PassengerApp.Views.Travel
                     // Reading Result blocks until the location lookup started in OnAppearing
                     // finishes. If that lookup throws, for example when location permission is
                     // denied, the search still runs, just without a position.
-                    position = Position?.Result != null ? $"{Position.Result.Latitude},{Position.Result.Longitude}" : null;
+                    position = Position?.Result != null ? FormattableString.Invariant($"{Position.Result.Latitude},{Position.Result.Longitude}") : null;
                 }
                 catch (Exception) { /* Not allowed to get location. */ }
 
