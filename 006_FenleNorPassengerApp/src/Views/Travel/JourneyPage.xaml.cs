@@ -25,6 +25,7 @@ namespace FenleNor.PassengerApp.Views.Travel
     {
         JourneyViewModel ViewModel => (JourneyViewModel)BindingContext;
         bool isShowingPage = true;
+        int timersGeneration;
 
         private RegionModel region;
         private TelraVoServicesModel services;
@@ -104,8 +105,9 @@ namespace FenleNor.PassengerApp.Views.Travel
             MyMap.RouteCoordinates = null;
             MyMap.StartEnd = null;
             MyMap.Pins.Clear();
-            // Stops both timers at their next tick.
+            // Stops both timers at their next tick, also when the page shows again before it.
             isShowingPage = false;
+            timersGeneration++;
             base.OnDisappearing();
         }
 
@@ -127,13 +129,15 @@ namespace FenleNor.PassengerApp.Views.Travel
                     StartDepartureTimer();
                 }
 
+                var generation = timersGeneration;
                 await GetServices();
 
                 SetUpMap();
 
                 await GetLiveBuses();
 
-                StartLiveBusesTimer();
+                if (generation == timersGeneration)
+                    StartLiveBusesTimer();
             }
             catch (Exception)
             {
@@ -193,18 +197,20 @@ namespace FenleNor.PassengerApp.Views.Travel
 
         private void StartDepartureTimer()
         {
+            var generation = timersGeneration;
             Device.StartTimer(TimeSpan.FromSeconds(30), () =>
             {
                 ViewModel.Booking.RaisePropertyChanged(() => ViewModel.Booking.DepartsIn);
                 ViewModel.Booking.RaisePropertyChanged(() => ViewModel.Booking.ShowCountdown);
                 // Returning isShowingPage keeps the 30-second countdown refresh alive while the
                 // page is shown and ends it on the first tick after the page disappears.
-                return isShowingPage;
+                return isShowingPage && generation == timersGeneration;
             });
         }
 
         private void StartLiveBusesTimer()
         {
+            var generation = timersGeneration;
             Device.StartTimer(TimeSpan.FromSeconds(8), () =>
             {
                 // The tick returns false so Device.StartTimer never repeats on its own; the next
@@ -218,7 +224,7 @@ namespace FenleNor.PassengerApp.Views.Travel
                     // the decision to reschedule sees the current page state.
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (isShowingPage)
+                        if (isShowingPage && generation == timersGeneration)
                         {
                             StartLiveBusesTimer();
                         }
