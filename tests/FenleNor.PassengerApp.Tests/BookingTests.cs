@@ -38,16 +38,16 @@ namespace FenleNor.PassengerApp.Tests
         }
 
         /// <summary>
-        /// The booking form (BOOK), filled in for F1 from Lyndhurst to Lymington on the day; then Find times, and the
-        /// photo the profile asks for. Returns the departures.
+        /// The booking form (BOOK), filled in for F1 from Lyndhurst to Lymington on the day (picked after FIRSTPICKED,
+        /// when given); then Find times, and the photo the profile asks for. Returns the departures.
         /// </summary>
-        static string FindTimes(Phone phone, DateTime? day = null, bool returning = false)
+        static string FindTimes(Phone phone, DateTime? day = null, bool returning = false, DateTime? firstPicked = null)
         {
             phone.Tap("BOOK");
             phone.WaitFor("Select service: <F1>");
-            if (day.HasValue)
+            foreach (var picked in new[] { firstPicked, day }.Where(d => d.HasValue))
             {
-                DeviceScreen.Pick("OutboundDatePicker", day.Value.ToString("yyyy-MM-dd"));
+                DeviceScreen.Pick("OutboundDatePicker", picked.Value.ToString("yyyy-MM-dd"));
             }
             DeviceScreen.Pick("Select start location", "Lyndhurst");
             DeviceScreen.Pick("Select end location", "Lymington");
@@ -210,7 +210,8 @@ namespace FenleNor.PassengerApp.Tests
             using var phone = MyBookings();
             var earliest = DateTime.Now.AddHours(2);
 
-            var screen = FindTimes(phone);
+            // Today picked again on the date picker (its midnight) still takes a same-day return.
+            var screen = FindTimes(phone, DateTime.Today, returning: true, firstPicked: Tomorrow);
 
             var listed = Regex.Matches(screen, @"^\d+\. (\d\d:\d\d) \|", RegexOptions.Multiline)
                 .Select(m => DateTime.Today + TimeSpan.ParseExact(m.Groups[1].Value, "hh\\:mm", CultureInfo.InvariantCulture)).ToList();

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using FenleNor.PassengerApp.Views;
 using FenleNor.PassengerApp.Views.Travel;
@@ -62,6 +63,8 @@ namespace FenleNor.PassengerApp.Tests
         public void JourneyPlanner_MyLocation_PlansFromTheDevicePosition_WithTheCompanysRoutesOnly()
         {
             Geolocation.DeviceLocation = new Location(50.8727, -1.4012);
+            // A phone whose language writes decimal commas.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
             try
             {
                 using var phone = Home(new Phone());
@@ -80,6 +83,7 @@ namespace FenleNor.PassengerApp.Tests
             finally
             {
                 Geolocation.DeviceLocation = null;
+                CultureInfo.DefaultThreadCurrentCulture = null;
             }
         }
 

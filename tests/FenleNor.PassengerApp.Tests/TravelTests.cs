@@ -128,6 +128,13 @@ namespace FenleNor.PassengerApp.Tests
             var fetches = phone.Server.Log.Count(l => l.StartsWith("GET /api/v2/stops/1900HB02/departures"));
             DeviceScreen.Refresh();
             Assert.True(phone.Server.Log.Count(l => l.StartsWith("GET /api/v2/stops/1900HB02/departures")) > fetches);
+
+            // With no departures left, a refresh empties the list and says so.
+            lock (phone.Server.S.Gate)
+                phone.Server.S.Seed.Services.Single(s => s.Id == 6).JourneyPatterns.Clear();
+            DeviceScreen.Refresh();
+            screen = phone.WaitFor("No more departures today.");
+            Assert.DoesNotContain("H1 | Towards", screen);
         }
 
         [Fact]
