@@ -45,7 +45,7 @@ namespace FenleNor.PassengerApp.Views.Account
             {
                 try
                 {
-                    ((HelpViewModel)BindingContext).Reason = Tuple.Create(HelpIssue.BookingRequest, "Booking Request");
+                    ViewModel.Reason = Tuple.Create(HelpIssue.BookingRequest, "Booking Request");
 
                     // Email, reason, first and last name and message must be non-empty. The
                     // mobile number is not checked and may be sent empty.
@@ -59,7 +59,7 @@ namespace FenleNor.PassengerApp.Views.Account
                         // That validator only toggles the hint label and never blocks a send.
                         if (ViewModel.Email.IsEmailValid())
                         {
-                            ((HelpViewModel)BindingContext).IsBusy = true;
+                            ViewModel.IsBusy = true;
 
                             // Extra key/value pairs sent with the request: the app id, the OS
                             // platform name mapped to its version, and the company name mapped to
@@ -103,7 +103,7 @@ namespace FenleNor.PassengerApp.Views.Account
                     await App.Current.HandleWebException(ex, "We cannot get the bookings at this time. Please try again later", "Bookings");
                 }
 
-                ((HelpViewModel)BindingContext).IsBusy = false;
+                ViewModel.IsBusy = false;
             }
         }
     }

@@ -142,7 +142,7 @@ namespace FenleNor.PassengerApp.Views.Account
                         // Cleared before the awaits, so a later appearance only reloads again when
                         // the image check above sets it back.
                         this.firstLoad = false;
-                        ((SettingsViewModel)BindingContext).IsBusy = true;
+                        ViewModel.IsBusy = true;
                         if (App.Current.AuthenticationManager.HasUser && App.Current.CompanyConfiguration.AppConfiguration.TelraVoPassenger.Login.Type != LoginType.None)
                         {
                             // Only continue with the profile refresh when authentication succeeds;
@@ -162,7 +162,7 @@ namespace FenleNor.PassengerApp.Views.Account
                                 if (this.ViewModel.Image != ImagePathHelper.WebImage(this.user.Image))
                                 {
                                     var image = ImagePathHelper.WebImage(this.user.Image);
-                                    ((SettingsViewModel)BindingContext).Image = !string.IsNullOrEmpty(image) ? image : "avatar";
+                                    ViewModel.Image = !string.IsNullOrEmpty(image) ? image : "avatar";
                                 }
 
                                 // This checks Features.Pages, while the menu entry for the same
@@ -174,18 +174,18 @@ namespace FenleNor.PassengerApp.Views.Account
                                 }
                             }
                         }
-                        ((SettingsViewModel)BindingContext).IsBusy = false;
+                        ViewModel.IsBusy = false;
                     }
                 }
                 else
                 {
-                    ((SettingsViewModel)BindingContext).IsBusy = false;
+                    ViewModel.IsBusy = false;
                 }
 
             }
             catch (Exception)
             {
-                ((SettingsViewModel)BindingContext).IsBusy = false;
+                ViewModel.IsBusy = false;
             }
             finally
             {

@@ -130,27 +130,27 @@ namespace FenleNor.PassengerApp.Views.Company
             // off with a message that depends on the cause.
             if (e.Value && isListening)
             {
-                ((NotificationModalViewModel)BindingContext).HasTelraVoNotifications = e.Value;
+                ViewModel.HasTelraVoNotifications = e.Value;
             }
             else if (e.Value && !CrossGeolocator.Current.IsGeolocationAvailable)
             {
                 App.Current.DisplayErrorMessage(ErrorResources.LocationNeededTitle, ErrorResources.LocationCannotBeShared);
-                ((NotificationModalViewModel)BindingContext).HasTelraVoNotifications = false;
+                ViewModel.HasTelraVoNotifications = false;
             }
             else if (e.Value && !CrossGeolocator.Current.IsGeolocationEnabled)
             {
                 App.Current.DisplayErrorMessage(ErrorResources.LocationNeedAccessTitle, ErrorResources.LocationNeedAccess);
-                ((NotificationModalViewModel)BindingContext).HasTelraVoNotifications = false;
+                ViewModel.HasTelraVoNotifications = false;
             }
             else
             {
-                ((NotificationModalViewModel)BindingContext).HasTelraVoNotifications = false;
+                ViewModel.HasTelraVoNotifications = false;
             }
         }
 
         void Audio_Toggled(object sender, ToggledEventArgs e)
         {
-            ((NotificationModalViewModel)BindingContext).HasAudioAlertNotifications = e.Value;
+            ViewModel.HasAudioAlertNotifications = e.Value;
             // The audio choice is saved at once, while the telravo choice is saved only on Done.
             Notifications.AudioAnnouncementEnabled = e.Value;
         }

@@ -55,7 +55,7 @@ namespace FenleNor.PassengerApp.Views.Company
                 item.ItemSelected = (region?.Id.ToString() == item.Id);
                 if (item.ItemSelected)
                 {
-                    ((YourRegionViewModel)BindingContext).Selected = item;
+                    ViewModel.Selected = item;
                 }
             }
 
@@ -123,7 +123,7 @@ namespace FenleNor.PassengerApp.Views.Company
                         item.ItemSelected = (region?.Id.ToString() == item.Id);
                         if (item.ItemSelected)
                         {
-                            ((YourRegionViewModel)BindingContext).Selected = item;
+                            ViewModel.Selected = item;
                         }
                     }
                     ViewModel.Items = items.ToObservableCollection();

@@ -34,7 +34,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
 				{
 					var items = new List<TicketTagViewModel>();
 
-					((TicketTagListViewModel)BindingContext).IsBusy = true;
+					ViewModel.IsBusy = true;
 
 					var response = await App.Current.TelraVoApiService.TicketingService.GetTags(App.Current.SettingsService.Region?.Name, TicketingService.TicketCategory.time);
 					items.Add(new TicketTagViewModel { Id = AllTag, Name = AllTag });
@@ -51,15 +51,15 @@ namespace FenleNor.PassengerApp.Views.Tickets
 					// highlighted on return; only a matching API tag id is.
 					items.ForEach(x => x.IsSelected = x.Id == currentTag);
 
-					((TicketTagListViewModel)BindingContext).Items = items.ToObservableCollection();
+					ViewModel.Items = items.ToObservableCollection();
 				}
 				catch (Exception)
 				{
-					((TicketTagListViewModel)BindingContext).IsBusy = false;
+					ViewModel.IsBusy = false;
 				}
 			}
 
-			((TicketTagListViewModel)BindingContext).IsBusy = false;
+			ViewModel.IsBusy = false;
 		}
 
 		private async void Ticket_Selected(object sender, SelectedItemChangedEventArgs e)
@@ -74,7 +74,7 @@ namespace FenleNor.PassengerApp.Views.Tickets
 			if (ViewModel.IsBusy)
 				return;
 
-			((TicketTagListViewModel)BindingContext).IsBusy = true;
+			ViewModel.IsBusy = true;
 
 			// "All" is stored as an empty tag rather than its own id.
 			if (tag.Id == AllTag)

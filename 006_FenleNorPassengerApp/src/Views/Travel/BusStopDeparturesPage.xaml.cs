@@ -281,7 +281,7 @@ namespace FenleNor.PassengerApp.Views.Travel
                 tmp.RemoveAll(x => x.Atcocode == ViewModel.Atcocode && x.RegionId == App.Current.SettingsService.Region?.Id);
                 Favourites.BusStops = tmp;
 
-                ((DeparturesViewModel)this.BindingContext).IsSaved = false;
+                ViewModel.IsSaved = false;
                 Modal.Success(AppResources.Removed, AppResources.RemovedToFavourites);
             }
             else
@@ -295,7 +295,7 @@ namespace FenleNor.PassengerApp.Views.Travel
                     Favourites.BusStops = tmp;
                 }
 
-                ((DeparturesViewModel)this.BindingContext).IsSaved = true;
+                ViewModel.IsSaved = true;
                 Modal.Success(AppResources.Saved, AppResources.AddedToFavourites);
             }
         }

@@ -502,7 +502,7 @@ namespace FenleNor.PassengerApp.Views.Travel
 
         private async void ShowFares_Clicked(object sender, EventArgs e)
         {
-            await NavigationHelper.FareCalculatorPage(((BusStopListViewModel)BindingContext).Service);
+            await NavigationHelper.FareCalculatorPage(ViewModel.Service);
         }
 
         private void UnselectBus(object sender, EventArgs e)
