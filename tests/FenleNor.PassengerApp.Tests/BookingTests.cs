@@ -12,7 +12,7 @@ using Xunit;
 namespace FenleNor.PassengerApp.Tests
 {
     /// <summary>
-    /// Booking a seat and my bookings (issue 9). Forest Commuter's F1 can be booked: 8 seats a journey, bookings
+    /// Booking a seat and my bookings. Forest Commuter's F1 can be booked: 8 seats a journey, bookings
     /// close 2 hours before departure; Lyndhurst Car Park (1900FR01) to Lymington Town Station (1900FR04) leaves at
     /// half past each hour from 06:30 to 21:30, and back at 5 past from 07:05 to 22:05. Robin owns a Day Rider.
     /// </summary>

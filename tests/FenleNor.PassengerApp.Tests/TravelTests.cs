@@ -13,7 +13,7 @@ using Xunit;
 namespace FenleNor.PassengerApp.Tests
 {
     /// <summary>
-    /// Bus services, stops, departures, timetables and nearby stops (issue 6).
+    /// Bus services, stops, departures, timetables and nearby stops.
     /// Coastal Commuter has one service (C3) in two directions; Harbour Commuter has one round-the-clock loop (H1).
     /// </summary>
     public class TravelTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace FenleNor.PassengerApp.Tests
 {
     /// <summary>
-    /// Vehicles, their status, the live buses of a service on the bus tracker map and the map's renderer (issue 7).
+    /// Vehicles, their status, the live buses of a service on the bus tracker map and the map's renderer.
     /// Coastal Commuter's C3 has one bus, FC401 (7 minutes late, busy, cleaned 30 hours ago); Harbour's H1 has none.
     /// </summary>
     public class VehiclesTests
