@@ -4,7 +4,8 @@ using Xamarin.Forms;
 namespace FenleNor.PassengerApp.Helpers
 {
     /// <summary>
-    /// Replaces every page above the root with one page, leaving the root in place.
+    /// Replaces every page above the root with one page, leaving the root in place; a root alone
+    /// is itself replaced, as the tab bar's pages take each other's place.
     /// </summary>
     public static class NavigationExtensions
     {
@@ -13,7 +14,7 @@ namespace FenleNor.PassengerApp.Helpers
             if (navigation.NavigationStack != null && navigation.NavigationStack.Any())
             {
                 // Index 1 is the first page above the root. With only the root present, the new
-                // page is inserted below it at index 0, and the root is then kept above it.
+                // page is inserted below it at index 0, and the root is then removed.
                 var firstPage = navigation.NavigationStack.Count() > 1 ? 1 : 0;
                 navigation.InsertPageBefore(navigate, navigation.NavigationStack[firstPage]);
                 // The snapshot is taken after the insert, so the inserted page sits at firstPage
