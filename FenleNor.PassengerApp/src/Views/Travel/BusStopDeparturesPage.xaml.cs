@@ -220,14 +220,16 @@ namespace FenleNor.PassengerApp.Views.Travel
                     var departures = await App.Current.TelraVoApiService.DeparturesAsync(ViewModel.Atcocode);
                     ViewModel.LastRefreshed = DateTime.Now; 
 
+                    // The list is replaced as a whole on the main thread, emptied when none are left.
+                    Device.InvokeOnMainThreadAsync(() =>
+                    {
+                        ViewModel.Departures = new System.Collections.ObjectModel.ObservableCollection<DepartureViewModel>(departures.Items.Select(x => new DepartureViewModel(x)).ToList());
+                    });
+
                     // An empty result is explained by the next departure (weekday and time), then
                     // by the last departure of the day, and otherwise by a generic message.
                     if (!departures.Items.Any())
                     {
-                        Device.InvokeOnMainThreadAsync(() =>
-                        {
-                            ViewModel.Departures = new System.Collections.ObjectModel.ObservableCollection<DepartureViewModel>();
-                        });
                         if (departures.NextDeparture != null)
                         {
                             ViewModel.NoDepartures = string.Format(AppResources.NextDepartureIsOn, departures.NextDeparture.LineName, departures.NextDeparture.DepartureTime.ToString("dddd',' HH:mm"));
@@ -240,14 +242,6 @@ namespace FenleNor.PassengerApp.Views.Travel
                         {
                             ViewModel.NoDepartures = AppResources.NoDeparturesToday;
                         }
-                    }
-                    else
-                    {
-                        // The list is replaced as a whole on the main thread.
-                        Device.InvokeOnMainThreadAsync(() =>
-                        {
-                            ViewModel.Departures = new System.Collections.ObjectModel.ObservableCollection<DepartureViewModel>(departures.Items.Select(x => new DepartureViewModel(x)).ToList());
-                        });
                     }
                 }
             }
