@@ -26,7 +26,6 @@ namespace FenleNor.PassengerApp.Views.Travel
         private List<LiveBusInfoModel> BusList;
         private List<Position> busStopPositions;
         private DirectionEnum tripDirection;
-        private bool isShowingPage = true;
         private int liveBusesGeneration;
 
         private BusStopListViewModel ViewModel => (BusStopListViewModel)this.BindingContext;
@@ -161,15 +160,12 @@ namespace FenleNor.PassengerApp.Views.Travel
             MyMap.RouteCoordinates = null;
             MyMap.StartEnd = null;
             MyMap.Pins.Clear();
-            isShowingPage = false;
             liveBusesGeneration++;
             base.OnDisappearing();
         }
         
         protected override async void OnAppearing()
         {
-            isShowingPage = true;
-
             MyMap.MapType = MapType.Street;
             MyMap.TrafficEnabled = App.Current.CompanyConfiguration.AppConfiguration.TelraVoPassenger.MapTrafficLayer;
             busStopPositions = ViewModel.Items.Select(x => new Position(x.Latitude, x.Longitude)).ToList();
@@ -321,11 +317,10 @@ namespace FenleNor.PassengerApp.Views.Travel
                          await GetLiveBuses();
                          Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                          {
-                             // Re-arming is tied to isShowingPage and to the visit the chain was
-                             // started in, so leaving the page ends the polling chain after the
-                             // fetch already in flight; OnAppearing starts a fresh chain when the
-                             // page returns.
-                             if (isShowingPage && generation == liveBusesGeneration)
+                             // Re-arming is tied to the visit the chain was started in, so
+                             // leaving the page ends the polling chain after the fetch already in
+                             // flight; OnAppearing starts a fresh chain when the page returns.
+                             if (generation == liveBusesGeneration)
                                  StartLiveBusesTimer();
                          });
                      });

@@ -24,7 +24,6 @@ namespace FenleNor.PassengerApp.Views.Travel
     public partial class JourneyPage : ContentPage
     {
         JourneyViewModel ViewModel => (JourneyViewModel)BindingContext;
-        bool isShowingPage = true;
         int timersGeneration;
 
         private RegionModel region;
@@ -106,7 +105,6 @@ namespace FenleNor.PassengerApp.Views.Travel
             MyMap.StartEnd = null;
             MyMap.Pins.Clear();
             // Stops both timers at their next tick, also when the page shows again before it.
-            isShowingPage = false;
             timersGeneration++;
             base.OnDisappearing();
         }
@@ -115,7 +113,6 @@ namespace FenleNor.PassengerApp.Views.Travel
         {
             MyMap.MapType = MapType.Street;
             MyMap.TrafficEnabled = App.Current.CompanyConfiguration.AppConfiguration.TelraVoPassenger.MapTrafficLayer;
-            isShowingPage = true;
             base.OnAppearing();
 
             // Any failure in loading services, the map or live buses is swallowed here, leaving
@@ -202,9 +199,10 @@ namespace FenleNor.PassengerApp.Views.Travel
             {
                 ViewModel.Booking.RaisePropertyChanged(() => ViewModel.Booking.DepartsIn);
                 ViewModel.Booking.RaisePropertyChanged(() => ViewModel.Booking.ShowCountdown);
-                // Returning isShowingPage keeps the 30-second countdown refresh alive while the
-                // page is shown and ends it on the first tick after the page disappears.
-                return isShowingPage && generation == timersGeneration;
+                // Returning true while the visit it started in lasts keeps the 30-second countdown
+                // refresh alive while the page is shown and ends it on the first tick after the page
+                // disappears.
+                return generation == timersGeneration;
             });
         }
 
@@ -215,16 +213,16 @@ namespace FenleNor.PassengerApp.Views.Travel
             {
                 // The tick returns false so Device.StartTimer never repeats on its own; the next
                 // 8-second tick is scheduled only after this fetch finishes, so slow responses
-                // never overlap, and polling stops once isShowingPage is false.
+                // never overlap, and polling stops once the page has disappeared.
                 Task.Factory.StartNew(async () =>
                 {
                     await GetLiveBuses();
 
-                    // isShowingPage is read on the main thread, where OnDisappearing clears it, so
-                    // the decision to reschedule sees the current page state.
+                    // timersGeneration is read on the main thread, where OnDisappearing moves it on,
+                    // so the decision to reschedule sees the current page state.
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (isShowingPage && generation == timersGeneration)
+                        if (generation == timersGeneration)
                         {
                             StartLiveBusesTimer();
                         }
