@@ -183,6 +183,9 @@ namespace FenleNor.PassengerApp.Tests
             screen = phone.Tap("1");
             Assert.Contains("toolbar: [Change date]", screen);
             Assert.Contains("BusScanOn at | Not set | W1", screen);
+            // Sam's latest update carries its time of day; the day's page still asks for that day alone.
+            Assert.Contains(phone.Server.Log, l => l.StartsWith("GET /api/v2/notifications/users/u-sam?")
+                && l.Contains($"to={System.DateTime.Now.AddHours(-1):yyyy-MM-dd}T23%3A59%3A59"));
         }
     }
 }

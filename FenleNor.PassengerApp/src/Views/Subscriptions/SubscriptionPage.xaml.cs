@@ -72,7 +72,7 @@ namespace FenleNor.PassengerApp.Views.Subscriptions
                     {
                         // The range covers the whole chosen day: 00:00:00 through 23:59:59, e.g. 5
                         // Mar 00:00 to 5 Mar 23:59:59.
-                        var model = await App.Current.TelraVoApiService.NotificationSubscriptionsForUserAsync(ViewModel.UserId, ViewModel.Date.Date, ViewModel.Date.AddDays(1).AddSeconds(-1), App.Current.AuthenticationManager.AuthAccessToken);
+                        var model = await App.Current.TelraVoApiService.NotificationSubscriptionsForUserAsync(ViewModel.UserId, ViewModel.Date.Date, ViewModel.Date.Date.AddDays(1).AddSeconds(-1), App.Current.AuthenticationManager.AuthAccessToken);
 
                         // The view model is replaced, not updated, so bindings pick up the new
                         // Items; UserId, Date and LastUpdated are carried over from the current
