@@ -127,6 +127,20 @@ namespace FenleNor.PassengerApp.Tests
         }
 
         [Fact]
+        public void RequestPickUp_ARefusedRequestShowsTheServersReason()
+        {
+            using var phone = Home(new Phone());
+#pragma warning disable CS0618
+            phone.Open(() => new RequestPickUp());
+#pragma warning restore CS0618
+
+            Place(phone, "Where from", "Barton", "Barton Cliff Top");
+            Place(phone, "Where to", "Milford", "Milford Beach");
+
+            Assert.Contains("You need to sign in again", phone.Tap("REQUEST PICKUP"));
+        }
+
+        [Fact]
         public void Rail_ShowsTheStationsDeparturesAndArrivals()
         {
             using var phone = Home(new Phone());

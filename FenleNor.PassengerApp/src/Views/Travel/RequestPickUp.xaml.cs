@@ -77,8 +77,9 @@ namespace FenleNor.PassengerApp.Views.Travel
 
                 return;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await App.Current.HandleWebException(ex);
                 return;
             }
             finally
